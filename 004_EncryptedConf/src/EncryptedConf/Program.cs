@@ -1,0 +1,112 @@
+namespace EncryptedConf {
+    using System;
+    using System.IO;
+    using System.Text;
+    using System.Xml;
+    using ZENRATOR.Security;
+
+    class Program {
+        static void Main(string[] args) {
+            if (args.Length == 6 && args[0].ToLower() == "-i" && args[2].ToLower() == "-p" && args[4].ToLower() == "-o") {
+                DoEncryptConfig(args[1], args[3], args[5]);
+                Console.WriteLine("Success");
+            } else {
+                Console.WriteLine("");
+                Console.WriteLine("You can type the following command to use this program.");
+                Console.WriteLine("--------------------------------------------------------------");
+                Console.WriteLine("    EncryptedConf.exe -I \"file_path\" -P \"Passsword\" -O \"file_path\"");
+                Console.WriteLine("--------------------------------------------------------------");
+            } 
+        }
+        
+        static int numErrors = 0;
+        static string msgError = "";
+
+        private static void ErrorHandler(object sender, System.Xml.Schema.ValidationEventArgs args) {
+            var errorMessage = ParseResultMessageInternal(1);
+            msgError = ParseResultMessageInternal(1);
+            numErrors = 1;
+            Console.Write("{0}", errorMessage);
+        }
+
+        private static Stream Generatestream(string filepath) {
+            return File.OpenRead(filepath);
+        }
+
+        private static bool Validataformat(Stream xml, Stream xsd)
+        {
+            try
+            {
+                XmlTextReader xsdreader = new XmlTextReader(xsd);
+                System.Xml.Schema.XmlSchemaSet schema = new System.Xml.Schema.XmlSchemaSet();
+                XmlReaderSettings setting = new XmlReaderSettings();
+                setting.ValidationType = System.Xml.ValidationType.Schema;
+                setting.Schemas.Add(schema);
+                setting.ValidationFlags = setting.ValidationFlags | System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
+                setting.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(ErrorHandler);
+                XmlReader objXmlReader = XmlReader.Create(xml, setting);
+                if (numErrors > 0)
+                {
+                    throw new Exception(msgError);
+                }
+                xsdreader.Close();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        private static void DoEncryptConfig(string Infilepath, string password, string Outfilepath) {
+            WELTEZASecurityAES objAES = new WELTEZASecurityAES(password);
+
+            if (File.Exists(Infilepath)) {
+                Stream str = Generatestream(Infilepath);
+                if (Validataformat(str, str)) {
+                    string content = File.ReadAllText(Infilepath);
+                    byte[] intputbuffer = Encoding.UTF8.GetBytes(content);
+                    byte[] encryptbuffer = objAES.AESEncrypt(intputbuffer);
+                    File.WriteAllBytes(Outfilepath, encryptbuffer);
+                } else {
+                    var errorMessage = ParseResultMessageInternal(1);
+                    Console.Write("{0}", errorMessage);
+                }
+            } else {
+                var errorMessage = ParseResultMessageInternal(0);
+                Console.Write("{0}", errorMessage);
+            }
+        }
+
+        private static void DoDecryptConfig(string Infilepath, string password, string Outfilepath) {
+            WELTEZASecurityAES objAES = new WELTEZASecurityAES(password);
+
+            if (File.Exists(Infilepath)) {
+                byte[] intputbuffer = File.ReadAllBytes(Infilepath);
+                byte[] outbuffer = objAES.AESDecrypt(intputbuffer);
+                File.WriteAllBytes(Outfilepath, outbuffer);
+            } else {
+                var errorMessage = ParseResultMessageInternal(0);
+                Console.Write("{0}", errorMessage);
+            }
+        }
+
+        private static string ParseResultMessageInternal(int resultCode) {
+            string errorString = String.Empty;
+
+            switch (resultCode) {
+                case 0:
+                    errorString = "File is not exist.";
+                    break;
+                case 1:
+                    errorString = "File content format error.";
+                    break;
+                default:
+                    /*Do nothing.*/
+                    break;
+            }
+
+            return errorString;
+        }
+    }
+}

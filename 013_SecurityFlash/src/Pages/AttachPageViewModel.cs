@@ -1,0 +1,154 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Controls;
+using System.Security;
+using System.Threading.Tasks;
+using System.Threading;
+using System.Timers;
+using ZENRATOR;
+
+namespace SecurityFlash.Pages
+{
+    /// <summary>
+    /// View model for the unlock page: checks the password, then attaches the drive.
+    /// </summary>
+    internal class AttachPageViewModel : ViewModelBase
+    {
+        public event EventHandler MessageBoxCalled;
+        public event EventHandler CloseWindowMsgBoxCalled;
+        public MsgBoxParameters MsgBoxArgument;
+        private MainWindowViewModel _Mainvm;
+        public Control Owner { get; protected set; }
+        public bool IsBtnEnabled 
+        {
+            get { return _IsBtnEnabled; }
+            private set 
+            {
+                if (_IsBtnEnabled != value)
+                {
+                    _IsBtnEnabled = value; 
+                    NotifyPropertyChanged("IsBtnEnabled");
+                }
+            }
+        }
+        #region attributes
+        private bool _IsBtnEnabled = true;
+        #endregion
+        #region OnBoard Command And Function
+        RelayCommand _resetPasswordClickCommand;
+        public ICommand ResetPasswordClickCommand
+        {
+            get { return _resetPasswordClickCommand ?? (_resetPasswordClickCommand = new RelayCommand(ShowResetPasswordPage)); }
+        }
+        RelayCommand _okClickCommand;
+        public ICommand OkClickCommand
+        {
+            get { return _okClickCommand ?? (_okClickCommand = new RelayCommand(OkClick)); }
+        }
+        RelayCommand _closeClickCommand;
+        public ICommand CloseClickCommand
+        {
+            get { return _closeClickCommand ?? (_closeClickCommand = new RelayCommand(CloseClick)); }
+        }
+        #endregion
+        #region public method
+        public AttachPageViewModel(Control owner, MainWindowViewModel mainvm)
+        {
+            Owner = owner;
+            Owner.DataContext = this;
+            _Mainvm = mainvm;
+            MsgBoxArgument = new MsgBoxParameters();
+
+        }
+        #endregion
+        #region private method
+
+        private void OkClick()
+        {
+            // The check and attach run on a worker thread so the UI stays responsive; the buttons
+            // are disabled meanwhile through the bound flag.
+            Task.Run(() =>
+            {
+                IsBtnEnabled = false;
+                IHavePassword havePasswordSender = Owner as IHavePassword;
+                bool isSuccessflg = _Mainvm.MWCheckPassword(_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1));
+
+                if (isSuccessflg)
+                {
+                    // A named mutex lets only one attach run at a time across processes; WaitOne
+                    // blocks until any other holder releases it.
+                    Mutex mu = new Mutex(false, "BRIVERIAAttachDrive");
+                    mu.WaitOne();
+
+                    GC.Collect();
+                    // The password is checked first, then sent again with the attach request; true
+                    // asks for the drive to be attached.
+                    isSuccessflg = _Mainvm.MWAttachDrive(_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1), true);
+                    if (!isSuccessflg)
+                    {
+                        ShowFailMessage();
+                    }
+                    else
+                    {
+                        MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachSuccessText") as String;
+                        MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
+                        CloseWindowMsgBoxCalled(this, EventArgs.Empty);
+                    }
+                    // The mutex is released on both the success and the failure path.
+                    mu.ReleaseMutex();
+                }
+                else
+                {
+                    ShowPasswordErrorMessage();
+                }
+                IsBtnEnabled = true;
+            }
+            );
+            
+        }
+        /// <summary>
+        /// The reset page opens only after the current password checks out, since it is passed on
+        /// there as the old password.
+        /// </summary>
+        private void ShowResetPasswordPage()
+        {
+            IHavePassword havePasswordSender = Owner as IHavePassword;
+            bool isSuccessflg = _Mainvm.MWCheckPassword(_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1));
+            if (isSuccessflg)
+            {
+                Mediator.NotifyColleagues("ChangePage", "ResetPassword");
+            }
+            else
+            {
+                ShowPasswordErrorMessage();
+            }
+        }
+        public void ShowFailMessage()
+        {
+            MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachFailText") as String;
+            MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
+            MessageBoxCalled(this, EventArgs.Empty);
+        }
+        public void ShowPasswordErrorMessage()
+        {
+            MsgBoxArgument.MessageBoxText = Owner.FindResource("PasswordEerror") as String;
+            MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
+            MessageBoxCalled(this, EventArgs.Empty);
+        }
+        /// <summary>
+        /// The close runs on the main window's dispatcher because it may be called from the worker
+        /// thread.
+        /// </summary>
+        public void CloseClick()
+        {
+            MainWindow wnd = _Mainvm.Owner as MainWindow;
+            wnd.Dispatcher.Invoke(new Action(() =>
+            {
+                wnd.Close();
+            }));
+            
+        }
+        #endregion
+    }
+}

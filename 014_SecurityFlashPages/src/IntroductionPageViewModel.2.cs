@@ -1,0 +1,54 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ZENRATOR;
+using SecurityFlash.Pages;
+
+namespace SecurityFlash.Pages
+{
+    /// <summary>
+    /// Model for the introduction page; its only action asks the dialog to switch to the creation
+    /// page.
+    /// </summary>
+    internal class IntroductionPageViewModel : ViewModelBase
+    {
+        #region private and protected fields
+
+        #endregion
+
+        #region properties
+
+        public Control Owner { get; protected set; }
+
+        #endregion
+
+        #region construction and initialisation
+
+        public IntroductionPageViewModel(Control owner)
+        {
+            Owner = owner;
+            // Binding the owner to this model here means the view's bindings resolve as soon as it
+            // is constructed.
+            Owner.DataContext = this;
+        }
+
+        #endregion
+
+        #region commands
+
+        public ICommand NextCommand => new RelayCommand<object>(NextExecute, CanNextExecute);
+        public bool CanNextExecute(object parameter)
+        {
+            return true;
+        }
+        private void NextExecute(object parameter)
+        {
+            // The page is changed by message, so the receiver must accept the "Create" key exactly
+            // as spelled.
+            Mediator.NotifyColleagues("SFChangePage", "Create");
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,11 @@
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using System.Xml.Schema;
+
+namespace UtilityLib
+{
+    interface IClone<T>
+    {
+        T Clone();
+    }
+}
