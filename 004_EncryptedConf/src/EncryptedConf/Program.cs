@@ -8,8 +8,8 @@ namespace EncryptedConf {
     class Program {
         static void Main(string[] args) {
             if (args.Length == 6 && args[0].ToLower() == "-i" && args[2].ToLower() == "-p" && args[4].ToLower() == "-o") {
-                DoEncryptConfig(args[1], args[3], args[5]);
-                Console.WriteLine("Success");
+                if (DoEncryptConfig(args[1], args[3], args[5]))
+                    Console.WriteLine("Success");
             } else {
                 Console.WriteLine("");
                 Console.WriteLine("You can type the following command to use this program.");
@@ -58,7 +58,7 @@ namespace EncryptedConf {
             }
         }
 
-        private static void DoEncryptConfig(string Infilepath, string password, string Outfilepath) {
+        private static bool DoEncryptConfig(string Infilepath, string password, string Outfilepath) {
             WELTEZASecurityAES objAES = new WELTEZASecurityAES(password);
 
             if (File.Exists(Infilepath)) {
@@ -68,6 +68,7 @@ namespace EncryptedConf {
                     byte[] intputbuffer = Encoding.UTF8.GetBytes(content);
                     byte[] encryptbuffer = objAES.AESEncrypt(intputbuffer);
                     File.WriteAllBytes(Outfilepath, encryptbuffer);
+                    return true;
                 } else {
                     var errorMessage = ParseResultMessageInternal(1);
                     Console.Write("{0}", errorMessage);
@@ -76,6 +77,7 @@ namespace EncryptedConf {
                 var errorMessage = ParseResultMessageInternal(0);
                 Console.Write("{0}", errorMessage);
             }
+            return false;
         }
 
         private static void DoDecryptConfig(string Infilepath, string password, string Outfilepath) {
