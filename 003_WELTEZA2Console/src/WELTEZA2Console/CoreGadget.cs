@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using ZENRATOR.UMS;
 
 namespace WELTEZA2Console
 {

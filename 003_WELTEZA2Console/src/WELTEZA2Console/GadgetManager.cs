@@ -437,7 +437,7 @@ namespace WELTEZA2Console
                 ))
             {
                 // Skips the shared SDK itself; ToLower makes the match case-insensitive.
-                if (dllFile.ToLower().Contains("abmcommon.dll"))
+                if (dllFile.ToLower().Contains("weltezacommon.dll"))
                     continue;
 
                 try

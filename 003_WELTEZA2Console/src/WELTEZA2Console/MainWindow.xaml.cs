@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using ZENRATOR.Utils;
 using Microsoft.Win32;
 using System.Windows.Media.Animation;
 
