@@ -17,6 +17,7 @@ using System.Text;
 using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Markup;
+using SecureDeleteWindow;
 
 namespace SecureDeleteBackground
 {
@@ -125,6 +126,8 @@ namespace SecureDeleteBackground
             this.Topmost = true;
 
             InitializeComponent();
+
+            UIInitial();
 
             SetLanguageDictionary();
 
