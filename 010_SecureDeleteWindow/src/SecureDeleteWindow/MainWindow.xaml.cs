@@ -118,6 +118,8 @@ namespace SecureDeleteWindow
                 InitializeComponent();
                 if (AfterInitializeComponent() == false)
                     System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+
+                UIInitial();
                 
                 SetLanguageDictionary();
             }
@@ -404,11 +406,18 @@ namespace SecureDeleteWindow
                 {
                     regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                     if (regKey == null)
+                    {
                         System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                        return false;
+                    }
 
+                    // A run is under way: the first Shutdown's exit code (1) is kept and nothing is written.
                     uint uiState = (uint)(int)regKey.GetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)1);
                     if (uiState != 0)
+                    {
                         System.Windows.Application.Current.Shutdown((int)EXIT_CODE_CANCEL);
+                        return false;
+                    }
 
                     if (m_isRecycleBin == true)
                         regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)2);
@@ -425,9 +434,8 @@ namespace SecureDeleteWindow
                 }
                 finally
                 {
-                    regKey.Close();
-                    System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
-
+                    if (regKey != null)
+                        regKey.Close();
                 }
                 return false;
 
