@@ -619,6 +619,7 @@ namespace SystemInformationGadget
             _gadget = gadget;
             _gadget.GadgetIsShowing += OnGadgetIsShowing;
             _gadget.GadgetIsHiding += OnGadgetIsHiding;
+            _gadget.ServiceUpdateReceived += OnGadgetServiceUpdateReceived;
             // MaxClockSpeed is in MHz and is read once, as the base for the frequency display. The
             // cast throws if WMI returns no value for CPU0.
             using (ManagementObject m = new ManagementObject("Win32_Processor.DeviceID='CPU0'"))
@@ -749,7 +750,7 @@ namespace SystemInformationGadget
             // This always leaves Iskeep true, so restarted loops do not exit at once.
             Iskeep = Iskeep ? Iskeep : true;
             // Only the speed thread's state is tested, and both threads are replaced together.
-            if (TCPUSpeed.ThreadState != System.Threading.ThreadState.Running)
+            if (!TCPUSpeed.IsAlive)
             {
                 Thread th = new Thread(() => UpdateCPUSpeed());
                 th.Start();
@@ -821,14 +822,15 @@ namespace SystemInformationGadget
                     // GB|4 GB|8 GB" gives two rows and a header reading "MEMORY ( 8 GB)". An empty
                     // value yields only a total.
                     string[] slot = update.Element("Memory").Value.Split('|');
-                    // More than three parts means more than two modules, which shows the "..."
-                    // line whose tooltip lists every module.
+                    // More than three parts means more than two modules: the list shows the first
+                    // two, and the "..." line's tooltip lists the rest (the collapsed rows).
                     if (slot.Length > 3)
                         IsToolTipShow = "Visible";
                     for (int j = 0; j < slot.Length; j++)
                     {
+                        // The bound collection belongs to the UI thread, and this runs on a pool thread.
                         if (j < slot.Length - 1)
-                            this.MemoryItems.Add(new MemoryInfo() { MemorySize = slot[j], MemoryIsVisible = "Visible" });
+                            Application.Current.Dispatcher.Invoke(new Action(() => this.MemoryItems.Add(new MemoryInfo() { MemorySize = slot[j], MemoryIsVisible = j < 2 ? "Visible" : "Collapsed" })));
                         if (j == slot.Length - 1)
                             this.TOTALMemory = " " + slot[j] + ")";
                     }
