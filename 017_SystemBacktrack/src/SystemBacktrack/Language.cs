@@ -1,8 +1,6 @@
 using ZENRATOR;
-using ZENRATOR.UserControls;
 using System;
 using System.ComponentModel.Composition;
-using System.Windows.Forms;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.ComponentModel.Composition;
+using ZENRATOR;
 
 namespace SystemBacktrack
 {

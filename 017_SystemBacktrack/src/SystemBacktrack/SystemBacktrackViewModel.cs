@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SystemBacktrack.Utilities;
-using ZENRATOR.UserControls;
 
 namespace SystemBacktrack
 {
