@@ -44,7 +44,7 @@ namespace SecurityDrive
             // to the neutral "Strength" look.
             switch (PasswordRule.ConfirmStrength(UserPassword1.SecurePassword))
             {
-                case PasswordStrength.INVALID:
+                case PasswordStrength.None:
                 default:
                     // SetResourceReference keeps the text tied to the resource key, so a language
                     // change updates it.
@@ -52,17 +52,17 @@ namespace SecurityDrive
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 157, 165, 190));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_None");
                     break;
-                case PasswordStrength.WEAK:
+                case PasswordStrength.Weak:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Weak");
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 246, 81, 119));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Weak");
                     break;
-                case PasswordStrength.MEDIUM:
+                case PasswordStrength.Medium:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Medium");
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 80, 147, 255));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Medium");
                     break;
-                case PasswordStrength.STRONG:
+                case PasswordStrength.Strong:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Strong");
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 80, 193, 78));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Strong");

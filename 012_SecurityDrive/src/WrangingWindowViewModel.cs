@@ -93,9 +93,9 @@ namespace SecurityDrive
             Owner = owner;
             Owner.DataContext = this;
             Msg = msg;
-            // YesNo shows one OK button and no Cancel. Every other type shows the second OK plus
+            // MB_OK shows one OK button and no Cancel. Every other type shows the second OK plus
             // Cancel. Both OK buttons run OkClickCommand.
-            if (type == MessageBoxType.YesNo)
+            if (type == MessageBoxType.MB_OK)
             {
                 OkBtn1Visibility = Visibility.Visible;
                 CancelBtnVisibility = Visibility.Collapsed;

@@ -90,14 +90,20 @@ namespace SecurityDrive.Pages
         /// </summary>
         private void ViewModel_ProgressWindowCalled(object sender, EventArgs e)
         {
-            this.Dispatcher.InvokeAsync(new Action(() =>
+            // The window is built before this returns, so a reply that comes back at once still
+            // finds it to stop; only ShowDialog is queued.
+            ProgressWindowView wnd = null;
+            this.Dispatcher.Invoke(new Action(() =>
             {
                 // It would like to open the dialog.
-                progressWnd = new ProgressWindowView(_vm.ProgressWindowText, _SDGadget);
-                progressWnd.Owner = _rootwnd;
+                wnd = progressWnd = new ProgressWindowView(_vm.ProgressWindowText, _SDGadget);
+                wnd.Owner = _rootwnd;
+            }));
+            this.Dispatcher.InvokeAsync(new Action(() =>
+            {
                 this.disableImage.Visibility = System.Windows.Visibility.Visible;
                 
-                progressWnd.ShowDialog();
+                wnd.ShowDialog();
 
                 this.disableImage.Visibility = System.Windows.Visibility.Collapsed;
             }));
@@ -105,7 +111,7 @@ namespace SecurityDrive.Pages
 
         private void ViewModel_ProgressWindowStop(object sender, EventArgs e)
         {
-            // Does nothing if no progress window has been created yet.
+            // ViewModel_ProgressWindowCalled has already built the window.
             if (progressWnd != null) { progressWnd.Stop(); }
         }
 
@@ -117,6 +123,9 @@ namespace SecurityDrive.Pages
             {
                 DriveLetterComboBox.Items.Add(new SecurityDrive.Customs.PressedComboBoxItem(_vm.DriveLetter[i]));
             }
+            // SelectedIndex is bound to the view model's SelectedDrive, so the first letter is the
+            // default choice.
+            DriveLetterComboBox.SelectedIndex = 0;
         }
 
         public SecureString Password1

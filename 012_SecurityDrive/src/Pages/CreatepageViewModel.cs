@@ -73,7 +73,7 @@ namespace SecurityDrive.Pages
         public bool ChkIsChecked
         {
             get { return _ChkIsChecked; }
-            private set
+            set
             {
                 if (_ChkIsChecked != value)
                 {
@@ -166,7 +166,7 @@ namespace SecurityDrive.Pages
         public int SelectedDrive
         {
             get { return _SelectedDrive; }
-            private set
+            set
             {
                 if (_SelectedDrive != value)
                 {

@@ -129,21 +129,25 @@ namespace SecurityDrive.Pages
         void ViewModel_ProgressWindowCalled(object sender, EventArgs e)
         {
 
-            // ShowDialog blocks inside this dispatched call until Stop closes the window.
+            // The window is built before this returns, so a reply that comes back at once still
+            // finds it to stop. ShowDialog blocks inside the queued call until Stop closes it.
+            ProgressWindowView wnd = null;
+            Dispatcher.Invoke(() =>
+            {
+                wnd = progressWnd = new ProgressWindowView(_vm.ProgressWindowText, _SDGadget);
+                wnd.Owner = _rootwnd;
+            });
             Dispatcher.InvokeAsync(() =>
             {
-                progressWnd = new ProgressWindowView(_vm.ProgressWindowText, _SDGadget);
-                progressWnd.Owner = _rootwnd;
                 disableImage.Visibility = Visibility.Visible;
-                progressWnd.ShowDialog();
+                wnd.ShowDialog();
                 disableImage.Visibility = Visibility.Hidden;
             });
 
         }
 
         /// <summary>
-        /// Called from a worker thread; if the progress window has not been created yet, nothing is
-        /// stopped.
+        /// Called from a worker thread, after ProgressWindowCalled has built the window.
         /// </summary>
         void ViewModel_ProgressWindowStop(object sender, EventArgs e)
         {
