@@ -142,17 +142,23 @@ namespace SecurityFlash.Pages
         }
 
         /// <summary>
-        /// progressWnd keeps the latest window so ProgressWindowStop can reach it. ShowDialog holds
-        /// this queued action until the window closes.
+        /// progressWnd keeps the latest window so ProgressWindowStop can reach it. The window is
+        /// built before this returns, so a reply that comes at once still stops this window; only
+        /// ShowDialog is queued, and it holds that queued action until the window closes.
         /// </summary>
         private void ViewModel_ProgressWindowCalled(object sender, EventArgs e)
         {
+            ProgressWindowView wnd = null;
+            this.Dispatcher.Invoke(new Action(() =>
+            {
+                wnd = new ProgressWindowView(_vm.ProgressWindowText, _SFGadget);
+                wnd.Owner = _rootwnd;
+                progressWnd = wnd;
+            }));
             this.Dispatcher.InvokeAsync(new Action(() =>
             {
-                progressWnd = new ProgressWindowView(_vm.ProgressWindowText, _SFGadget);
-                progressWnd.Owner = _rootwnd;
                 disableImage.Visibility = Visibility.Visible;
-                progressWnd.ShowDialog();
+                wnd.ShowDialog();
                 disableImage.Visibility = Visibility.Hidden;
             }));
         }
@@ -206,9 +212,8 @@ namespace SecurityFlash.Pages
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 246, 81, 119));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Weak");
                     break;
-                // MissSettings and any unrecognised strength fall through to the neutral bar and
-                // the "Strength" label.
-                case PasswordStrength.MissSettings:
+                // None and any unrecognised strength fall through to the neutral bar and the
+                // "Strength" label.
                 default:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Strength");
                     strengthText.Foreground = new SolidColorBrush(Color.FromArgb(255, 157, 165, 190));
@@ -233,19 +238,22 @@ namespace SecurityFlash.Pages
 
         /// <summary>
         /// This is queued on the dispatcher so the worker thread in DriveLetterComboBox_MouseEnter
-        /// can call it. The items are rebuilt from scratch and the first drive is selected. The
-        /// button gate is checked again because the drive count may have changed.
+        /// can call it. The items are rebuilt from scratch; the drive chosen before stays selected
+        /// while it is still listed, else the first drive is. The selection is bound to
+        /// SelectedDrive. The button gate is checked again because the drive count may have changed.
         /// </summary>
         private void SetDriveLetter()
         {
             this.Dispatcher.InvokeAsync(new Action(() =>
             {
+                ComboBoxItem selected = DriveLetterComboBox.SelectedItem as ComboBoxItem;
                 DriveLetterComboBox.Items.Clear();
                 for (int i = 0; i < _vm.DriveLetter.Count; i++)
                 {
                     DriveLetterComboBox.Items.Add(new PressedComboBoxItem(_vm.DriveLetter[i]));
                 }
-                DriveLetterComboBox.SelectedIndex = 0;
+                int index = selected == null ? -1 : _vm.DriveLetter.IndexOf(selected.Content as string);
+                DriveLetterComboBox.SelectedIndex = index < 0 ? 0 : index;
                 // With no drives the combo box is disabled and the create button stays off.
                 if (DriveLetterComboBox.Items.Count == 0)
                 {

@@ -75,7 +75,7 @@ namespace SecurityFlash.Pages
             {
                 return _ChkIsChecked;
             }
-            private set
+            set
             {
                 if (_ChkIsChecked != value)
                 {
@@ -112,7 +112,7 @@ namespace SecurityFlash.Pages
             {
                 return _SelectedDrive;
             }
-            private set
+            set
             {
                 if (_SelectedDrive != value)
                 {

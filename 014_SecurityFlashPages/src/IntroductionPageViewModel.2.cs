@@ -10,27 +10,9 @@ namespace SecurityFlash.Pages
     /// Model for the introduction page; its only action asks the dialog to switch to the creation
     /// page.
     /// </summary>
-    internal class IntroductionPageViewModel : ViewModelBase
+    internal partial class IntroductionPageViewModel : ViewModelBase
     {
         #region private and protected fields
-
-        #endregion
-
-        #region properties
-
-        public Control Owner { get; protected set; }
-
-        #endregion
-
-        #region construction and initialisation
-
-        public IntroductionPageViewModel(Control owner)
-        {
-            Owner = owner;
-            // Binding the owner to this model here means the view's bindings resolve as soon as it
-            // is constructed.
-            Owner.DataContext = this;
-        }
 
         #endregion
 

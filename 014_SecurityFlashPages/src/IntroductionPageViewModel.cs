@@ -6,7 +6,7 @@ using System.Windows;
 
 namespace SecurityFlash.Pages
 {
-    internal class IntroductionPageViewModel : ViewModelBase
+    internal partial class IntroductionPageViewModel : ViewModelBase
     {
         #region Fields
         #endregion Fields
