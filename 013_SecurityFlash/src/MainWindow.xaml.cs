@@ -50,10 +50,13 @@ namespace SecurityFlash
         private void ViewModel_CloseWindowMsgBoxCalled(object sender, EventArgs e)
         {
             // Shows the message modally and then closes the main window; each raise of the event
-            // queues its own box and close.
+            // queues its own box and close. The text is taken now, since the view model reuses
+            // MsgBoxArgument for the next check before the queued box runs.
+            string text = _vm.MsgBoxArgument.MessageBoxText;
+            MessageBoxType type = _vm.MsgBoxArgument.MessageBoxType;
             Dispatcher.InvokeAsync(() => 
             {
-                var MessageBox = new MessageBoxWindow(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType);
+                var MessageBox = new MessageBoxWindow(text, type);
                 MessageBox.Owner = Window.GetWindow(this);
                 MessageBox.ShowDialog();
                 this.Close();
