@@ -465,7 +465,7 @@ namespace SecurityGuard
                 {
                     // Skips the shared SDK assembly itself, since it is the reference the others
                     // are checked against.
-                    if (!path.ToLower().Contains("abmcommon.dll"))
+                    if (!path.ToLower().Contains("weltezacommon.dll"))
                     {
                         try
                         {

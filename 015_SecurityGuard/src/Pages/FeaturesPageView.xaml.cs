@@ -13,6 +13,7 @@ namespace SecurityGuard.Pages
         {
             InitializeComponent();
             this.Loaded += FeaturesPageView_Loaded;
+            this.Unloaded += FeaturesPageView_Unloaded;
         }
         
         FeaturesPageViewModel _vm;
@@ -44,6 +45,15 @@ namespace SecurityGuard.Pages
             }
         }
 
+        /// <summary>
+        /// The modules and their pages live for the whole process, so each features page hands
+        /// them back when it leaves; the next page can then host them again.
+        /// </summary>
+        private void FeaturesPageView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            devicelock.Content = null;
+            systemrestriction.Content = null;
+        }
 
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

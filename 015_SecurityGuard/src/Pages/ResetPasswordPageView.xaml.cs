@@ -22,7 +22,7 @@ namespace SecurityGuard.Pages
         SecurityGuardGadget _SecurityGuardGadget;
 
         public static readonly DependencyProperty TargetPasswordProperty =
-          DependencyProperty.Register("TargetPassword", typeof(SecureString), typeof(SetPasswordPageView));
+          DependencyProperty.Register("TargetPassword", typeof(SecureString), typeof(ResetPasswordPageView));
 
         public static object GetIsClear(DependencyObject obj)
         {
@@ -33,7 +33,7 @@ namespace SecurityGuard.Pages
             obj.SetValue(IsClearProperty, value);
         }
         public static readonly DependencyProperty IsClearProperty =
-            DependencyProperty.Register("IsClear", typeof(bool), typeof(SetPasswordPageView), new UIPropertyMetadata(false, OnIsClear));
+            DependencyProperty.Register("IsClear", typeof(bool), typeof(ResetPasswordPageView), new UIPropertyMetadata(false, OnIsClear));
         /// <summary>
         /// Any change to IsClear empties both boxes. It runs only when the sender is a
         /// ResetPasswordPageView.
@@ -123,7 +123,7 @@ namespace SecurityGuard.Pages
             this.SetValue(TargetPasswordProperty, txtPassword.SecurePassword);
             switch (passwordStrength)
             {
-                case PasswordStrength.WEAK:
+                case PasswordStrength.Weak:
                     {
                         strengthText.SetResourceReference(TextBlock.TextProperty, "Weak");
 
@@ -131,20 +131,20 @@ namespace SecurityGuard.Pages
                         strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Weak");
                     }
                     break;
-                case PasswordStrength.MEDIUM:
+                case PasswordStrength.Medium:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Medium");
 
                     strengthText.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 80, 147, 255));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Medium");
                     break;
-                case PasswordStrength.STRONG:
+                case PasswordStrength.Strong:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Strong");
 
                     strengthText.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 80, 193, 78));
                     strengthImage.SetResourceReference(Image.SourceProperty, "PasswordStrengthbar_Strong");
                     break;
-                // NONE and any unknown strength both show the neutral prompt.
-                case PasswordStrength.NONE:
+                // None and any unknown strength both show the neutral prompt.
+                case PasswordStrength.None:
                 default:
                     strengthText.SetResourceReference(TextBlock.TextProperty, "Strength");
                     strengthText.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 157, 165, 190));

@@ -225,7 +225,6 @@ namespace SecurityGuard.Pages
         /// </summary>
         public bool CanCancelExecute()
         {
-            global::SecurityGuardGadget.PasswordHelper.GetPassword();
             if (_adminPassword == "")
             {
                 return false;
