@@ -47,6 +47,15 @@ namespace ZENRATOR.Network
             set;
         } = null;
 
+        /// <summary>
+        /// Set on a received request whose sender closes without waiting for a reply.
+        /// </summary>
+        public bool NoReply
+        {
+            get;
+            set;
+        } = false;
+
         public ClientSocketReceiveResult()
         {
         }

@@ -8,13 +8,20 @@ using System.Collections.Generic;
 namespace ZENRATOR.Network
 {
     /// <summary>
-    /// Accepts update connections on the loopback address only and keeps each one under a fresh
-    /// Guid. Their UpdateEvent is raised again as ClientUpdateEvent, with this listener as sender.
+    /// Accepts update connections (on the loopback address only for the LocalMachine role) and
+    /// keeps each one under a fresh Guid. Their UpdateEvent is raised again as ClientUpdateEvent,
+    /// with this listener as sender.
     /// </summary>
     internal class ClientUpdateListener : IDisposable
     {
         #region Fields
 
+        /// <summary>
+        /// Fixed port; the service connects here to push its updates.
+        /// </summary>
+        public const int ListenPort = 16843;
+
+        private readonly IdentifyRole _role;
         private TcpListener _clientUpdateListener = null;
         public event EventHandler<WELTEZAPacketEventArgs> ClientUpdateEvent;
 
@@ -23,6 +30,11 @@ namespace ZENRATOR.Network
         private bool _disposed = false;
 
         #endregion
+
+        public ClientUpdateListener(IdentifyRole role)
+        {
+            _role = role;
+        }
 
         #region Dispose
 
@@ -65,8 +77,10 @@ namespace ZENRATOR.Network
 
         private bool StartListen()
         {
-            // Fixed port. Binding to Loopback means only processes on this machine can connect.
-            int listenPort = 16843;
+            // Fixed port. Binding to Loopback means only processes on this machine can connect; a
+            // RemoteMachine role takes updates from a service on another machine.
+            int listenPort = ListenPort;
+            IPAddress listenAddress = (_role == IdentifyRole.LocalMachine) ? IPAddress.Loopback : IPAddress.Any;
 
             // Any previous listener is stopped first so the port can be bound again on restart.
             if (_clientUpdateListener != null)
@@ -77,7 +91,7 @@ namespace ZENRATOR.Network
 
             try
             {
-                _clientUpdateListener = new TcpListener(IPAddress.Loopback, listenPort);
+                _clientUpdateListener = new TcpListener(listenAddress, listenPort);
                 _clientUpdateListener.Start();
                 _clientUpdateListener.BeginAcceptTcpClient(new AsyncCallback(ClientUpdateArrivalCallback), _clientUpdateListener);
             }
@@ -91,7 +105,17 @@ namespace ZENRATOR.Network
         void ClientUpdateArrivalCallback(IAsyncResult ar)
         {
             TcpListener listener = ar.AsyncState as TcpListener;
-            TcpClient tcpClient = listener.EndAcceptTcpClient(ar);
+            TcpClient tcpClient;
+            try
+            {
+                tcpClient = listener.EndAcceptTcpClient(ar);
+            }
+            catch (Exception e) when (e is ObjectDisposedException || e is SocketException)
+            {
+                // The listener was stopped (Dispose, or a restart in StartListen): this pending
+                // accept ends here instead of throwing on the pool thread.
+                return;
+            }
 
             if (tcpClient != null)
             {
@@ -121,7 +145,14 @@ namespace ZENRATOR.Network
 
             // Re-arms the accept after every connection, including rejected ones. Only one accept
             // is pending at a time.
-            listener.BeginAcceptTcpClient(new AsyncCallback(ClientUpdateArrivalCallback), listener);
+            try
+            {
+                listener.BeginAcceptTcpClient(new AsyncCallback(ClientUpdateArrivalCallback), listener);
+            }
+            catch (InvalidOperationException)
+            {
+                // Stopped meanwhile (ObjectDisposedException is one of these).
+            }
         }
 
         private void OnSocketUpdate(object sender, WELTEZAPacketEventArgs e)

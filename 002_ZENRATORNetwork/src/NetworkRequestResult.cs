@@ -11,6 +11,7 @@ namespace ZENRATOR.Network
         CONNECT_FAILED          = 0x04,
         SEND_REQUEST_FAILED     = 0x05,
         RECEIVED_REPLY_FAILED   = 0x06,
+        INVALID_REQUEST_ROLE    = 0x07,
         PLUGIN_NO_SUPPORT       = 0x65,
         INVALID_CORE_COMMAND    = 0x66,
         PLUGIN_REPLY_FAILED     = 0x67,
@@ -19,8 +20,8 @@ namespace ZENRATOR.Network
     static class NetworkErrorHelper
     {
         /// <summary>
-        /// Any code without a case, including NO_ERROR and UNKNOWN, gets the default "Unknown
-        /// Error..." text.
+        /// Any code without a case, including NO_ERROR, UNKNOWN and INVALID_REQUEST_ROLE, gets the
+        /// default "Unknown Error..." text.
         /// </summary>
         public static string GetNetworkErrorMessage(NetworkError errorCode)
         {
