@@ -1,0 +1,38 @@
+using System;
+using WELTEZAService;
+using Xunit;
+using ZENRATOR.Network;
+
+namespace WELTEZA.Tests
+{
+    /// <summary>
+    /// Test classes that talk to the service join [Collection("Service")]: they share one
+    /// stand-in service on a free loopback port and the process-wide WELTEZANetwork, initialised
+    /// once towards it with the update channel (port 16843) open.
+    /// </summary>
+    [CollectionDefinition("Service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture>
+    {
+    }
+
+    public class ServiceFixture : IDisposable
+    {
+        /// <summary>
+        /// Its Reset() gives a test a freshly started service's state.
+        /// </summary>
+        public ServiceServer Server { get; private set; }
+
+        public ServiceFixture()
+        {
+            Server = new ServiceServer(0);
+            Server.Start();
+            // No process name: the port is this server's, not that of a service running elsewhere.
+            WELTEZANetwork.Instance.Init(new NetworkConfig { ServerProcessName = null, ServerListenPort = Server.Port, EnableUpdateChannel = true });
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+}
