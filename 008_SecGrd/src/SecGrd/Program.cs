@@ -11,6 +11,11 @@ namespace SecGrd
         static void Main(string[] args)
         {
             bool isDone = false;
+            // A host that has already set the network up (the tests) keeps its configuration.
+            if (WELTEZANetwork.Instance.Config == null)
+            {
+                WELTEZANetwork.Instance.Init(new NetworkConfig());
+            }
             DoInitService();
             if (args.Length == 2)
             {
@@ -109,7 +114,7 @@ namespace SecGrd
                 return;
             }
 
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 var message = ParseResultMessageInternal(1);
                 System.Console.Write("{0}", message);
@@ -139,7 +144,7 @@ namespace SecGrd
 
                 var requestDoc = new XElement("Command");
                 requestDoc.SetAttributeValue("V", "ImportSecureConfig");
-                var pathXml = new XElement("StorePath", filePath);
+                var pathXml = new XElement("StorePath", Path.GetFullPath(filePath));
                 requestDoc.Add(pathXml);
 
                 var result = svcProxy.SendRequestAndWait(requestDoc);
@@ -171,10 +176,10 @@ namespace SecGrd
                 return;
             }
             //check password
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "ImportConfig");
-                var pathXml = new XElement("StorePath", filePath);
+                var pathXml = new XElement("StorePath", Path.GetFullPath(filePath));
                 requestDoc.Add(pathXml);
 
                 var passwordXml = new XElement("Password", password);
@@ -249,10 +254,10 @@ namespace SecGrd
                 return;
             }
             //check password
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "ExportConfig");
-                var pathXml = new XElement("StorePath", filePath);
+                var pathXml = new XElement("StorePath", Path.GetFullPath(filePath));
                 requestDoc.Add(pathXml);
 
                 var passwordXml = new XElement("Password", password);
@@ -315,10 +320,10 @@ namespace SecGrd
                 return;
             }
             //check password
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "ImportConfig");
-                var pathXml = new XElement("StorePath", filePath);
+                var pathXml = new XElement("StorePath", Path.GetFullPath(filePath));
                 requestDoc.Add(pathXml);
 
                 var passwordXml = new XElement("Password", password);
@@ -472,10 +477,10 @@ namespace SecGrd
                 return;
             }
             //check password
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "ExportConfig");
-                var pathXml = new XElement("StorePath", fileName);
+                var pathXml = new XElement("StorePath", Path.GetFullPath(fileName));
                 requestDoc.Add(pathXml);
 
                 var passwordXml = new XElement("Password", password);
@@ -557,7 +562,7 @@ namespace SecGrd
             }
 
             //check password
-            if (result.ReplyXml.ActionContent.Value == "True")
+            if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "SetUIVisibility");
                 var pathXml = new XElement("HideUI", isShow.ToString());

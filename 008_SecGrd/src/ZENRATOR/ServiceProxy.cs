@@ -3,7 +3,6 @@ using System.Net;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
-using ZENRATOR.Util;
 using ZENRATOR.Network;
 
 namespace ZENRATOR
