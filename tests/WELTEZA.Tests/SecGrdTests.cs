@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using Xunit;
 using ZENRATOR.Network;
+using ZENRATOR.Security;
 
 namespace WELTEZA.Tests
 {
@@ -76,6 +78,34 @@ namespace WELTEZA.Tests
 
             Assert.Equal("SystemRestriction and DeviceLock import config successful.\r\nset systemtime will effect when next reboot", RunSecGrd("-Import", file, "-p", "pw"));
             Assert.Equal("Error, the password is wrong.", RunSecGrd("-Import", file, "-p", "wrong"));
+        }
+
+        [Fact]
+        public void ImportSecureReportsTheServicesResult()
+        {
+            string dir = NewFolder();
+            RunSecGrd("-Create", "pw");
+            string document = "<SecurityGuardConfig><SystemRestriction><RegistryEditor>True</RegistryEditor></SystemRestriction><DeviceLock/></SecurityGuardConfig>";
+            string secure = Path.Combine(dir, "secure.bin"), otherKey = Path.Combine(dir, "other.bin");
+            File.WriteAllBytes(secure, new WELTEZASecurityAES("pw").AESEncrypt(Encoding.UTF8.GetBytes(document)));
+            File.WriteAllBytes(otherKey, new WELTEZASecurityAES("other").AESEncrypt(Encoding.UTF8.GetBytes(document)));
+
+            Assert.Equal("Import_Secure Success." + Environment.NewLine, RunSecGrd("-Import_Secure", secure));
+            Assert.Equal("Error, Input data error." + Environment.NewLine, RunSecGrd("-Import_Secure", otherKey));
+        }
+
+        [Fact]
+        public void AllowListImportedIsTheOneExported()
+        {
+            string dir = NewFolder();
+            RunSecGrd("-Create", "pw");
+            RunSecGrd("-Export", dir, "-p", "pw");
+            string file = Path.Combine(dir, "SecurityGuard.Config.xml"), exported = Path.Combine(dir, "allow.xml");
+            File.WriteAllText(file, File.ReadAllText(file).Replace("<D3dAllowList />", "<D3dAllowList><App>game.exe</App></D3dAllowList>"));
+
+            Assert.Equal("Directx 3d allow list take effect at next reboot.", RunSecGrd("-ImportAllowList", file, "-p", "pw"));
+            Assert.Equal("Success", RunSecGrd("-ExportAllowList", exported, "-p", "pw"));
+            Assert.Contains("<App>game.exe</App>", File.ReadAllText(exported));
         }
 
         [Fact]
