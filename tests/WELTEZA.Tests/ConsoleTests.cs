@@ -4,7 +4,6 @@ using System.Linq;
 using WELTEZA2Console;
 using WELTEZAService;
 using Xunit;
-using ZENRATOR.Network;
 
 namespace WELTEZA.Tests
 {
@@ -26,19 +25,15 @@ namespace WELTEZA.Tests
             File.WriteAllText(file, uiSettings);
             ServiceServer server = new ServiceServer(0, file);
             server.Start();
-            NetworkConfig config = WELTEZANetwork.Instance.Config;
-            int port = config.ServerListenPort;
-            config.ServerListenPort = server.Port;
             try
             {
                 CoreGadget core = new CoreGadget();
                 core.Init(new MainWindowViewModel());
-                connected = core.TryConnectService();
+                connected = ServiceFixture.WithServicePort(server.Port, core.TryConnectService);
                 return core;
             }
             finally
             {
-                config.ServerListenPort = port;
                 server.Stop();
             }
         }
@@ -77,23 +72,10 @@ namespace WELTEZA.Tests
         [Fact]
         public void CoreGadgetFailsWhenNoServiceAnswers()
         {
-            NetworkConfig config = WELTEZANetwork.Instance.Config;
-            int port = config.ServerListenPort;
-            ServiceServer stopped = new ServiceServer(0);
-            stopped.Start();
-            stopped.Stop();
-            config.ServerListenPort = stopped.Port;
-            try
-            {
-                CoreGadget core = new CoreGadget();
-                core.Init(new MainWindowViewModel());
-                Assert.False(core.TryConnectService());
-                Assert.Empty(core.ServiceValidGadgetList);
-            }
-            finally
-            {
-                config.ServerListenPort = port;
-            }
+            CoreGadget core = new CoreGadget();
+            core.Init(new MainWindowViewModel());
+            Assert.False(ServiceFixture.WithServicePort(ServiceFixture.ClosedPort(), core.TryConnectService));
+            Assert.Empty(core.ServiceValidGadgetList);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Net;
-using System.Net.Sockets;
 using System.Xml.Linq;
 using Xunit;
 using ZENRATOR;
@@ -108,24 +107,11 @@ namespace WELTEZA.Tests
         [Fact]
         public void NoServiceListeningGivesTheConnectError()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int closedPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            NetworkConfig config = WELTEZANetwork.Instance.Config;
-            int servicePort = config.ServerListenPort;
-            config.ServerListenPort = closedPort;
-            try
-            {
-                NetworkRequestResult result = SendAndWait("Core", new XElement("Commands", new XElement("Cmd", "GetUISettings")));
+            NetworkRequestResult result = ServiceFixture.WithServicePort(ServiceFixture.ClosedPort(),
+                () => SendAndWait("Core", new XElement("Commands", new XElement("Cmd", "GetUISettings"))));
 
-                Assert.False(result.Result);
-                Assert.Equal(NetworkError.CONNECT_FAILED, result.Error);
-            }
-            finally
-            {
-                config.ServerListenPort = servicePort;
-            }
+            Assert.False(result.Result);
+            Assert.Equal(NetworkError.CONNECT_FAILED, result.Error);
         }
 
         [Fact]

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Xunit;
-using ZENRATOR.Network;
 using ZENRATOR.Security;
 
 namespace WELTEZA.Tests
@@ -22,12 +19,7 @@ namespace WELTEZA.Tests
         /// </summary>
         static string RunSecGrd(params string[] args)
         {
-            var output = new StringWriter();
-            var original = Console.Out;
-            Console.SetOut(output);
-            try { typeof(SecGrd.Program).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
-            finally { Console.SetOut(original); }
-            return output.ToString();
+            return ToolsTests.RunMain(typeof(SecGrd.Program).Assembly, args);
         }
 
         static string NewFolder()
@@ -117,21 +109,8 @@ namespace WELTEZA.Tests
         [Fact]
         public void NoServiceRunningPrintsTheConnectError()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int closedPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            NetworkConfig config = WELTEZANetwork.Instance.Config;
-            int servicePort = config.ServerListenPort;
-            config.ServerListenPort = closedPort;
-            try
-            {
-                Assert.Equal("Error :Failed to connect to service" + Environment.NewLine, RunSecGrd("-Create", "pw"));
-            }
-            finally
-            {
-                config.ServerListenPort = servicePort;
-            }
+            Assert.Equal("Error :Failed to connect to service" + Environment.NewLine,
+                ServiceFixture.WithServicePort(ServiceFixture.ClosedPort(), () => RunSecGrd("-Create", "pw")));
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using WELTEZAService;
 using Xunit;
 using ZENRATOR.Network;
@@ -33,6 +35,36 @@ namespace WELTEZA.Tests
         public void Dispose()
         {
             Server.Stop();
+        }
+
+        /// <summary>
+        /// A loopback port nothing listens on.
+        /// </summary>
+        public static int ClosedPort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// Runs the action with WELTEZANetwork pointed at the port, then points it back.
+        /// </summary>
+        public static T WithServicePort<T>(int port, Func<T> action)
+        {
+            NetworkConfig config = WELTEZANetwork.Instance.Config;
+            int servicePort = config.ServerListenPort;
+            config.ServerListenPort = port;
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                config.ServerListenPort = servicePort;
+            }
         }
     }
 }

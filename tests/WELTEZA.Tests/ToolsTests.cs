@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using PluginLib;
 using UtilityLib;
@@ -10,14 +11,22 @@ namespace WELTEZA.Tests
 {
     public class ToolsTests
     {
-        static string RunEncryptedConf(params string[] args)
+        /// <summary>
+        /// Runs a program's Main in this process and returns what it printed.
+        /// </summary>
+        internal static string RunMain(Assembly program, params string[] args)
         {
             var output = new StringWriter();
             var original = Console.Out;
             Console.SetOut(output);
-            try { typeof(WELTEZASecurityAES).Assembly.EntryPoint.Invoke(null, new object[] { args }); }
+            try { program.EntryPoint.Invoke(null, new object[] { args }); }
             finally { Console.SetOut(original); }
             return output.ToString();
+        }
+
+        static string RunEncryptedConf(params string[] args)
+        {
+            return RunMain(typeof(WELTEZASecurityAES).Assembly, args);
         }
 
         [Fact]
