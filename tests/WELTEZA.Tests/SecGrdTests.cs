@@ -38,6 +38,12 @@ namespace WELTEZA.Tests
         }
 
         [Fact]
+        public void CreateReportsAPasswordTheServiceRefuses()
+        {
+            Assert.Equal("Error, cannot set password.", RunSecGrd("-Create", ""));
+        }
+
+        [Fact]
         public void HiddenUIWithAWrongPasswordReportsIt()
         {
             RunSecGrd("-Create", "pw");

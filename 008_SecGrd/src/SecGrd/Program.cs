@@ -131,6 +131,13 @@ namespace SecGrd
                 return;
             }
 
+            if (result.ReplyXml.ActionContent.Value != "True")
+            {
+                var message = ParseResultMessageInternal(1);
+                System.Console.Write("{0}", message);
+                return;
+            }
+
             var ret = ParseResultMessageInternal(0);
             System.Console.Write("{0}", ret);
         }
