@@ -44,6 +44,14 @@ namespace WELTEZA.Tests
         }
 
         [Fact]
+        public void AESDecryptsWithANewInstanceFromTheSameKey()
+        {
+            byte[] plain = Encoding.UTF8.GetBytes("<SecurityGuardConfig><DeviceLock/></SecurityGuardConfig>");
+
+            Assert.Equal(plain, new SecGrd.AES("pw").AESDecrypt(new SecGrd.AES("pw").AESEncrypt(plain)));
+        }
+
+        [Fact]
         public void HiddenUIWithAWrongPasswordReportsIt()
         {
             RunSecGrd("-Create", "pw");

@@ -13,7 +13,7 @@ namespace SecGrd
             _aesAlg = new AesManaged();
 
             _aesAlg.Key = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(SaltKey(key)));
-            _aesAlg.Key = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(key));
+            _aesAlg.IV = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(key));
         }
 
         public byte[] AESEncrypt(byte[] intputbuffer)
