@@ -53,6 +53,18 @@ namespace WELTEZA.Tests
             Assert.DoesNotContain("Success", printed);
         }
 
+        [Fact]
+        public void EncryptedConfRefusesAnInputThatIsNoXml()
+        {
+            string input = Path.GetTempFileName(), output = input + ".bin";
+            File.WriteAllText(input, "not a settings file");
+
+            string printed = RunEncryptedConf("-I", input, "-P", "pw", "-O", output);
+
+            Assert.Equal("File content format error.", printed);
+            Assert.False(File.Exists(output));
+        }
+
         class CountingPlugin : PluginBase
         {
             public int Starts, Stops;

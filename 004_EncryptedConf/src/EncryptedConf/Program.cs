@@ -23,6 +23,9 @@ namespace EncryptedConf {
         static string msgError = "";
 
         private static void ErrorHandler(object sender, System.Xml.Schema.ValidationEventArgs args) {
+            // No schema is loaded, so every element warns that it has none; only errors count.
+            if (args.Severity == System.Xml.Schema.XmlSeverityType.Warning)
+                return;
             var errorMessage = ParseResultMessageInternal(1);
             msgError = ParseResultMessageInternal(1);
             numErrors = 1;
@@ -45,11 +48,13 @@ namespace EncryptedConf {
                 setting.ValidationFlags = setting.ValidationFlags | System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
                 setting.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(ErrorHandler);
                 XmlReader objXmlReader = XmlReader.Create(xml, setting);
+                while (objXmlReader.Read()) { }
                 if (numErrors > 0)
                 {
                     throw new Exception(msgError);
                 }
                 xsdreader.Close();
+                xml.Close();
                 return true;
             }
             catch
@@ -63,7 +68,7 @@ namespace EncryptedConf {
 
             if (File.Exists(Infilepath)) {
                 Stream str = Generatestream(Infilepath);
-                if (Validataformat(str, str)) {
+                if (Validataformat(str, Generatestream(Infilepath))) {
                     string content = File.ReadAllText(Infilepath);
                     byte[] intputbuffer = Encoding.UTF8.GetBytes(content);
                     byte[] encryptbuffer = objAES.AESEncrypt(intputbuffer);
