@@ -52,7 +52,7 @@ namespace UtilityLib
             }
         }
 
-        public static void Save<T>(string file, T s) {
+        public static bool Save<T>(string file, T s) {
             MemoryStream stream = new MemoryStream();
 
             try
@@ -76,10 +76,11 @@ namespace UtilityLib
                 }
 
                 File.WriteAllBytes(Folder + file, buffer);
+                return true;
             }
             catch (Exception)
             {
-                
+                return false;
             }
             finally
             {

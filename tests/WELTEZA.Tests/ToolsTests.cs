@@ -121,6 +121,14 @@ namespace WELTEZA.Tests
         }
 
         [Fact]
+        public void SettingManagerSaveReportsAFolderItCannotMake()
+        {
+            SettingManager.Folder = Path.Combine(Path.GetTempFileName(), "settings");
+
+            Assert.False(SettingManager.Save("sample.xml", new Sample { Name = "alpha" }));
+        }
+
+        [Fact]
         public void CipherManagerRoundTrips()
         {
             byte[] plain = Encoding.UTF8.GetBytes("secret settings");
