@@ -45,7 +45,9 @@ namespace SecGrd
             {
                 using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                 {
-                    var decryptCount = cs.Read(decrypt, 0, intputbuffer.Length);
+                    int decryptCount = 0, read;
+                    while ((read = cs.Read(decrypt, decryptCount, intputbuffer.Length - decryptCount)) > 0)
+                        decryptCount += read;
                     byte[] trimedDecrypt = new byte[decryptCount];
                     Array.Copy(decrypt, trimedDecrypt, decryptCount);
 

@@ -154,7 +154,9 @@ namespace ZENRATOR.Security
             {
                 using (CryptoStream csDecrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Read))
                 {
-                    int output = csDecrypt.Read(buffer, 0, outputbuffer.Length);
+                    int output = 0, read;
+                    while ((read = csDecrypt.Read(buffer, output, outputbuffer.Length - output)) > 0)
+                        output += read;
                     byte[] buffer2 = new byte[output];
 
                     Array.Copy(buffer, buffer2, output);
