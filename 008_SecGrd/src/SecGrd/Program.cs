@@ -299,6 +299,11 @@ namespace SecGrd
 
                 requestDoc.SetAttributeValue("V", "GetD3dAllowListConfig");
                 result = svcProxy.SendRequestAndWait(requestDoc);
+                if (result.Result == false)
+                {
+                    Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    return;
+                }
                 System.Console.Write("{0}", "Success");
             }
             else
@@ -546,6 +551,11 @@ namespace SecGrd
 
                 requestDoc.SetAttributeValue("V", "GetSystemGuardConfig");
                 result = svcProxy.SendRequestAndWait(requestDoc);
+                if (result.Result == false)
+                {
+                    Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    return;
+                }
                 System.Console.Write("Success, export to " + fileName);
             }
             else
