@@ -448,7 +448,7 @@ namespace SecGrd
             }
             else
             {
-                var dirName = Path.GetDirectoryName(filepath);
+                var dirName = Path.GetDirectoryName(Path.GetFullPath(filepath));
                 if (!Directory.Exists(dirName))
                 {
                     Console.WriteLine("The path doesn't exist.");
