@@ -486,6 +486,7 @@ namespace SecGrd
             if (result.Result == false)
             {
                 Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                File.Delete(fileName);
                 return;
             }
             //check password
@@ -501,6 +502,7 @@ namespace SecGrd
                 if (result.Result == false)
                 {
                     Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    File.Delete(fileName);
                     return;
                 }
 
@@ -562,6 +564,7 @@ namespace SecGrd
             {
                 var message = ParseResultMessageInternal(2);
                 System.Console.Write("{0}", message);
+                File.Delete(fileName);
             }
         }
 
