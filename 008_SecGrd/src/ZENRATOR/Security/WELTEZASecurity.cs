@@ -91,6 +91,7 @@ namespace ZENRATOR.Security
                 j = j + DecryptblockSize;
                 Decrypted = Decrypted + tmpDecrypt.Length;
             }
+            serverRSACsp.Dispose();
             return decrypt;
         }
 
