@@ -15,7 +15,7 @@ namespace ZENRATOR
         public static PasswordStrength ConfirmStrength(SecureString password)
         {
             PasswordStrength retVal = PasswordStrength.None;
-            string matchShouldLen = @"^(?=.*[a-zA-Z])", matchShouldNum = @"^(?=.*[0-9])", matchShouldSymbol = @"^(?=.*[^a-z^A-Z^0-9])";
+            string matchShouldLen = @"^(?=.*[a-zA-Z])", matchShouldNum = @"^(?=.*[0-9])", matchShouldSymbol = @"^(?=.*[^a-zA-Z0-9])";
             string pwd = ToPlainString(password);
             if (password.Length > 0)
                 retVal = PasswordStrength.Weak;
