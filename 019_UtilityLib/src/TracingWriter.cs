@@ -35,7 +35,7 @@ namespace UtilityLib
         {
             lock (_flow)
             {
-                string[] vs = value.Split('\n');
+                string[] vs = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
@@ -60,7 +60,7 @@ namespace UtilityLib
         {
             lock (_flow)
             {
-                string[] vs = value.Split('\n');
+                string[] vs = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
