@@ -81,6 +81,16 @@ namespace UtilityLib
             }
         }
 
+        public override void Write(char value)
+        {
+            Write(value.ToString());
+        }
+
+        public override void WriteLine()
+        {
+            WriteLine("");
+        }
+
         public override Encoding Encoding
         {
             get { return Encoding.ASCII; }
