@@ -35,7 +35,7 @@ namespace UtilityLib
         {
             lock (_flow)
             {
-                string[] vs = value.Split('\n');
+                string[] vs = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
@@ -60,7 +60,7 @@ namespace UtilityLib
         {
             lock (_flow)
             {
-                string[] vs = value.Split('\n');
+                string[] vs = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
@@ -79,6 +79,16 @@ namespace UtilityLib
                     _messages.RemoveRange(0, _messages.Count - MaxLine);
                 }
             }
+        }
+
+        public override void Write(char value)
+        {
+            Write(value.ToString());
+        }
+
+        public override void WriteLine()
+        {
+            WriteLine("");
         }
 
         public override Encoding Encoding

@@ -38,6 +38,20 @@ namespace WELTEZA.Tests
         }
 
         [Fact]
+        public void CreateReportsAPasswordTheServiceRefuses()
+        {
+            Assert.Equal("Error, cannot set password.", RunSecGrd("-Create", ""));
+        }
+
+        [Fact]
+        public void AESDecryptsWithANewInstanceFromTheSameKey()
+        {
+            byte[] plain = Encoding.UTF8.GetBytes("<SecurityGuardConfig><DeviceLock/></SecurityGuardConfig>");
+
+            Assert.Equal(plain, new SecGrd.AES("pw").AESDecrypt(new SecGrd.AES("pw").AESEncrypt(plain)));
+        }
+
+        [Fact]
         public void HiddenUIWithAWrongPasswordReportsIt()
         {
             RunSecGrd("-Create", "pw");

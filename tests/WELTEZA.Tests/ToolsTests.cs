@@ -53,6 +53,18 @@ namespace WELTEZA.Tests
             Assert.DoesNotContain("Success", printed);
         }
 
+        [Fact]
+        public void EncryptedConfRefusesAnInputThatIsNoXml()
+        {
+            string input = Path.GetTempFileName(), output = input + ".bin";
+            File.WriteAllText(input, "not a settings file");
+
+            string printed = RunEncryptedConf("-I", input, "-P", "pw", "-O", output);
+
+            Assert.Equal("File content format error.", printed);
+            Assert.False(File.Exists(output));
+        }
+
         class CountingPlugin : PluginBase
         {
             public int Starts, Stops;
@@ -106,6 +118,14 @@ namespace WELTEZA.Tests
         {
             SettingManager.Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Assert.Null(SettingManager.Load<Sample>("missing.xml").Name);
+        }
+
+        [Fact]
+        public void SettingManagerSaveReportsAFolderItCannotMake()
+        {
+            SettingManager.Folder = Path.Combine(Path.GetTempFileName(), "settings");
+
+            Assert.False(SettingManager.Save("sample.xml", new Sample { Name = "alpha" }));
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace SecGrd
             _aesAlg = new AesManaged();
 
             _aesAlg.Key = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(SaltKey(key)));
-            _aesAlg.Key = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(key));
+            _aesAlg.IV = md5Cipher.ComputeHash(Encoding.ASCII.GetBytes(key));
         }
 
         public byte[] AESEncrypt(byte[] intputbuffer)
@@ -45,7 +45,9 @@ namespace SecGrd
             {
                 using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                 {
-                    var decryptCount = cs.Read(decrypt, 0, intputbuffer.Length);
+                    int decryptCount = 0, read;
+                    while ((read = cs.Read(decrypt, decryptCount, intputbuffer.Length - decryptCount)) > 0)
+                        decryptCount += read;
                     byte[] trimedDecrypt = new byte[decryptCount];
                     Array.Copy(decrypt, trimedDecrypt, decryptCount);
 

@@ -131,6 +131,13 @@ namespace SecGrd
                 return;
             }
 
+            if (result.ReplyXml.ActionContent.Value != "True")
+            {
+                var message = ParseResultMessageInternal(1);
+                System.Console.Write("{0}", message);
+                return;
+            }
+
             var ret = ParseResultMessageInternal(0);
             System.Console.Write("{0}", ret);
         }
@@ -292,6 +299,11 @@ namespace SecGrd
 
                 requestDoc.SetAttributeValue("V", "GetD3dAllowListConfig");
                 result = svcProxy.SendRequestAndWait(requestDoc);
+                if (result.Result == false)
+                {
+                    Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    return;
+                }
                 System.Console.Write("{0}", "Success");
             }
             else
@@ -436,7 +448,7 @@ namespace SecGrd
             }
             else
             {
-                var dirName = Path.GetDirectoryName(filepath);
+                var dirName = Path.GetDirectoryName(Path.GetFullPath(filepath));
                 if (!Directory.Exists(dirName))
                 {
                     Console.WriteLine("The path doesn't exist.");
@@ -474,6 +486,7 @@ namespace SecGrd
             if (result.Result == false)
             {
                 Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                File.Delete(fileName);
                 return;
             }
             //check password
@@ -489,6 +502,7 @@ namespace SecGrd
                 if (result.Result == false)
                 {
                     Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    File.Delete(fileName);
                     return;
                 }
 
@@ -539,12 +553,18 @@ namespace SecGrd
 
                 requestDoc.SetAttributeValue("V", "GetSystemGuardConfig");
                 result = svcProxy.SendRequestAndWait(requestDoc);
+                if (result.Result == false)
+                {
+                    Console.WriteLine("Error :" + NetworkErrorHelper.GetNetworkErrorMessage(result.Error));
+                    return;
+                }
                 System.Console.Write("Success, export to " + fileName);
             }
             else
             {
                 var message = ParseResultMessageInternal(2);
                 System.Console.Write("{0}", message);
+                File.Delete(fileName);
             }
         }
 

@@ -91,6 +91,7 @@ namespace ZENRATOR.Security
                 j = j + DecryptblockSize;
                 Decrypted = Decrypted + tmpDecrypt.Length;
             }
+            serverRSACsp.Dispose();
             return decrypt;
         }
 
@@ -131,7 +132,9 @@ namespace ZENRATOR.Security
             {
                 using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                 {
-                    var decryptCount = cs.Read(decrypt, 0, intputbuffer.Length);
+                    int decryptCount = 0, read;
+                    while ((read = cs.Read(decrypt, decryptCount, intputbuffer.Length - decryptCount)) > 0)
+                        decryptCount += read;
                     byte[] trimedDecrypt = new byte[decryptCount];
                     Array.Copy(decrypt, trimedDecrypt, decryptCount);
 
