@@ -327,14 +327,13 @@ namespace SecurityFlash.Pages
             {
                 if (Result.ReplyXml != null && Result.ReplyXml.Element("Message").Value == "Success")
                 {
-                    // Only the single character after the last "(" is sent as the drive letter. If
-                    // the text has no "(", LastIndexOf gives -1 and the first character is used
-                    // instead.
+                    // Only the single character before the last ":" is sent as the drive letter,
+                    // so "G:(116)", "USB Drive (G:)" and "G:" all give 'G'.
                     string letter = this.DriveLetter.ElementAt(SelectedDrive);
                     //If SetPassword Create Success
                     functionRequest = new System.Xml.Linq.XElement("Request",
                         new System.Xml.Linq.XElement("Command", "Create"),
-                        new System.Xml.Linq.XElement("DriveLetter", letter[letter.LastIndexOf("(") + 1])
+                        new System.Xml.Linq.XElement("DriveLetter", letter[letter.LastIndexOf(":") - 1])
                     );
                     Result = _SFGadget.SendCommand(functionRequest);
                     if (Result.Result)
@@ -344,7 +343,7 @@ namespace SecurityFlash.Pages
                             //If Create CopyFiles Success
                             functionRequest = new System.Xml.Linq.XElement("Request",
                                 new System.Xml.Linq.XElement("Command", "CopyFiles"),
-                                new System.Xml.Linq.XElement("DriveLetter", letter[letter.LastIndexOf("(") + 1])
+                                new System.Xml.Linq.XElement("DriveLetter", letter[letter.LastIndexOf(":") - 1])
                             );
                             Result = _SFGadget.SendCommand(functionRequest);
                             if (Result.Result)
@@ -423,11 +422,17 @@ namespace SecurityFlash.Pages
             ProgressWindowText = Owner.FindResource("ProgressCreateText") as string;
             ProgressWindowCalled(this, System.EventArgs.Empty);
             // Uses the same drive-letter extraction as CrateDrive. The two must stay in step so
-            // the drive that is formatted is the one that gets secured.
-            string letter = this.DriveLetter.ElementAt(SelectedDrive);
+            // the drive that is formatted is the one that gets secured. With no drive listed the
+            // attempt fails here, which also stops the progress window.
+            string letter = this.DriveLetter.ElementAtOrDefault(SelectedDrive);
+            if (letter == null)
+            {
+                ShowFailMessage();
+                return false;
+            }
             XElement functionRequest = new XElement("Request",
                 new XElement("Command", "FormatUsb"),
-                new XElement("DriveLetter", letter[letter.LastIndexOf("(") + 1])
+                new XElement("DriveLetter", letter[letter.LastIndexOf(":") - 1])
             );
             WELTEZARequestResult Result = _SFGadget.SendCommand(functionRequest);
             if (Result.Result)

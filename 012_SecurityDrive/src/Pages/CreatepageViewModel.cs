@@ -288,7 +288,13 @@ namespace SecurityDrive.Pages
             {
                 // Takes the character right after the last '(' in the entry, e.g. "Local Disk
                 // (E:)" gives 'E'; with no '(' LastIndexOf returns -1, giving the first character.
-                string lastDriveLetter = DriveLetter.ElementAt(SelectedDrive);
+                // With no drive listed the attempt fails, which also stops the progress window.
+                string lastDriveLetter = DriveLetter.ElementAtOrDefault(SelectedDrive);
+                if (lastDriveLetter == null)
+                {
+                    ShowFailMessage();
+                    return;
+                }
                 XElement requestxml2 = new XElement("Request",
                                             new XElement("Command", "Create"),
                                             new XElement("DriveLetter", lastDriveLetter[lastDriveLetter.LastIndexOf('(') + 1]));
