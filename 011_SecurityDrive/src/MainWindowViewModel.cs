@@ -163,8 +163,13 @@ namespace SecurityDrive
 
         private void OkClick()
         {
-            // The native check and the attach both run off the UI thread, so the property setters
-            // below notify from a worker thread.
+            // The password box and the window's resources belong to the UI thread, so the password
+            // is read here and the texts through the dispatcher. The native check and the attach
+            // run off the UI thread, so the property setters below notify from a worker thread.
+            // Owner must implement IHavePassword; otherwise pw is null and the next line throws.
+            var pw = this.Owner as IHavePassword;
+            string password = ConvertToUnsecureString(pw.Password1);
+
             Task.Run(delegate
             {                
                 // The button stays disabled until the whole attempt finishes, which blocks a
@@ -175,60 +180,87 @@ namespace SecurityDrive
 
                 //全部清空
                 this.PasswordStatusVisibility = Visibility.Collapsed;                               
-
-                // Owner must implement IHavePassword; otherwise pw is null and the next line
-                // throws.
-                var pw = this.Owner as IHavePassword;
                                                              
-                if (CheckPassword(ConvertToUnsecureString(pw.Password1)))
+                if (CheckPassword(password))
                 {
                     // The named mutex makes attach attempts take turns across processes on this
-                    // machine; it is released only after the attach result is reported.
+                    // machine; it is released only after the attach result is reported, or when
+                    // the attempt throws.
                     Mutex mutex = new Mutex(false, "BRIVERIAAttachDrive");
 
                     mutex.WaitOne();
 
-                    GC.Collect();
-
-                    int val = 0;
-                    // Writing under HKLM needs administrator rights; if the key cannot be opened,
-                    // the attach still goes ahead without touching autorun.
-                    RegistryKey UserRegKeys = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
-
-                    if (UserRegKeys != null)
+                    try
                     {
-                        // Reads 0 when the value is missing. Bit 8 is OR-ed in, so bits already
-                        // set stay set; for example, 0x91 becomes 0x99.
-                        val = (int)UserRegKeys.GetValue("NoDriveTypeAutoRun", 0);
-                        UserRegKeys.SetValue("NoDriveTypeAutoRun", val | 8, RegistryValueKind.DWord);
+                        GC.Collect();
+
+                        int val = 0;
+                        bool hadVal = false;
+                        // Writing under HKLM needs administrator rights; if the key cannot be
+                        // opened, the attach still goes ahead without touching autorun.
+                        RegistryKey UserRegKeys = null;
+                        try
+                        {
+                            UserRegKeys = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
+                        }
+                        catch (SecurityException)
+                        {
+                        }
+
+                        if (UserRegKeys != null)
+                        {
+                            // Reads 0 when the value is missing. Bit 8 is OR-ed in, so bits already
+                            // set stay set; for example, 0x91 becomes 0x99.
+                            val = (int)UserRegKeys.GetValue("NoDriveTypeAutoRun", 0);
+                            hadVal = UserRegKeys.GetValue("NoDriveTypeAutoRun") != null;
+                            UserRegKeys.SetValue("NoDriveTypeAutoRun", val | 8, RegistryValueKind.DWord);
+                        }
+
+                        bool IsOK;
+                        try
+                        {
+                            // The pause gives the policy change time to apply before the drive
+                            // appears.
+                            Thread.Sleep(1000);
+                            IsOK = AttachDrive(password, false);
+                        }
+                        finally
+                        {
+                            // Writes back the exact value read earlier, also when the attach
+                            // throws. A value that was missing before is deleted again, which
+                            // leaves the system default.
+                            if (UserRegKeys != null)
+                            {
+                                if (hadVal)
+                                {
+                                    UserRegKeys.SetValue("NoDriveTypeAutoRun", val, RegistryValueKind.DWord);
+                                }
+                                else
+                                {
+                                    UserRegKeys.DeleteValue("NoDriveTypeAutoRun", false);
+                                }
+                                UserRegKeys.Dispose();
+                            }
+                        }
+
+                        if (IsOK == false)
+                        {
+                            ShowFailMessage();
+                        }
+                        else
+                        {
+                            // Success reuses AlreadyAttachCalled, so the main window closes after
+                            // the user dismisses the message.
+                            this.MsgBoxArgument.MessageBoxText = this.Owner.Dispatcher.Invoke(() => this.Owner.FindResource("AttachSuccessText")) as string;
+                            this.MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
+                            AlreadyAttachCalled(this, EventArgs.Empty);
+                        }
                     }
-
-                    // The pause gives the policy change time to apply before the drive appears.
-                    Thread.Sleep(1000);
-                    bool IsOK = AttachDrive(ConvertToUnsecureString(pw.Password1), false);
-
-                    // Writes back the exact value read earlier. A value that was missing before
-                    // comes back as an explicit 0.
-                    if (UserRegKeys != null)
+                    finally
                     {
-                        UserRegKeys.SetValue("NoDriveTypeAutoRun", val, RegistryValueKind.DWord);
+                        mutex.ReleaseMutex();
+                        mutex.Dispose();
                     }
-                    
-
-                    if (IsOK == false)
-                    {
-                        ShowFailMessage();
-                    }
-                    else
-                    {
-                        // Success reuses AlreadyAttachCalled, so the main window closes after the
-                        // user dismisses the message.
-                        this.MsgBoxArgument.MessageBoxText = this.Owner.FindResource("AttachSuccessText") as string;
-                        this.MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
-                        AlreadyAttachCalled(this, EventArgs.Empty);
-                    }
-
-                    mutex.ReleaseMutex();
                 }
                 else
                 {
@@ -236,9 +268,16 @@ namespace SecurityDrive
                     // and the window stays open.
                     this.IsError = "Error";
                     this.PasswordStatusVisibility = Visibility.Visible;
-                    this.PasswordStatusText = this.Owner.FindResource("PasswordNotCorrect") as string;
+                    this.PasswordStatusText = this.Owner.Dispatcher.Invoke(() => this.Owner.FindResource("PasswordNotCorrect")) as string;
                 }
-
+            }).ContinueWith(t =>
+            {
+                // An exception above (the native helper missing, say) still ends as a failed
+                // attach, and the button comes back either way.
+                if (t.Exception != null)
+                {
+                    ShowFailMessage();
+                }
                 this.IsBtnEnabled = true;
             });
         }
@@ -324,7 +363,7 @@ namespace SecurityDrive
 
         public void ShowFailMessage()
         {
-            this.MsgBoxArgument.MessageBoxText = this.Owner.FindResource("AttachFailText") as string;
+            this.MsgBoxArgument.MessageBoxText = this.Owner.Dispatcher.Invoke(() => this.Owner.FindResource("AttachFailText")) as string;
             this.MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             MessageBoxCalled(this, EventArgs.Empty);
         }
