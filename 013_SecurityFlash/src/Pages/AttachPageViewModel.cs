@@ -67,12 +67,15 @@ namespace SecurityFlash.Pages
         private void OkClick()
         {
             // The check and attach run on a worker thread so the UI stays responsive; the buttons
-            // are disabled meanwhile through the bound flag.
+            // are disabled meanwhile through the bound flag. The password box and the page's
+            // resources belong to the UI thread, so the password is read here and the texts
+            // through the dispatcher.
+            IHavePassword havePasswordSender = Owner as IHavePassword;
+            string password = _Mainvm.ConvertToUnsecureString(havePasswordSender.Password1);
             Task.Run(() =>
             {
                 IsBtnEnabled = false;
-                IHavePassword havePasswordSender = Owner as IHavePassword;
-                bool isSuccessflg = _Mainvm.MWCheckPassword(_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1));
+                bool isSuccessflg = _Mainvm.MWCheckPassword(password);
 
                 if (isSuccessflg)
                 {
@@ -80,31 +83,46 @@ namespace SecurityFlash.Pages
                     // blocks until any other holder releases it.
                     Mutex mu = new Mutex(false, "BRIVERIAAttachDrive");
                     mu.WaitOne();
-
-                    GC.Collect();
-                    // The password is checked first, then sent again with the attach request; true
-                    // asks for the drive to be attached.
-                    isSuccessflg = _Mainvm.MWAttachDrive(_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1), true);
-                    if (!isSuccessflg)
+                    try
                     {
-                        ShowFailMessage();
+                        GC.Collect();
+                        // The password is checked first, then sent again with the attach request;
+                        // true asks for the drive to be attached.
+                        isSuccessflg = _Mainvm.MWAttachDrive(password, true);
+                        if (!isSuccessflg)
+                        {
+                            ShowFailMessage();
+                        }
+                        else
+                        {
+                            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("AttachSuccessText")) as String;
+                            MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
+                            CloseWindowMsgBoxCalled(this, EventArgs.Empty);
+                        }
                     }
-                    else
+                    finally
                     {
-                        MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachSuccessText") as String;
-                        MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
-                        CloseWindowMsgBoxCalled(this, EventArgs.Empty);
+                        // The mutex is released and closed on the success and the failure path,
+                        // and when the attach throws.
+                        mu.ReleaseMutex();
+                        mu.Dispose();
                     }
-                    // The mutex is released on both the success and the failure path.
-                    mu.ReleaseMutex();
                 }
                 else
                 {
                     ShowPasswordErrorMessage();
                 }
-                IsBtnEnabled = true;
             }
-            );
+            ).ContinueWith(t =>
+            {
+                // An exception above (the native helper missing, say) still ends as a failed
+                // attach, and the buttons come back either way.
+                if (t.Exception != null)
+                {
+                    ShowFailMessage();
+                }
+                IsBtnEnabled = true;
+            });
             
         }
         /// <summary>
@@ -126,13 +144,13 @@ namespace SecurityFlash.Pages
         }
         public void ShowFailMessage()
         {
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachFailText") as String;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("AttachFailText")) as String;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             MessageBoxCalled(this, EventArgs.Empty);
         }
         public void ShowPasswordErrorMessage()
         {
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("PasswordEerror") as String;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("PasswordEerror")) as String;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             MessageBoxCalled(this, EventArgs.Empty);
         }
