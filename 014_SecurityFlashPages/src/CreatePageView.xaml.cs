@@ -116,12 +116,14 @@ namespace SecurityFlash.Pages
                 if (Result == true)
                 {
                     // This runs off the UI thread so that thread stays free to show the progress
-                    // window that FormatUsb queues while the drive commands block.
+                    // window that FormatUsb queues while the drive commands block. The password
+                    // box is read here, on the UI thread.
+                    SecureString password = Password1;
                     Task.Run(() =>
                     {
                         if (_vm.FormatUsb())
                         {
-                            _vm.CrateDrive(Password1);
+                            _vm.CrateDrive(password);
                         }
                     });
                 }

@@ -395,7 +395,7 @@ namespace SecurityFlash.Pages
         public void ShowFailMessage()
         {
             ProgressWindowStop(this, System.EventArgs.Empty);
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("CreateFailText") as string;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("CreateFailText")) as string;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             this.FinishMessageBoxCalled(this, System.EventArgs.Empty);
         }
@@ -406,7 +406,7 @@ namespace SecurityFlash.Pages
         /// </summary>
         public void ShowFormatUsbMessage()
         {
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("FormatMessageText") as string;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("FormatMessageText")) as string;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_YESNO;
             FormatUsbMessageCalled(this, System.EventArgs.Empty);
         }
@@ -419,7 +419,7 @@ namespace SecurityFlash.Pages
         public bool FormatUsb()
         {
             bool DeviceSuccess = false;
-            ProgressWindowText = Owner.FindResource("ProgressCreateText") as string;
+            ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressCreateText")) as string;
             ProgressWindowCalled(this, System.EventArgs.Empty);
             // Uses the same drive-letter extraction as CrateDrive. The two must stay in step so
             // the drive that is formatted is the one that gets secured. With no drive listed the

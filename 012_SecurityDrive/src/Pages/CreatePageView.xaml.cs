@@ -54,12 +54,13 @@ namespace SecurityDrive.Pages
 
                 var rsp = msgBox.ShowDialog();
                 // Only OK starts creation. It runs on a pool thread so the UI thread stays free to
-                // show the progress window.
+                // show the progress window; the password box is read here, on the UI thread.
                 if (rsp == true)
                 {
+                    SecureString password = this.Password1;
                     var t = Task.Run(() =>
                     {
-                        _vm.CrateDrive(this.Password1);
+                        _vm.CrateDrive(password);
                     });
                 }
 

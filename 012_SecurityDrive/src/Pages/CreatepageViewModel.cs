@@ -274,7 +274,7 @@ namespace SecurityDrive.Pages
         /// </summary>
         public void CrateDrive(System.Security.SecureString password)
         {
-            ProgressWindowText = Owner.FindResource("ProgressCreateText") as string;
+            ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressCreateText")) as string;
             ProgressWindowCalled(this, EventArgs.Empty);
 
             //Set password
@@ -324,7 +324,7 @@ namespace SecurityDrive.Pages
         public void ShowFailMessage()
         {
             ProgressWindowStop(this, EventArgs.Empty);
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("CreateFailText") as string;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("CreateFailText")) as string;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             FinishMessageBoxCalled(this, EventArgs.Empty);
         }

@@ -82,11 +82,12 @@ namespace SecurityDrive.Pages
                 if (pwdWnd.ShowDialog() == true)
                 {
                     // The delete request runs off the UI thread so the progress dialog it opens
-                    // can still show and close.
+                    // can still show and close; the password box is read here, on the UI thread.
+                    IHavePassword passwordContainer = pwdWnd as IHavePassword;
+                    SecureString password = passwordContainer.Password1;
                     Task.Run(() =>
                         {
-                            IHavePassword passwordContainer = pwdWnd as IHavePassword;
-                            _vm.DeleteDrive(passwordContainer.Password1);
+                            _vm.DeleteDrive(password);
                         });
                 }
                 disableImage.Visibility = Visibility.Hidden;
@@ -112,12 +113,14 @@ namespace SecurityDrive.Pages
                     newPwdWnd.Owner = _rootwnd;
                     if (newPwdWnd.ShowDialog() == true)
                     {
-                        // Both containers are read inside the task; they are captured from the
-                        // closed dialogs.
+                        // Both password boxes are read here, on the UI thread, from the closed
+                        // dialogs.
+                        IHavePassword newPasswordContainer = newPwdWnd as IHavePassword;
+                        SecureString oldPassword = oldPasswordContainer.Password1;
+                        SecureString newPassword = newPasswordContainer.Password1;
                         Task.Run(() =>
                         {
-                            IHavePassword newPasswordContainer = newPwdWnd as IHavePassword;
-                            _vm.ResetPassword(oldPasswordContainer.Password1, newPasswordContainer.Password1);
+                            _vm.ResetPassword(oldPassword, newPassword);
                         });
                     }
 
@@ -299,7 +302,7 @@ namespace SecurityDrive.Pages
         /// </summary>
         public void DeleteDrive(System.Security.SecureString password)
         {
-            ProgressWindowText = Owner.FindResource("ProgressdeleteText") as string;
+            ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressdeleteText")) as string;
             ProgressWindowCalled(this, EventArgs.Empty);
 
             XElement requestxml = new XElement("Request",
@@ -310,13 +313,13 @@ namespace SecurityDrive.Pages
             ProgressWindowStop(this, EventArgs.Empty);
             if (result.Result && result.ReplyXml != null && result.ReplyXml.Element("Message").Value == "Success")
             {
-                MsgBoxArgument.MessageBoxText = Owner.FindResource("DeleteFinishText") as string;
+                MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("DeleteFinishText")) as string;
                 MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
                 DelFinishMessageBoxCalled(this, EventArgs.Empty);
             }
             else
             {
-                MsgBoxArgument.MessageBoxText = Owner.FindResource("DeleteFailText") as string;
+                MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("DeleteFailText")) as string;
                 MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
                 FailMessageBoxCalled(this, EventArgs.Empty);
             }
@@ -341,13 +344,13 @@ namespace SecurityDrive.Pages
             WELTEZARequestResult result = _SDGadget.SendCommand(requestxml);
             if (result.Result && result.ReplyXml != null && result.ReplyXml.Element("Message").Value == "Success")
             {
-                MsgBoxArgument.MessageBoxText = Owner.FindResource("ResetPasswordFinishText") as string;
+                MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ResetPasswordFinishText")) as string;
                 MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
                 ResetFinishMessageBoxCalled(this, EventArgs.Empty);
             }
             else
             {
-                MsgBoxArgument.MessageBoxText = Owner.FindResource("ResetPasswordFailText") as string;
+                MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ResetPasswordFailText")) as string;
                 MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
                 FailMessageBoxCalled(this, EventArgs.Empty);
             }
