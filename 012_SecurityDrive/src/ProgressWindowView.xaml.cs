@@ -78,7 +78,10 @@ namespace SecurityDrive
 
         public void Start()
         {
+            // A background thread, so a window never stopped does not keep the process alive
+            // once the application shuts down.
             Thread Thread_DoWork = new Thread(Dowork);
+            Thread_DoWork.IsBackground = true;
             Thread_DoWork.Start();
         }
 
