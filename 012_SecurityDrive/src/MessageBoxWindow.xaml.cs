@@ -43,11 +43,12 @@ namespace SecurityDrive
         }
 
         /// <summary>
-        /// The window has no title bar, so a mouse press anywhere starts a drag of the window.
+        /// The window has no title bar, so a left-button press anywhere drags the window.
         /// </summary>
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
     }

@@ -72,7 +72,8 @@ namespace SecurityDrive
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
         private void UserPassword2_PasswordChanged(object sender, RoutedEventArgs e)

@@ -25,7 +25,8 @@ namespace SecurityDrive
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // WindowStyle is None, so dragging the body is the only way to move the window.
-            this.DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                this.DragMove();
         }
     }
 }

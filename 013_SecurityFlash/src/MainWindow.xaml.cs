@@ -70,8 +70,9 @@ namespace SecurityFlash
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // DragMove lets the window be moved by pressing anywhere on it.
-            this.DragMove();
+            // DragMove lets the window be moved by pressing the left button anywhere on it.
+            if (e.LeftButton == MouseButtonState.Pressed)
+                this.DragMove();
         }
     }
 }

@@ -14,11 +14,12 @@ namespace SecurityFlash
             _vm = new MessageBoxWindowViewModel(this, msg);
         }
         /// <summary>
-        /// Lets the user drag the window by clicking anywhere in it.
+        /// Lets the user drag the window by pressing the left button anywhere in it.
         /// </summary>
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                this.DragMove();
         }
     }
 }
