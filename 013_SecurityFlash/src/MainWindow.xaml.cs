@@ -50,8 +50,8 @@ namespace SecurityFlash
         private void ViewModel_CloseWindowMsgBoxCalled(object sender, EventArgs e)
         {
             // Shows the message modally and then closes the main window; each raise of the event
-            // queues its own box and close. The text is taken now, since the view model reuses
-            // MsgBoxArgument for the next check before the queued box runs.
+            // queues its own box and close. The text is taken now, since the view model may reuse
+            // MsgBoxArgument before the queued box runs.
             string text = _vm.MsgBoxArgument.MessageBoxText;
             MessageBoxType type = _vm.MsgBoxArgument.MessageBoxType;
             Dispatcher.InvokeAsync(() => 

@@ -163,23 +163,21 @@ namespace SecurityFlash
             CurrentView = SecurityFlashPage.PAGE_ATTACH;
             SwitchPageCalled(this, EventArgs.Empty);
 
-            // The three checks are independent; more than one may queue a box and a close of the
-            // window.
+            // The checks run in turn until one is true; only that one queues a box, since closing
+            // the box closes the window.
             if (CheckSHA256KB() == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("InstallKB") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;
                 CloseWindowMsgBoxCalled(this, EventArgs.Empty);
             }
-
-            if (CheckReadOnly() == true)
+            else if (CheckReadOnly() == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("DiskReadOnly") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;
                 CloseWindowMsgBoxCalled(this, EventArgs.Empty);
             }
-
-            if (MWCheckExistVHDX(true) == true)
+            else if (MWCheckExistVHDX(true) == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachedText") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;
