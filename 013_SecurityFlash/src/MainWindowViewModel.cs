@@ -111,8 +111,9 @@ namespace SecurityFlash
                     System.Version osVersion = osInfo.Version;
                     PCInstallDriverPath = "RUNDLL32.EXE";
                     // 32-bit systems install from an INF; 132 is the flag argument passed to
-                    // InstallHinfSection, and the folder is chosen below by major OS version.
-                    PCInstallDriverCommand = "SETUPAPI.DLL,InstallHinfSection DefaultInstall 132 " + AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\";
+                    // InstallHinfSection, and the folder is chosen below by major OS version. The
+                    // path is quoted, so a folder name with spaces stays one argument.
+                    PCInstallDriverCommand = "SETUPAPI.DLL,InstallHinfSection DefaultInstall 132 \"" + AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\";
 
                     if (osVersion.Major >= 10)
                     {
@@ -123,7 +124,7 @@ namespace SecurityFlash
                         PCInstallDriverCommand += "win7_x86";
                     }
 
-                    PCInstallDriverCommand += @"\ASUSSecDrive.inf";
+                    PCInstallDriverCommand += @"\ASUSSecDrive.inf""";
                 }
 
                 ProcessStartInfo PCInstallDriverInfo = new ProcessStartInfo(PCInstallDriverPath);
