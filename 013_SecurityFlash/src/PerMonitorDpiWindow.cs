@@ -25,10 +25,13 @@ namespace SecurityFlash
 
         private void PerMonitorDpiWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            var hdc = Graphics.FromHwnd(IntPtr.Zero).GetHdc();
+            var graphics = Graphics.FromHwnd(IntPtr.Zero);
+            var hdc = graphics.GetHdc();
             // 96 is the DPI at 100% scaling; at 144 DPI (150%) the factor is 96/144 = 0.667, so
             // content shrinks by a third.
             var scaleFactor = 96.0 / GetDeviceCaps(hdc, _LOGPIXELSX);
+            graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
             // Half the lost width and height is added to Left and Top so the window stays centred
             // where it was placed.
             var wh = (Width - Width * scaleFactor) / 2;
