@@ -41,10 +41,12 @@ namespace SecurityFlash.Pages
         }
         /// <summary>
         /// Strength is recomputed on every keystroke of the first box; each state swaps the text
-        /// and bar image from resources so they follow the current language.
+        /// and bar image from resources so they follow the current language. OK is gated as in
+        /// the second box's handler.
         /// </summary>
         private void UserPassword1_PasswordChanged(object sender, RoutedEventArgs e)
         {
+            okBtn.IsEnabled = Password1.Length >= 4 && Password2.Length >= 4;
             PasswordStrength strength = PasswordRule.ConfirmStrength(UserPassword1.SecurePassword);
             switch (strength)
             {
@@ -79,8 +81,8 @@ namespace SecurityFlash.Pages
             }
         }
         /// <summary>
-        /// OK is enabled only once both boxes hold at least 4 characters; only edits in the second
-        /// box update it.
+        /// OK is enabled only once both boxes hold at least 4 characters; edits in either box
+        /// update it.
         /// </summary>
         private void UserPassword2_PasswordChanged(object sender, RoutedEventArgs e)
         {
