@@ -27,7 +27,8 @@ namespace SecurityDrive
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            DragMove();
+            if (e.LeftButton == MouseButtonState.Pressed)
+                DragMove();
         }
 
     }
@@ -78,7 +79,10 @@ namespace SecurityDrive
 
         public void Start()
         {
+            // A background thread, so a window never stopped does not keep the process alive
+            // once the application shuts down.
             Thread Thread_DoWork = new Thread(Dowork);
+            Thread_DoWork.IsBackground = true;
             Thread_DoWork.Start();
         }
 

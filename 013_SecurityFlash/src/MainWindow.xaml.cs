@@ -50,8 +50,8 @@ namespace SecurityFlash
         private void ViewModel_CloseWindowMsgBoxCalled(object sender, EventArgs e)
         {
             // Shows the message modally and then closes the main window; each raise of the event
-            // queues its own box and close. The text is taken now, since the view model reuses
-            // MsgBoxArgument for the next check before the queued box runs.
+            // queues its own box and close. The text is taken now, since the view model may reuse
+            // MsgBoxArgument before the queued box runs.
             string text = _vm.MsgBoxArgument.MessageBoxText;
             MessageBoxType type = _vm.MsgBoxArgument.MessageBoxType;
             Dispatcher.InvokeAsync(() => 
@@ -70,8 +70,9 @@ namespace SecurityFlash
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            // DragMove lets the window be moved by pressing anywhere on it.
-            this.DragMove();
+            // DragMove lets the window be moved by pressing the left button anywhere on it.
+            if (e.LeftButton == MouseButtonState.Pressed)
+                this.DragMove();
         }
     }
 }

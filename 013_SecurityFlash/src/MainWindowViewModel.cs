@@ -111,8 +111,9 @@ namespace SecurityFlash
                     System.Version osVersion = osInfo.Version;
                     PCInstallDriverPath = "RUNDLL32.EXE";
                     // 32-bit systems install from an INF; 132 is the flag argument passed to
-                    // InstallHinfSection, and the folder is chosen below by major OS version.
-                    PCInstallDriverCommand = "SETUPAPI.DLL,InstallHinfSection DefaultInstall 132 " + AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\";
+                    // InstallHinfSection, and the folder is chosen below by major OS version. The
+                    // path is quoted, so a folder name with spaces stays one argument.
+                    PCInstallDriverCommand = "SETUPAPI.DLL,InstallHinfSection DefaultInstall 132 \"" + AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\";
 
                     if (osVersion.Major >= 10)
                     {
@@ -123,7 +124,7 @@ namespace SecurityFlash
                         PCInstallDriverCommand += "win7_x86";
                     }
 
-                    PCInstallDriverCommand += @"\ASUSSecDrive.inf";
+                    PCInstallDriverCommand += @"\ASUSSecDrive.inf""";
                 }
 
                 ProcessStartInfo PCInstallDriverInfo = new ProcessStartInfo(PCInstallDriverPath);
@@ -163,23 +164,21 @@ namespace SecurityFlash
             CurrentView = SecurityFlashPage.PAGE_ATTACH;
             SwitchPageCalled(this, EventArgs.Empty);
 
-            // The three checks are independent; more than one may queue a box and a close of the
-            // window.
+            // The checks run in turn until one is true; only that one queues a box, since closing
+            // the box closes the window.
             if (CheckSHA256KB() == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("InstallKB") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;
                 CloseWindowMsgBoxCalled(this, EventArgs.Empty);
             }
-
-            if (CheckReadOnly() == true)
+            else if (CheckReadOnly() == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("DiskReadOnly") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;
                 CloseWindowMsgBoxCalled(this, EventArgs.Empty);
             }
-
-            if (MWCheckExistVHDX(true) == true)
+            else if (MWCheckExistVHDX(true) == true)
             {
                 MsgBoxArgument.MessageBoxText = Owner.FindResource("AttachedText") as string;
                 MsgBoxArgument.MessageBoxType = SecurityFlash.MessageBoxType.MB_OK;

@@ -274,7 +274,7 @@ namespace SecurityDrive.Pages
         /// </summary>
         public void CrateDrive(System.Security.SecureString password)
         {
-            ProgressWindowText = Owner.FindResource("ProgressCreateText") as string;
+            ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressCreateText")) as string;
             ProgressWindowCalled(this, EventArgs.Empty);
 
             //Set password
@@ -288,7 +288,13 @@ namespace SecurityDrive.Pages
             {
                 // Takes the character right after the last '(' in the entry, e.g. "Local Disk
                 // (E:)" gives 'E'; with no '(' LastIndexOf returns -1, giving the first character.
-                string lastDriveLetter = DriveLetter.ElementAt(SelectedDrive);
+                // With no drive listed the attempt fails, which also stops the progress window.
+                string lastDriveLetter = DriveLetter.ElementAtOrDefault(SelectedDrive);
+                if (lastDriveLetter == null)
+                {
+                    ShowFailMessage();
+                    return;
+                }
                 XElement requestxml2 = new XElement("Request",
                                             new XElement("Command", "Create"),
                                             new XElement("DriveLetter", lastDriveLetter[lastDriveLetter.LastIndexOf('(') + 1]));
@@ -318,7 +324,7 @@ namespace SecurityDrive.Pages
         public void ShowFailMessage()
         {
             ProgressWindowStop(this, EventArgs.Empty);
-            MsgBoxArgument.MessageBoxText = Owner.FindResource("CreateFailText") as string;
+            MsgBoxArgument.MessageBoxText = Owner.Dispatcher.Invoke(() => Owner.FindResource("CreateFailText")) as string;
             MsgBoxArgument.MessageBoxType = MessageBoxType.MB_OK;
             FinishMessageBoxCalled(this, EventArgs.Empty);
         }
