@@ -237,7 +237,7 @@ namespace ZENRATOR.Network
             {
                 do
                 {
-                    singleDataSize = _networkStream.Read(buffer, receiveOffset, (size - receiveOffset));
+                    singleDataSize = _networkStream.Read(buffer, offset + receiveOffset, (size - receiveOffset));
                     // Read returns 0 only when the peer has closed the connection. Raising
                     // ConnectionReset lets callers treat this like other socket failures instead
                     // of looping forever.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Net;
+using System.Net.Sockets;
 using System.Xml.Linq;
 using Xunit;
 using ZENRATOR;
@@ -112,6 +113,47 @@ namespace WELTEZA.Tests
 
             Assert.False(result.Result);
             Assert.Equal(NetworkError.CONNECT_FAILED, result.Error);
+        }
+
+        /// <summary>
+        /// Gives a test the receive a subclass of ClientSocket uses.
+        /// </summary>
+        class OffsetReceiver : ClientSocket
+        {
+            public OffsetReceiver(TcpClient client)
+            {
+                SetSocket(client);
+            }
+
+            public void Receive(byte[] buffer, int offset, int size)
+            {
+                ReceiveData(buffer, offset, size);
+            }
+        }
+
+        [Fact]
+        public void ReceiveDataFillsTheBufferFromTheGivenOffset()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (TcpClient sender = new TcpClient())
+                {
+                    sender.Connect((IPEndPoint)listener.LocalEndpoint);
+                    using (OffsetReceiver receiver = new OffsetReceiver(listener.AcceptTcpClient()))
+                    {
+                        sender.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+                        byte[] buffer = { 9, 9, 0, 0, 0 };
+                        receiver.Receive(buffer, 2, 3);
+                        Assert.Equal(new byte[] { 9, 9, 1, 2, 3 }, buffer);
+                    }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
