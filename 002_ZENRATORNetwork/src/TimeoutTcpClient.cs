@@ -13,11 +13,15 @@ namespace ZENRATOR.Network
         #region Static Fields
 
         /// <summary>
-        /// These are shared by every TryConnect call; each call resets them before connecting.
+        /// These are shared by every TryConnect call, so the calls take turns through ConnectLock
+        /// and each resets them before connecting. CurrentClient is the attempt now waited for; a
+        /// late callback of an earlier, timed-out attempt leaves them alone.
         /// </summary>
         static bool IsConnectionSuccessful = false;
         static Exception socketexception;
         static ManualResetEvent TimeoutObject = new ManualResetEvent(false);
+        static readonly object ConnectLock = new object();
+        static TcpClient CurrentClient;
         static int _defaultTimeoutMS = 5000;
         public static int DefaultTimeoutMilliSecond
         {
@@ -37,59 +41,73 @@ namespace ZENRATOR.Network
 
         public static TcpClient TryConnect(IPEndPoint remoteEndPoint, int timeoutMiliSecond)
         {
-            // Reset happens before BeginConnect so that a Set left over from an earlier attempt
-            // cannot end this wait early.
-            TimeoutObject.Reset();
-            socketexception = null;
-
-            string serverip = Convert.ToString(remoteEndPoint.Address);
-            int serverport = remoteEndPoint.Port;
-            TcpClient tcpclient = new TcpClient();
-            tcpclient.BeginConnect(serverip, serverport, new AsyncCallback(CallBackMethod), tcpclient);
-
-            // False means the time ran out before the callback signalled.
-            if (TimeoutObject.WaitOne(timeoutMiliSecond, false))
+            lock (ConnectLock)
             {
-                // The callback has finished. False means the connect raised an error, which is
-                // kept in socketexception.
-                if (IsConnectionSuccessful)
+                string serverip = Convert.ToString(remoteEndPoint.Address);
+                int serverport = remoteEndPoint.Port;
+                TcpClient tcpclient = new TcpClient();
+                // Reset happens before BeginConnect so that a Set left over from an earlier attempt
+                // cannot end this wait early.
+                lock (TimeoutObject)
                 {
-                    return tcpclient;
+                    TimeoutObject.Reset();
+                    socketexception = null;
+                    CurrentClient = tcpclient;
                 }
+                tcpclient.BeginConnect(serverip, serverport, new AsyncCallback(CallBackMethod), tcpclient);
+
+                // False means the time ran out before the callback signalled.
+                if (TimeoutObject.WaitOne(timeoutMiliSecond, false))
+                {
+                    // The callback has finished. False means the connect raised an error, which is
+                    // kept in socketexception.
+                    if (IsConnectionSuccessful)
+                    {
+                        return tcpclient;
+                    }
+                    tcpclient.Close();
+                    return null;
+                }
+
+                // Closing the client on timeout abandons the pending connect, so no half-open client
+                // is handed back.
+                tcpclient.Close();
                 return null;
             }
-
-            // Closing the client on timeout abandons the pending connect, so no half-open client
-            // is handed back.
-            tcpclient.Close();
-            return null;
         }
 
         private static void CallBackMethod(IAsyncResult asyncresult)
         {
-            try
+            TcpClient tcpclient = asyncresult.AsyncState as TcpClient;
+            lock (TimeoutObject)
             {
-                IsConnectionSuccessful = false;
-                TcpClient tcpclient = asyncresult.AsyncState as TcpClient;
-
-                // Client is null once the caller has closed the client after a timeout. EndConnect
-                // is then skipped and the attempt counts as failed.
-                if (tcpclient.Client != null)
+                if (tcpclient != CurrentClient)
                 {
-                    tcpclient.EndConnect(asyncresult);
-                    IsConnectionSuccessful = true;
+                    return;
                 }
-            }
-            catch (Exception ex)
-            {
-                IsConnectionSuccessful = false;
-                socketexception = ex;
-            }
-            finally
-            {
-                // Signalled in finally so the waiting caller is released on success and on failure
-                // alike.
-                TimeoutObject.Set();
+                try
+                {
+                    IsConnectionSuccessful = false;
+
+                    // Client is null once the caller has closed the client after a timeout. EndConnect
+                    // is then skipped and the attempt counts as failed.
+                    if (tcpclient.Client != null)
+                    {
+                        tcpclient.EndConnect(asyncresult);
+                        IsConnectionSuccessful = true;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    IsConnectionSuccessful = false;
+                    socketexception = ex;
+                }
+                finally
+                {
+                    // Signalled in finally so the waiting caller is released on success and on failure
+                    // alike.
+                    TimeoutObject.Set();
+                }
             }
         }
         #endregion
@@ -140,6 +158,7 @@ namespace ZENRATOR.Network
                 {
                     return tcpclient;
                 }
+                tcpclient.Close();
                 return null;
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
 using ZENRATOR;
@@ -148,6 +149,32 @@ namespace WELTEZA.Tests
                         receiver.Receive(buffer, 2, 3);
                         Assert.Equal(new byte[] { 9, 9, 1, 2, 3 }, buffer);
                     }
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void TryConnectsAtTheSameTimeEachGetTheirOwnResult()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            IPEndPoint open = (IPEndPoint)listener.LocalEndpoint;
+            IPEndPoint closed = new IPEndPoint(IPAddress.Loopback, ServiceFixture.ClosedPort());
+            try
+            {
+                for (int i = 0; i < 50; i++)
+                {
+                    Task<TcpClient> toOpen = Task.Run(() => TimeoutTcpClient.TryConnect(open, 5000));
+                    Task<TcpClient> toClosed = Task.Run(() => TimeoutTcpClient.TryConnect(closed, 5000));
+                    using (TcpClient client = toOpen.Result)
+                    {
+                        Assert.True(client != null && client.Connected);
+                    }
+                    Assert.Null(toClosed.Result);
                 }
             }
             finally
