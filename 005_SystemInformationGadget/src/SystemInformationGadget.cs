@@ -383,7 +383,7 @@ namespace SystemInformationGadget
                 if (_biosVersionTitle != value)
                 {
                     _biosVersionTitle = value;
-                    NotifyPropertyChanged("BIOSVersion");
+                    NotifyPropertyChanged("BIOSVERSIONTitle");
                 }
             }
         }
@@ -465,7 +465,7 @@ namespace SystemInformationGadget
                 if (_slot2memorytitle != value)
                 {
                     _slot2memorytitle = value;
-                    NotifyPropertyChanged("SLOT1MEMORYTitle");
+                    NotifyPropertyChanged("SLOT2MEMORYTitle");
                 }
             }
         }
@@ -716,6 +716,7 @@ namespace SystemInformationGadget
                     System.Diagnostics.Debug.WriteLine(ex.Message);
                 }
             }
+            cpu.Dispose();
         }
         void UpdateCPUSpeed()
         {
@@ -743,6 +744,8 @@ namespace SystemInformationGadget
                     System.Diagnostics.Debug.WriteLine(ex.Message);
                 }
             }
+            cpuCounter.Dispose();
+            cpu.Dispose();
         }
 
         void OnGadgetIsShowing(object sender, EventArgs e)
