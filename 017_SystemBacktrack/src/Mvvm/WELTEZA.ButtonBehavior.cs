@@ -64,11 +64,11 @@ namespace Mvvm
             Button b = d as Button;
             if (b != null)
             {
-                // Replacing one non-null command with another adds the handler again, so a single
-                // click then runs the command twice.
-                if (e.NewValue != null)
+                // The handler is added only when the first command is set, so replacing one
+                // command with another keeps a single handler.
+                if (e.NewValue != null && e.OldValue == null)
                     b.Click += Button_Click;
-                else
+                else if (e.NewValue == null)
                     b.Click -= Button_Click;
             }
         }
