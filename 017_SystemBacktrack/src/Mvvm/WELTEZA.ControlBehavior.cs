@@ -23,8 +23,8 @@ namespace Mvvm
         protected delegate object SetParameter(DependencyObject obj, object value);
         
         /// <summary>
-        /// Returns once the background dispatcher has started the command, not when the command
-        /// finishes; nothing happens if no command is set.
+        /// Returns once the command is queued on the background dispatcher, without waiting for it
+        /// to start; nothing happens if no command is set.
         /// </summary>
         protected static void TryExecute<T>(object sender, GetCommand getCmd, GetParameter getParam) where T : DependencyObject
         {
@@ -38,36 +38,38 @@ namespace Mvvm
                 // Keyed by the clicking thread's dispatcher, so every UI thread gets its own
                 // worker thread.
                 Dispatcher uidispatcher = Dispatcher.FromThread(Thread.CurrentThread);
-                if (!_dispatchers.ContainsKey(uidispatcher))
+                Dispatcher worker;
+                // The map is shared by every UI thread, so it is only read or changed under its lock.
+                lock (_dispatchers)
                 {
-                    _dispatchers[uidispatcher] = CreateDispatcher();
-                    _dispatchers[uidispatcher].UnhandledException += Dispatcher_UnhandledException;
-                    uidispatcher.ShutdownFinished += UIDispatcher_ShutdownFinished;
+                    if (!_dispatchers.ContainsKey(uidispatcher))
+                    {
+                        _dispatchers[uidispatcher] = CreateDispatcher();
+                        _dispatchers[uidispatcher].UnhandledException += Dispatcher_UnhandledException;
+                        uidispatcher.ShutdownFinished += UIDispatcher_ShutdownFinished;
+                    }
+                    worker = _dispatchers[uidispatcher];
                 }
 
-                ManualResetEvent invokeEvent = new ManualResetEvent(false);
                 // Waits while the worker is shutting down, so the queued work is not dropped on a
                 // dispatcher that is stopping.
-                while (_dispatchers[uidispatcher].HasShutdownStarted && !_dispatchers[uidispatcher].HasShutdownFinished)
+                while (worker.HasShutdownStarted && !worker.HasShutdownFinished)
                     Thread.Sleep(100);
 
-                _dispatchers[uidispatcher].BeginInvoke(
+                // The UI thread does not wait for the command to start: a command still running
+                // ahead of it, or one that invokes back onto the UI thread, would block it.
+                worker.BeginInvoke(
                     new Action(() => {
                         // The lock keeps the command from running while
                         // UIDispatcher_ShutdownFinished is shutting the same worker down.
-                        lock (_dispatchers[uidispatcher])
+                        lock (worker)
                         {
-                            // The event is set before CanExecute, so the clicking thread is
-                            // released even if the command runs for a long time or throws.
-                            invokeEvent.Set();
                             if (cmd.CanExecute(param)) {
                                 cmd.Execute(param);
                             }
                         }
                     })
                 );
-                // Blocks the UI thread until the background thread has begun the work.
-                invokeEvent.WaitOne();
             }
         }
 
@@ -81,10 +83,19 @@ namespace Mvvm
         {
             // User Interface main thread が終わったら、dispatcherもシャットダウンする
             Dispatcher d = sender as Dispatcher;
-            if (_dispatchers.ContainsKey(d)) {
-                lock (_dispatchers[d])
+            Dispatcher worker;
+            // The map is read and changed under its own lock, which is never held while waiting
+            // for the worker's lock.
+            lock (_dispatchers)
+            {
+                if (!_dispatchers.TryGetValue(d, out worker))
+                    return;
+            }
+            lock (worker)
+            {
+                worker.InvokeShutdown();
+                lock (_dispatchers)
                 {
-                    _dispatchers[d].InvokeShutdown();
                     _dispatchers.Remove(d);
                 }
             }
