@@ -26,35 +26,40 @@ namespace SystemBacktrack
             // collection goes through Dispatcher.Invoke in the helpers. Create and delete call
             // this again with null arguments to reload the list.
             Task.Run(() => {              
-                _matrix.StartLoadingAnimation();
-                // Rebuilding from the title and create button on each call keeps repeated
-                // refreshes from stacking duplicate entries.
-                InitialObservableCollection();
-                XElement newCommand = new XElement("Command", "GetSystemRestoreCount");
-                WELTEZARequestResult result = _gadget.SendRequestAndWait(newCommand, new Progress<double>(OnReportProgress));
-                //get real data
-                if (result.Result == true)
+                // One refresh at a time: a show, or the reload after a create or delete, waits
+                // for the one still running, so the list and the shared fields stay whole.
+                lock (RefreshLock)
                 {
-                    // A reply without RestorePointCount keeps the previous count, which starts as
-                    // "1".
-                    UpdateSystemRestorePointCount(result.ReplyXml);
-                    // Points are requested by index from the highest down. For example, a count of
-                    // "3" sends List-2, then List-1, then List-0, and items are appended in that
-                    // order.
-                    for (int i = Convert.ToInt32(strRestorePointCount) - 1; i >= 0; i--)
+                    _matrix.StartLoadingAnimation();
+                    // Rebuilding from the title and create button on each call keeps repeated
+                    // refreshes from stacking duplicate entries.
+                    InitialObservableCollection();
+                    XElement newCommand = new XElement("Command", "GetSystemRestoreCount");
+                    WELTEZARequestResult result = _gadget.SendRequestAndWait(newCommand, new Progress<double>(OnReportProgress));
+                    //get real data
+                    if (result.Result == true)
                     {
-                        XElement newCommandf = new XElement("SystemRestoreList", "List" + "-" + i.ToString());
-                        WELTEZARequestResult resultf = _gadget.SendRequestAndWait(newCommandf, new Progress<double>(OnReportProgress));
-                        if (resultf.Result == true)
+                        // A reply without RestorePointCount keeps the previous count, which starts as
+                        // "1".
+                        UpdateSystemRestorePointCount(result.ReplyXml);
+                        // Points are requested by index from the highest down. For example, a count of
+                        // "3" sends List-2, then List-1, then List-0, and items are appended in that
+                        // order.
+                        for (int i = Convert.ToInt32(strRestorePointCount) - 1; i >= 0; i--)
                         {
-                            // This must run before ADDObservableCollection, which reads the fields
-                            // set here rather than the reply.
-                            UpdateSystemRestoreList(resultf.ReplyXml);
-                            ADDObservableCollection();
+                            XElement newCommandf = new XElement("SystemRestoreList", "List" + "-" + i.ToString());
+                            WELTEZARequestResult resultf = _gadget.SendRequestAndWait(newCommandf, new Progress<double>(OnReportProgress));
+                            if (resultf.Result == true)
+                            {
+                                // This must run before ADDObservableCollection, which reads the fields
+                                // set here rather than the reply.
+                                UpdateSystemRestoreList(resultf.ReplyXml);
+                                ADDObservableCollection();
+                            }
                         }
                     }
+                    _matrix.StopLoadingAnimation();
                 }
-                _matrix.StopLoadingAnimation();
             });
         }
 
@@ -501,6 +506,7 @@ namespace SystemBacktrack
         private static string strCreationTime = "201611172204";
 
         private static string strRestorePointCount = "1";
+        private static readonly object RefreshLock = new object();
         #endregion
         public SystemBacktrackViewModel()
         {
