@@ -28,11 +28,14 @@ namespace SystemBacktrack
 
         private void PerMonitorDpiWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            IntPtr hdc = System.Drawing.Graphics
-            .FromHwnd(IntPtr.Zero).GetHdc();
+            System.Drawing.Graphics graphics = System.Drawing.Graphics
+            .FromHwnd(IntPtr.Zero);
+            IntPtr hdc = graphics.GetHdc();
 
             // Example: at 144 DPI the factor is 96 / 144 = 0.667; at 96 DPI it is 1.
             double factor = 96d / GetDeviceCaps(hdc, _LOGPIXELSX);
+            graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
             // The 360 x 56 offset is scaled with the window size, and half of the leftover space
             // pads each side.
             double paddingw = (this.Owner.Width - (this.Width + 360) * factor) / 2;
