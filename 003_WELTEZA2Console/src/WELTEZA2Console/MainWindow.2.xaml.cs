@@ -495,13 +495,16 @@ namespace WELTEZA2Console
             UInt32 feedbackEnable = (UInt32)((int)regKey.GetValue(WelcomeShown, 2));
             if (feedbackEnable == 0)
             {
+                regKey.Close();
                 return false;
             }
             else if (feedbackEnable == 1)
             {
+                regKey.Close();
                 return true;
             }
             regKey.SetValue(WelcomeShown, (int)0);
+            regKey.Close();
             return false;
         }
 

@@ -566,15 +566,18 @@ namespace WELTEZA2Console
             uint type = (uint)(int)weltezaKey.GetValue(WelcomeShown, 2);
             if (type == 0) // not shown welcome before
             {
+                weltezaKey.Close();
                 return false;
             }
             else if (type == 1) // user has shown welcome before
             {
+                weltezaKey.Close();
                 return true;
             }
             else // unknown type
             {
                 weltezaKey.SetValue(WelcomeShown, 0);
+                weltezaKey.Close();
                 return false;
             }
         }
