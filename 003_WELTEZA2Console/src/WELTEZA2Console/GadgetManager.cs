@@ -138,8 +138,8 @@ namespace WELTEZA2Console
         }
 
         /// <summary>
-        /// Errors are swallowed at two levels, so a failing entry skips only itself and a failure
-        /// outside the loop leaves the tree partly built.
+        /// Errors are caught at two levels: a failing entry is logged and skips only itself, and a
+        /// failure outside the loop leaves the tree partly built.
         /// </summary>
         void LoadGadgets()
         {
@@ -205,8 +205,9 @@ namespace WELTEZA2Console
                         }
 
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Logger.log_error(ex.Message, 1, "GadgetManager", "LoadGadgets");
                     }
                 }
             }
@@ -430,54 +431,60 @@ namespace WELTEZA2Console
 
             validator.SetTargetSDKInfo(an);
             validator.SetServiceValidGadgetList(_serviceValidGadgetList);
-            foreach (string dllFile in Directory.EnumerateFiles(
-                Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),
-                "*.dll",
-                SearchOption.AllDirectories
-                ))
+            // The domain is unloaded even when the enumeration throws, for example on a subfolder
+            // that cannot be read.
+            try
             {
-                // Skips the shared SDK itself; ToLower makes the match case-insensitive.
-                if (dllFile.ToLower().Contains("weltezacommon.dll"))
-                    continue;
-
-                try
+                foreach (string dllFile in Directory.EnumerateFiles(
+                    Path.GetDirectoryName(Assembly.GetEntryAssembly().Location),
+                    "*.dll",
+                    SearchOption.AllDirectories
+                    ))
                 {
-                    int nRet = validator.Validate(dllFile);
+                    // Skips the shared SDK itself; ToLower makes the match case-insensitive.
+                    if (dllFile.ToLower().Contains("weltezacommon.dll"))
+                        continue;
 
-                    if (nRet == 1)
+                    try
                     {
-                        validDlls.Add(dllFile);
+                        int nRet = validator.Validate(dllFile);
+
+                        if (nRet == 1)
+                        {
+                            validDlls.Add(dllFile);
+                        }
+                        else if (nRet == 2)
+                        {
+                            validGuardDlls.Add(dllFile);
+                        }
+                        else if (nRet == -1)
+                        {
+                            Logger.log_error(validator.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
+                        }
                     }
-                    else if (nRet == 2)
+                    catch (BadImageFormatException ex)
                     {
-                        validGuardDlls.Add(dllFile);
+                        // A BadImageFormatException with this one HResult is not logged; all others
+                        // are.
+                        if (ex.HResult != -2146234344)
+                        {
+                            Logger.log_error(ex.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
+                        }
                     }
-                    else if (nRet == -1)
-                    {
-                        Logger.log_error(validator.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
-                    }
-                }
-                catch (BadImageFormatException ex)
-                {
-                    // A BadImageFormatException with this one HResult is not logged; all others
-                    // are.
-                    if (ex.HResult != -2146234344)
+                    catch (Exception ex)
                     {
                         Logger.log_error(ex.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
                     }
                 }
-                catch (Exception ex)
-                {
-                    Logger.log_error(ex.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
-                }
+                // Read back after validation because FilePath was set on the list held by the
+                // validator.
+                _serviceValidGadgetList = validator.GetServiceValidGadgetList();
             }
-            // Read back after validation because FilePath was set on the list held by the
-            // validator.
-            _serviceValidGadgetList = validator.GetServiceValidGadgetList();
-
-
-            // Unloading the domain releases the DLLs loaded only for checking.
-            AppDomain.Unload(ad);
+            finally
+            {
+                // Unloading the domain releases the DLLs loaded only for checking.
+                AppDomain.Unload(ad);
+            }
             GC.Collect();
 
 
