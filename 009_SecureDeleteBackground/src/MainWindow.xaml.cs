@@ -378,7 +378,8 @@ namespace SecureDeleteBackground
                     IniFileName ifName = new IniFileName(m_DeleteIniPath);
                     gDeleteFileArray = ifName.GetSectionNames();
 
-                    if (gDeleteFileArray.Count() > 0)
+                    // A list with no sections reads as one empty name.
+                    if (gDeleteFileArray.Count() > 0 && gDeleteFileArray[0] != "")
                     {
                         StringBuilder szContent = new StringBuilder(512);
                         gDeleteFilePathList = new System.Collections.Generic.List<string>();
@@ -399,6 +400,11 @@ namespace SecureDeleteBackground
 
                         m_ProcessTimer.Start();
                     }
+                    else
+                    {
+                        // Nothing is listed, so no erase process will end the run.
+                        UIFinish(DELETE_FILE);
+                    }
                 }
                 else if (iDeleteType == DELETE_RECYCLE_BIN)
                 {
@@ -414,7 +420,12 @@ namespace SecureDeleteBackground
                     m_ProcessTimer.Start();
                 }
             }
-            catch (Exception ){}
+            catch (Exception)
+            {
+                // No erase process is left to end this run, so it ends here as a failed one.
+                this.bHasFail = true;
+                UIFinish(iDeleteType);
+            }
         }
         /// <summary>
         /// Each listed file counts as one item. Each listed folder counts as one plus every file
@@ -517,7 +528,12 @@ namespace SecureDeleteBackground
                     this.Dispatcher.Invoke(new Action<double>(UIFinish), DELETE_FILE);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // The next erase process did not start, so the run ends here as a failed one.
+                this.bHasFail = true;
+                this.Dispatcher.Invoke(new Action<double>(UIFinish), DELETE_FILE);
+            }
         }
 
         /// <summary>
