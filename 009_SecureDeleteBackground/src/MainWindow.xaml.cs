@@ -233,7 +233,7 @@ namespace SecureDeleteBackground
                 // watched and reads as idle.
                 if (baseKey == null)
                 {
-                    Registry.CurrentUser.CreateSubKey(m_strBaseKey);
+                    Registry.CurrentUser.CreateSubKey(m_strBaseKey)?.Close();
 
                     baseKey = Registry.CurrentUser.OpenSubKey(m_strBaseKey, true);
                     if (baseKey != null)
@@ -242,6 +242,8 @@ namespace SecureDeleteBackground
                         baseKey.Close();
                     }
                 }
+                else
+                    baseKey.Close();
 
                 m_secureDeleteProcess = new Process();
                 m_secureDeleteProcess.StartInfo.FileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) +
@@ -336,6 +338,11 @@ namespace SecureDeleteBackground
                 }
             }
             catch (Exception) {}
+            finally
+            {
+                if (baseKey != null)
+                    baseKey.Close();
+            }
         }
 
         private void StartDelete(double iDeleteType)
