@@ -205,6 +205,7 @@ namespace SecureDeleteWindow
         /// </summary>
         protected bool BeforeInitializeComponent()
         {
+            RegistryKey regKey = null;
             try
             {
                 if (this.CommandLineHandler(Environment.GetCommandLineArgs()) == false)
@@ -212,7 +213,6 @@ namespace SecureDeleteWindow
 
                 IntPtr hwnd = FindWindow(null, "BRIVERIA Manager - PC Cleanup - SecureDeleteBackground");
 
-                RegistryKey regKey = null;
                 regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                 if (regKey == null)
                 {
@@ -265,6 +265,11 @@ namespace SecureDeleteWindow
             catch (Exception ex)
             {
 
+            }
+            finally
+            {
+                if (regKey != null)
+                    regKey.Close();
             }
             return false;
         }

@@ -105,7 +105,8 @@ namespace SecureDeleteWindow
                 regKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager");
 
                 if (subkey != "")
-                    regKey = regKey.OpenSubKey(subkey);
+                    using (RegistryKey parentKey = regKey)
+                        regKey = regKey.OpenSubKey(subkey);
 
                 if (regKey == null)
                 {
@@ -124,6 +125,11 @@ namespace SecureDeleteWindow
             catch (Exception ex)
             {
                 return null;
+            }
+            finally
+            {
+                if (regKey != null)
+                    regKey.Close();
             }
         }
 
