@@ -70,8 +70,8 @@ namespace SecurityGuard.Pages
         }
 
         /// <summary>
-        /// Subscribes each time the view loads. A view that is loaded again gets another handler,
-        /// so dialogs can show twice.
+        /// Subscribes each time the view loads, dropping the subscription of an earlier load, so
+        /// each request opens one dialog.
         /// </summary>
         private void ResetPasswordPageView_Loaded(object sender, RoutedEventArgs e)
         {
@@ -80,6 +80,7 @@ namespace SecurityGuard.Pages
             {
                 this._vm.ChangeLanguage(this.Resources);
 
+                this._vm.MessageBoxCalled -= ViewModel_MessageBoxCalled;
                 this._vm.MessageBoxCalled += ViewModel_MessageBoxCalled;
             }
 

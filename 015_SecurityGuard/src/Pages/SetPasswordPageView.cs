@@ -70,7 +70,7 @@ namespace SecurityGuard.Pages
 
         /// <summary>
         /// The view model is taken from DataContext only when the page loads. A DataContext set
-        /// later is not picked up, and each extra load subscribes the handler again.
+        /// later is not picked up. A load after the first keeps a single subscription.
         /// </summary>
         private void SetPasswordPageView_Loaded(object sender, RoutedEventArgs e)
         {
@@ -78,6 +78,7 @@ namespace SecurityGuard.Pages
             if (_vm != null)
             {
                 _vm.ChangeLanguage(this.Resources);
+                _vm.MessageBoxCalled -= ViewModel_MessageBoxCalled;
                 _vm.MessageBoxCalled += ViewModel_MessageBoxCalled;
             }
         }
