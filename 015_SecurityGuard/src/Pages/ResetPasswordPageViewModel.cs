@@ -220,19 +220,10 @@ namespace SecurityGuard.Pages
         }
 
         /// <summary>
-        /// Cancel is enabled only when the administrator password has at least 4 characters. An
-        /// empty string also fails the length test.
+        /// Cancel is always enabled, so the user can leave the page without typing a password.
         /// </summary>
         public bool CanCancelExecute()
         {
-            if (_adminPassword == "")
-            {
-                return false;
-            }
-            if (_adminPassword.Length < 4)
-            {
-                return false;
-            }
             return true;
         }
 
@@ -291,8 +282,11 @@ namespace SecurityGuard.Pages
             // before "ResetPwd" is sent, and the password travels as a plain string.
             if (_adminPassword == _confirmPassword)
             {
-                // Cultures not listed here leave MessageBoxText as it was, so the box shows
-                // whatever text was last set.
+                // A mismatch hint from an earlier try no longer applies.
+                Show = "Hidden";
+                IsError = "correct";
+
+                // Cultures not listed here get the English text.
                 if (_currMUIUri == "en-US")
                 {
                     MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
@@ -352,6 +346,10 @@ namespace SecurityGuard.Pages
                 else if (_currMUIUri == "id-ID")
                 {
                     MsgBoxArgument.MessageBoxText = "Sandi administrator telah dibuat.";
+                }
+                else
+                {
+                    MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
                 }
 
                 MsgBoxArgument.MessageBoxType = global::SecurityGuardGadget.Pages.MessageBoxType.MB_OK;

@@ -215,19 +215,10 @@ namespace SecurityGuard.Pages
         }
 
         /// <summary>
-        /// Cancel needs at least 4 characters in the administrator password, the same rule as
-        /// confirm.
+        /// Cancel is always enabled, so the user can leave the page without typing a password.
         /// </summary>
         public bool CanCancelExecute()
         {
-            if (_adminPassword == "")
-            {
-                return false;
-            }
-            if (_adminPassword.Length < 4)
-            {
-                return false;
-            }
             return true;
         }
 
@@ -286,9 +277,12 @@ namespace SecurityGuard.Pages
                 return;
             }                
             // On a match, the localized confirmation is shown and "SetPwd" is sent with the
-            // plain-text password. An unlisted culture keeps the previous MessageBoxText.
+            // plain-text password. An unlisted culture gets the English text.
             if (_adminPassword == _confirmPassword)
             {
+                // A mismatch hint from an earlier try no longer applies.
+                Show = "Hidden";
+                IsError = "correct";
                 if (_currMUIUri == "en-US")
                 {
                     MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
@@ -348,6 +342,10 @@ namespace SecurityGuard.Pages
                 else if (_currMUIUri == "id-ID")
                 {
                     MsgBoxArgument.MessageBoxText = "Sandi administrator telah dibuat.";
+                }
+                else
+                {
+                    MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
                 }
 
                 MsgBoxArgument.MessageBoxType = global::SecurityGuardGadget.Pages.MessageBoxType.MB_OK;
