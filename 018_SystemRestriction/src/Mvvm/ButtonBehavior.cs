@@ -41,7 +41,7 @@ namespace Mvvm
 
         /// <summary>
         /// Only Button targets are wired. A null command detaches the handler, and any non-null
-        /// value attaches it.
+        /// value attaches it once, also when it replaces another command.
         /// </summary>
         private static void ClickChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -49,6 +49,7 @@ namespace Mvvm
             {
                 if (e.NewValue != null)
                 {
+                    cmd.Click -= Button_Click;
                     cmd.Click += Button_Click;
                 }
                 else
