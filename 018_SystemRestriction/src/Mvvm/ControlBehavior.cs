@@ -47,6 +47,7 @@ namespace Mvvm
                 _dispatchers[uidispatcher].UnhandledException += Dispatcher_UnhandledException;
                 uidispatcher.ShutdownFinished += UIDispatcher_ShutdownFinished;
             }
+            Dispatcher worker = _dispatchers[uidispatcher];
             ManualResetEvent invokeEvent = new ManualResetEvent(false);
             // Polls while the worker is partway through shutting down, so work is not posted to a
             // dispatcher that is stopping.
@@ -57,8 +58,8 @@ namespace Mvvm
             _dispatchers[uidispatcher].BeginInvoke((Action)(() =>
             {
                 // Commands from one UI thread run one at a time. The shutdown handler takes the
-                // same lock.
-                lock (_dispatchers[uidispatcher])
+                // same lock. The worker is read before posting, so this thread never reads the map.
+                lock (worker)
                 {
                     // Set before CanExecute, so the UI thread waits only until the worker starts
                     // the call, not until the command finishes.
@@ -70,6 +71,7 @@ namespace Mvvm
                 }
             }));
             invokeEvent.WaitOne();
+            invokeEvent.Close();
         }
 
         static void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
@@ -119,6 +121,7 @@ namespace Mvvm
 
             thread.Start();
             dispatcherReadyEvent.WaitOne();
+            dispatcherReadyEvent.Close();
             return dispatcher;
         }
     }
