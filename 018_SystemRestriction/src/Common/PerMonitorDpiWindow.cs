@@ -25,9 +25,12 @@ namespace Common
 
         private void PerMonitorDpiWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            IntPtr hdc = System.Drawing.Graphics.FromHwnd(IntPtr.Zero).GetHdc();
+            System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
+            IntPtr hdc = graphics.GetHdc();
             // For example, at 144 DPI the factor is 96 / 144 = 0.667.
             double factor = 96.0 / GetDeviceCaps(hdc, _LOGPIXELSX);
+            graphics.ReleaseHdc(hdc);
+            graphics.Dispose();
             // With factor 1, Owner width 1300 and Width 400: offsetX = (1300 - 760) / 2 = 270, so
             // Left = Owner.Left + 630.
             double offsetX = (Owner.Width - (this.Width + 360) * factor) / 2;
