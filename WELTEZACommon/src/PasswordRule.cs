@@ -15,7 +15,7 @@ namespace ZENRATOR
         public static PasswordStrength ConfirmStrength(SecureString password)
         {
             PasswordStrength retVal = PasswordStrength.None;
-            string matchShouldLen = @"^(?=.*[a-zA-Z])", matchShouldNum = @"^(?=.*[0-9])", matchShouldSymbol = @"^(?=.*[^a-zA-Z0-9])";
+            string matchShouldLetter = @"^(?=.*[a-zA-Z])", matchShouldNum = @"^(?=.*[0-9])", matchShouldSymbol = @"^(?=.*[^a-zA-Z0-9])";
             string pwd = ToPlainString(password);
             if (password.Length > 0)
                 retVal = PasswordStrength.Weak;
@@ -23,7 +23,7 @@ namespace ZENRATOR
             if (password.Length >= 8)
             {
                 int strengthLevel = 0;
-                strengthLevel = (Regex.IsMatch(pwd, matchShouldLen)) ? strengthLevel + 1 : strengthLevel;
+                strengthLevel = (Regex.IsMatch(pwd, matchShouldLetter)) ? strengthLevel + 1 : strengthLevel;
                 strengthLevel = (Regex.IsMatch(pwd, matchShouldNum)) ? strengthLevel + 1 : strengthLevel;
                 strengthLevel = (Regex.IsMatch(pwd, matchShouldSymbol)) ? strengthLevel + 1 : strengthLevel;
 
@@ -45,8 +45,8 @@ namespace ZENRATOR
         {
             // Any character outside 0x21–0x7E, including space, makes the password invalid. An
             // empty password passes.
-            string unmatchCthrRegex = @"[^\x21-\x7E]";
-            Regex isNotValidFormat = new Regex(unmatchCthrRegex);
+            string unmatchCharRegex = @"[^\x21-\x7E]";
+            Regex isNotValidFormat = new Regex(unmatchCharRegex);
 
             string pwd = ToPlainString(password);
 
