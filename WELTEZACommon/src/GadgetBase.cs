@@ -110,9 +110,7 @@ namespace ZENRATOR
         /// </summary>
         public bool SendRequest(XElement request, byte[] buffer, System.IProgress<double> progress)
         {
-            var result = MatrixService.SendRequest(this, request, buffer, progress);
-
-            return result;
+            return MatrixService.SendRequest(this, request, buffer, progress);
         }
 
         public WELTEZARequestResult SendRequestAndWait(XElement request)
@@ -136,9 +134,7 @@ namespace ZENRATOR
         /// </summary>
         public WELTEZARequestResult SendRequestAndWait(XElement request, byte[] buffer, System.IProgress<double> sendProgress, System.IProgress<double> serviceProgress)
         {
-            var result = MatrixService.SendRequestAndWait(this, request, buffer, sendProgress, serviceProgress);
-
-            return result;
+            return MatrixService.SendRequestAndWait(this, request, buffer, sendProgress, serviceProgress);
         }
 
         protected void StartLoadingAnimation()
