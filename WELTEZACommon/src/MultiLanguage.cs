@@ -42,7 +42,7 @@ namespace ZENRATOR
                 // <folder>\French\French.ini.
                 string szFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\" + szLanguageFolderName;
                 string szLanguagePath = szFolder + "\\" + "AsMultiLang.ini";
-                m_DefaultlanguageFile = szFolder + "\\" + "English" + "\\" + _DefaultLanguage_ + ".ini";
+                m_DefaultlanguageFile = szFolder + "\\" + _DefaultLanguage_ + "\\" + _DefaultLanguage_ + ".ini";
                 string szForceMultiLang = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location) + "\\" + "ForceMultiLang.ini";
                 
                 //set a default value for g_iLCID
