@@ -1,6 +1,4 @@
 using System.Net.Sockets;
-using IOPath = System.IO.Path;
-using Path = System.IO.Path;
 
 namespace ZENRATOR.Network
 {
