@@ -66,10 +66,10 @@ namespace ZENRATOR.Network
             versionCheckXml.ActionContent = element;
 
             // Always targets loopback, with no binary data and no progress reporting.
-            NetworkRequestResult verionCheckResult = SendRequestAndWait(IPAddress.Loopback, versionCheckXml, null, null, null);
-            if(verionCheckResult.Result) {
+            NetworkRequestResult versionCheckResult = SendRequestAndWait(IPAddress.Loopback, versionCheckXml, null, null, null);
+            if(versionCheckResult.Result) {
                 try {
-                    XElement versionCheckResultXml = verionCheckResult.ReplyXml.ActionContent;
+                    XElement versionCheckResultXml = versionCheckResult.ReplyXml.ActionContent;
                     // A missing attribute or a malformed number or version lands in the catch and
                     // leaves the result null.
                     VersionCheckStatus clientStatus = (VersionCheckStatus)byte.Parse(versionCheckResultXml.Attribute("CVC").Value);
@@ -82,7 +82,7 @@ namespace ZENRATOR.Network
                 }
                 catch(Exception) { }
             }
-            else if(verionCheckResult.Error == NetworkError.INVALID_CORE_COMMAND) {
+            else if(versionCheckResult.Error == NetworkError.INVALID_CORE_COMMAND) {
                 // A service that rejects the command as an invalid core command is reported as
                 // client compatible, server incompatible.
                 result = new VersionCheckResult(VersionCheckStatus.COMPATIBLE, VersionCheckStatus.INCOMPATIBLE);
