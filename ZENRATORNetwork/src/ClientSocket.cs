@@ -247,7 +247,7 @@ namespace ZENRATOR.Network
                     }
 
                     receiveOffset += singleDataSize;
-                } while (!(receiveOffset == size));
+                } while (receiveOffset != size);
             }
         }
 

@@ -79,7 +79,6 @@ namespace ZENRATOR.Network
         {
             // Fixed port. Binding to Loopback means only processes on this machine can connect; a
             // RemoteMachine role takes updates from a service on another machine.
-            int listenPort = ListenPort;
             IPAddress listenAddress = (_role == IdentifyRole.LocalMachine) ? IPAddress.Loopback : IPAddress.Any;
 
             // Any previous listener is stopped first so the port can be bound again on restart.
@@ -91,7 +90,7 @@ namespace ZENRATOR.Network
 
             try
             {
-                _clientUpdateListener = new TcpListener(listenAddress, listenPort);
+                _clientUpdateListener = new TcpListener(listenAddress, ListenPort);
                 _clientUpdateListener.Start();
                 _clientUpdateListener.BeginAcceptTcpClient(new AsyncCallback(ClientUpdateArrivalCallback), _clientUpdateListener);
             }
