@@ -244,7 +244,7 @@ namespace SecurityGuard
             command.Add(pwdEle);
 
             WELTEZARequestResult rltReset = _gadgetEntry.SendAndWait(command);
-            string erroStyle = "error";
+            string errorStyle = "error";
             string visible = "Visible";
 
             if (rltReset.Result == true)
@@ -256,7 +256,7 @@ namespace SecurityGuard
                 }
                 else
                 {
-                    Mediator.NotifyColleagues("ErrorStyle", erroStyle);
+                    Mediator.NotifyColleagues("ErrorStyle", errorStyle);
                     Mediator.NotifyColleagues("ShowMessage", visible);
                  }
             }
@@ -279,11 +279,11 @@ namespace SecurityGuard
 
                 string visible = "Visible";
 
-                WELTEZARequestResult rltSetPwd = _gadgetEntry.SendAndWait(command);
+                WELTEZARequestResult rltResetPwd = _gadgetEntry.SendAndWait(command);
 
-                if (rltSetPwd.Result)
+                if (rltResetPwd.Result)
                 {
-                    if (rltSetPwd.ReplyXml != null && bool.Parse(rltSetPwd.ReplyXml.Value))
+                    if (rltResetPwd.ReplyXml != null && bool.Parse(rltResetPwd.ReplyXml.Value))
                     {
                         this.SwitchPage(SecurityGuardPage.PAGE_VERIFY_PASSWORD);
                         return;
@@ -360,18 +360,15 @@ namespace SecurityGuard
         /// Passed to each module as its mask callback. It broadcasts the loading-mask state, which
         /// FeaturesPageViewModel picks up.
         /// </summary>
-        private void Mask(bool e)
+        private void Mask(bool isLoadingMask)
         {
-            if (e == true)
+            if (isLoadingMask)
             {
-                bool isLoadingMask = true;
-                this.Mediator.NotifyColleagues("SetLoadingMask", isLoadingMask);
+                this.Mediator.NotifyColleagues("SetLoadingMask", true);
 
             }else
             {
-                bool isLoadingMask = false;
-                
-                this.Mediator.NotifyColleagues("SetLoadingMask", isLoadingMask);
+                this.Mediator.NotifyColleagues("SetLoadingMask", false);
 
             }
         }
@@ -385,12 +382,12 @@ namespace SecurityGuard
         {
             List<IGadget> securityGadgets = new List<IGadget>();
 
-            List<string> srt = GetValidGadgetAssemblies();
-            foreach (string sr in srt)
+            List<string> assemblyPaths = GetValidGadgetAssemblies();
+            foreach (string assemblyPath in assemblyPaths)
             {
                 try
                 {
-                    Assembly loaded = Assembly.LoadFile(sr);
+                    Assembly loaded = Assembly.LoadFile(assemblyPath);
 
                     Type[] types = loaded.GetTypes();
                     foreach (Type type in types)
@@ -482,15 +479,14 @@ namespace SecurityGuard
                                 Logger.log_error(exp.Message, 1, "GadgetManager", "GetValidGadgetAssemblies");
                             }
                         }
-                        catch (Exception exp)
+                        catch (Exception)
                         {
                         }
                     }
                 }
             }
-            catch (Exception exp)
+            catch (Exception)
             {
-                string message = exp.Message;
             }
             finally
             {

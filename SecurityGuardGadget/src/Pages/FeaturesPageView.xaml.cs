@@ -29,19 +29,19 @@ namespace SecurityGuard.Pages
             _vm.ChangeLanguage(this.Resources);
 
             
-            if (_vm._secutityGadget[1] != null)
+            if (_vm._securityGadgetSlots[1] != null)
             {
-                IGadget gadget = _vm._secutityGadget[1];
+                IGadget gadget = _vm._securityGadgetSlots[1];
                 systemrestriction.Content = gadget.MainPage;
                 
             }
-            if (_vm._secutityGadget[0] != null)
+            if (_vm._securityGadgetSlots[0] != null)
             {
-                IGadget gadget = _vm._secutityGadget[0];
+                IGadget gadget = _vm._securityGadgetSlots[0];
                 devicelock.Content = gadget.MainPage;
 
                 // Only device lock gets OnShow on load, because its tab is selected first.
-                _vm._secutityGadget[0].OnShow();
+                _vm._securityGadgetSlots[0].OnShow();
             }
         }
 
@@ -67,12 +67,12 @@ namespace SecurityGuard.Pages
             {
                 try
                 {
-                    TabItem item1 = e.RemovedItems[0] as TabItem;
+                    TabItem removedTab = e.RemovedItems[0] as TabItem;
                     // TabIndex is used as the slot index, so the XAML TabIndex values must match
                     // the slots. A missing module throws, and the catch ignores it.
-                    _vm._secutityGadget[item1.TabIndex].OnHide();
+                    _vm._securityGadgetSlots[removedTab.TabIndex].OnHide();
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
 
                 }
@@ -83,10 +83,10 @@ namespace SecurityGuard.Pages
 
                 try
                 {
-                    TabItem item2 = e.AddedItems[0] as TabItem;
-                    _vm._secutityGadget[item2.TabIndex].OnShow();
+                    TabItem addedTab = e.AddedItems[0] as TabItem;
+                    _vm._securityGadgetSlots[addedTab.TabIndex].OnShow();
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
 
                 }

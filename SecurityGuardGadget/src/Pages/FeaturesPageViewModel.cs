@@ -26,7 +26,7 @@ namespace SecurityGuard.Pages
         /// Slot array indexed by tab: 0 is Device Lock and 1 is SystemRestriction. A module that is
         /// not found leaves its slot null.
         /// </summary>
-        public IGadget[] _secutityGadget = new IGadget[2];
+        public IGadget[] _securityGadgetSlots = new IGadget[2];
 
         public object DeviceLockView
         {
@@ -121,8 +121,8 @@ namespace SecurityGuard.Pages
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            string temp = pageResource.MergedDictionaries[i].Source.ToString();
-                            if ((pageResource.MergedDictionaries[i].Source != null) && temp.Contains("en-US"))
+                            string source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if ((pageResource.MergedDictionaries[i].Source != null) && source.Contains("en-US"))
                             {
                                 pageResource.MergedDictionaries.RemoveAt(i);
                                 // The loop stops after the first removal, since removing shifts
@@ -132,16 +132,16 @@ namespace SecurityGuard.Pages
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                 }
 
             }
         }
 
-        public void IsMask(bool e)
+        public void IsMask(bool isMask)
         {
-            SetLoadingMask = e;
+            SetLoadingMask = isMask;
         }
 
         public void AddSecurityGadgets(List<IGadget> list)
@@ -152,11 +152,11 @@ namespace SecurityGuard.Pages
                 // list wins its slot.
                 if (gadget.AppName == "SystemRestriction")
                 {
-                    _secutityGadget[1] = gadget;
+                    _securityGadgetSlots[1] = gadget;
                 }
                 if (gadget.AppName == "Device Lock")
                 {
-                    _secutityGadget[0] = gadget;
+                    _securityGadgetSlots[0] = gadget;
                 }
 
             }
@@ -169,8 +169,7 @@ namespace SecurityGuard.Pages
             {
                 // The args sent with this message are always a bool. Any other type throws when
                 // cast.
-                bool isMask = (bool)args;
-                this.IsMask(isMask);
+                this.IsMask((bool)args);
 
             }
         }

@@ -12,7 +12,7 @@ namespace SecurityGuard.Pages
         public IntroductionPageView()
         {
             InitializeComponent();
-            this.Loaded += IntroductionPageViewModel_Loaded;
+            this.Loaded += IntroductionPageView_Loaded;
         }
 
         IntroductionPageViewModel _vm;
@@ -20,7 +20,7 @@ namespace SecurityGuard.Pages
         /// <summary>
         /// Applies the UI-language strings once the DataContext has been set from the current view.
         /// </summary>
-        private void IntroductionPageViewModel_Loaded(object sender, RoutedEventArgs e)
+        private void IntroductionPageView_Loaded(object sender, RoutedEventArgs e)
         {
             _vm = this.DataContext as IntroductionPageViewModel;
             if (_vm != null)

@@ -53,8 +53,8 @@ namespace SecurityGuard.Pages
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            string temp = pageResource.MergedDictionaries[i].Source.ToString();
-                            if ((pageResource.MergedDictionaries[i].Source != null) && temp.Contains("en-US"))
+                            string source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if ((pageResource.MergedDictionaries[i].Source != null) && source.Contains("en-US"))
                             {
                                 pageResource.MergedDictionaries.RemoveAt(i);
                                 break;
@@ -62,7 +62,7 @@ namespace SecurityGuard.Pages
                         }
                     }
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
                 }
 

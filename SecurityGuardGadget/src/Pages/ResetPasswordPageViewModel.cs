@@ -26,7 +26,7 @@ namespace SecurityGuard.Pages
         /// The view subscribes to this event and opens a message box built from MsgBoxArgument.
         /// Raising it with no subscriber throws a NullReferenceException.
         /// </summary>
-        public new event EventHandler MessageBoxCalled;
+        public event EventHandler MessageBoxCalled;
 
         private const string MSG_RESET_PASSWORD_HINT = "ResetVerify";
         private const string MSG_PASSWORD_ERROR_HINT = "ShowMessage";
@@ -190,8 +190,8 @@ namespace SecurityGuard.Pages
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            var tt = pageResource.MergedDictionaries[i].Source.ToString();
-                            if (pageResource.MergedDictionaries[i].Source != null && tt.Contains("en-US"))
+                            var source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if (pageResource.MergedDictionaries[i].Source != null && source.Contains("en-US"))
                             {
                                 // Removing the entry inside the loop is safe only because the loop
                                 // ends straight after it.

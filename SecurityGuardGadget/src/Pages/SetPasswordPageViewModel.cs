@@ -28,7 +28,7 @@ namespace SecurityGuard.Pages
         /// The view subscribes in its Loaded handler. Raising this event before that throws a
         /// NullReferenceException.
         /// </summary>
-        public new event EventHandler MessageBoxCalled;
+        public event EventHandler MessageBoxCalled;
 
         #endregion Fields
 
@@ -189,8 +189,8 @@ namespace SecurityGuard.Pages
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            var tt = pageResource.MergedDictionaries[i].Source.ToString();
-                            if (pageResource.MergedDictionaries[i].Source != null && tt.Contains("en-US"))
+                            var source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if (pageResource.MergedDictionaries[i].Source != null && source.Contains("en-US"))
                             {
                                 pageResource.MergedDictionaries.RemoveAt(i);
                                 break;

@@ -161,12 +161,12 @@ namespace SecurityGuard.Pages
             _currMUIUri = MultiLanguage.GetCurrentUICultureName();
             Mediator.Register(this, MSG_UPDATE_HINT);
 
-            List<string> listmessages = new List<string>()
+            List<string> messages = new List<string>()
             {
                 MSG_PASSWORD_ERROR_HINT,
                 MSG_PASSWORD_ERROR
             };
-            Mediator.Register(this, listmessages);
+            Mediator.Register(this, messages);
         }
 
         public void ChangeLanguage(ResourceDictionary pageResource)
@@ -178,12 +178,12 @@ namespace SecurityGuard.Pages
                 // page keeps its current text.
                 try
                 {
-                    string uiresoureceUri = "pack://application:,,,/SecurityGuardGadget;component/string/" + _currMUIUri + ".xaml";
-                    Uri langUri = new Uri(uiresoureceUri);
+                    string languageUriText = "pack://application:,,,/SecurityGuardGadget;component/string/" + _currMUIUri + ".xaml";
+                    Uri langUri = new Uri(languageUriText);
 
-                    ResourceDictionary tempresource = new ResourceDictionary();
-                    tempresource.Source = langUri;
-                    pageResource.MergedDictionaries.Add(tempresource);
+                    ResourceDictionary languageResource = new ResourceDictionary();
+                    languageResource.Source = langUri;
+                    pageResource.MergedDictionaries.Add(languageResource);
 
                     for (int index = 0; index < pageResource.MergedDictionaries.Count; index++)
                     {
