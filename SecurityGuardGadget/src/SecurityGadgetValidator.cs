@@ -43,9 +43,9 @@ namespace SecurityGuard
     {
         AssemblyName _sdkName;
 
-        public void SetTargetSDKInfo(AssemblyName an)
+        public void SetTargetSDKInfo(AssemblyName sdkName)
         {
-            _sdkName = an;
+            _sdkName = sdkName;
         }
 
         /// <summary>

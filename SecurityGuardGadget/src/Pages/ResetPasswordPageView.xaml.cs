@@ -26,7 +26,7 @@ namespace SecurityGuard.Pages
 
         public static object GetIsClear(DependencyObject obj)
         {
-            return (object)obj.GetValue(IsClearProperty);
+            return obj.GetValue(IsClearProperty);
         }
         public static void SetIsClear(DependencyObject obj, object value)
         {
@@ -40,17 +40,17 @@ namespace SecurityGuard.Pages
         /// </summary>
         private static void OnIsClear(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ResetPasswordPageView rpass = sender as ResetPasswordPageView;
+            ResetPasswordPageView view = sender as ResetPasswordPageView;
 
-            if (rpass != null)
+            if (view != null)
             {
-                rpass.txtConfirmPassword.Clear();
-                rpass.txtPassword.Clear();
+                view.txtConfirmPassword.Clear();
+                view.txtPassword.Clear();
             }
         }
         public static object GetTargetPassword(DependencyObject obj)
         {
-            return (object)obj.GetValue(TargetPasswordProperty);
+            return obj.GetValue(TargetPasswordProperty);
         }
         public static void SetTargetPassword(DependencyObject obj, object value)
         {
@@ -89,7 +89,7 @@ namespace SecurityGuard.Pages
         {
             // Invoked asynchronously so the dialog opens on the UI thread outside the view model's
             // call stack.
-            this.Dispatcher.InvokeAsync((Action)(() =>
+            this.Dispatcher.InvokeAsync(() =>
             {
                 global::SecurityGuardGadget.Pages.MessageBoxWindow dlg = new global::SecurityGuardGadget.Pages.MessageBoxWindow(this._vm.MsgBoxArgument.MessageBoxText, this._vm.MsgBoxArgument.MessageBoxType);
 
@@ -97,23 +97,23 @@ namespace SecurityGuard.Pages
                 SetWindowPosition(dlg, dlg.Owner);
 
                 dlg.ShowDialog();
-            }));
+            });
         }
         /// <summary>
         /// Centres the child over the owner's area to the right of and below a margin scaled from a
         /// 1300x718 layout. For example, at 1300x718 the offset is 360 by 56, so the centre is at
         /// Left+830 and Top+387.
         /// </summary>
-        private void SetWindowPosition(Window child, Window matrix)
+        private void SetWindowPosition(Window child, Window owner)
         {
-            double relativeScaleX = matrix.Width / 1300;
-            double relativeScaleY = matrix.Height / 718;
+            double relativeScaleX = owner.Width / 1300;
+            double relativeScaleY = owner.Height / 718;
 
             double offsetX = 360 * relativeScaleX;
             double offsetY = 56 * relativeScaleY;
 
-            child.Left = matrix.Left + offsetX + (matrix.Width - offsetX) / 2 - child.Width / 2;
-            child.Top = matrix.Top + offsetY + (matrix.Height - offsetY) / 2 - child.Height / 2;
+            child.Left = owner.Left + offsetX + (owner.Width - offsetX) / 2 - child.Width / 2;
+            child.Top = owner.Top + offsetY + (owner.Height - offsetY) / 2 - child.Height / 2;
         }
 
         public void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)

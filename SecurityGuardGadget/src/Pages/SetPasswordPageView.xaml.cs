@@ -18,7 +18,7 @@ namespace SecurityGuard.Pages
         public static readonly DependencyProperty TargetPasswordProperty = DependencyProperty.Register("TargetPassword", typeof(SecureString),typeof(SetPasswordPageView));
         public static object GetIsClear(DependencyObject obj)
         {
-            return (object)obj.GetValue(IsClearProperty);
+            return obj.GetValue(IsClearProperty);
         }
 
         public static void SetIsClear(DependencyObject obj, object value)
@@ -35,17 +35,17 @@ namespace SecurityGuard.Pages
 
         private static void OnIsClear(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            SetPasswordPageView msgbox = sender as SetPasswordPageView;
-            if (msgbox != null)
+            SetPasswordPageView view = sender as SetPasswordPageView;
+            if (view != null)
             {
-                msgbox.txtConfirmPassword.Clear();
-                msgbox.txtPassword.Clear();
+                view.txtConfirmPassword.Clear();
+                view.txtPassword.Clear();
             }
         }
 
         public static object GetTargetPassword(DependencyObject obj)
         {
-            return (object)obj.GetValue(TargetPasswordProperty);
+            return obj.GetValue(TargetPasswordProperty);
         }
         public static void SetTargetPassword(DependencyObject obj, object value)
         {
@@ -90,7 +90,7 @@ namespace SecurityGuard.Pages
             Dispatcher.InvokeAsync(() =>
             {
                 global::SecurityGuardGadget.Pages.MessageBoxWindow msgwin = new global::SecurityGuardGadget.Pages.MessageBoxWindow(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType);
-                msgwin.Owner = Window.GetWindow(this) as Window;
+                msgwin.Owner = Window.GetWindow(this);
                 SetWindowPosition(msgwin, msgwin.Owner);
                 msgwin.ShowDialog();
             });
@@ -102,24 +102,24 @@ namespace SecurityGuard.Pages
         /// with a child 400 wide gives 360 + 470 − 200 = 630. The calculation uses Width and
         /// Height, so an owner without explicit sizes (NaN) makes the position NaN.
         /// </summary>
-        private void SetWindowPosition(Window child, Window matrix)
+        private void SetWindowPosition(Window child, Window owner)
         {
             //根据实际分辨率调整窗口位置
-            double widsavratio = matrix.Width / 1300;
-            double heisavratio = matrix.Height / 718;
-            double addwidth = 360 * widsavratio;
-            double addheight = 56 * heisavratio;
-            child.Left = matrix.Left + addwidth + (matrix.Width - addwidth) / 2 - (child.Width / 2);
-            child.Top = matrix.Top + addheight + (matrix.Height - addheight) / 2 - (child.Height / 2);
+            double widthRatio = owner.Width / 1300;
+            double heightRatio = owner.Height / 718;
+            double addwidth = 360 * widthRatio;
+            double addheight = 56 * heightRatio;
+            child.Left = owner.Left + addwidth + (owner.Width - addwidth) / 2 - (child.Width / 2);
+            child.Top = owner.Top + addheight + (owner.Height - addheight) / 2 - (child.Height / 2);
         }
 
         public void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
         {
             // Strength is worked out from the first password box only. The confirmation box is not
             // checked here.
-            PasswordStrength ptr = PasswordRule.ConfirmStrength(txtPassword.SecurePassword);
+            PasswordStrength strength = PasswordRule.ConfirmStrength(txtPassword.SecurePassword);
             SetValue(SetPasswordPageView.TargetPasswordProperty, txtPassword.SecurePassword);
-            switch (ptr)
+            switch (strength)
             {
                 case PasswordStrength.None:
                 // Unknown strength values fall back to the neutral "None" display.
