@@ -73,7 +73,7 @@ namespace WELTEZA.Tests
             module.IsLockScreen = true;
             module.SelectedIndex = 4;
             Assert.True(module.IsListChanged);
-            bool applied = (bool)typeof(SystemRestriction.SystemRestriction).GetMethod("Setsetting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(module, null);
+            bool applied = (bool)typeof(SystemRestriction.SystemRestriction).GetMethod("SetSetting", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(module, null);
 
             var shown = Module();
             shown.OnShow();

@@ -45,16 +45,16 @@ namespace Mvvm
         /// </summary>
         private static void ClickChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d as Button is Button cmd)
+            if (d is Button button)
             {
                 if (e.NewValue != null)
                 {
-                    cmd.Click -= Button_Click;
-                    cmd.Click += Button_Click;
+                    button.Click -= Button_Click;
+                    button.Click += Button_Click;
                 }
                 else
                 {
-                    cmd.Click -= Button_Click;
+                    button.Click -= Button_Click;
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace SystemRestriction
         /// Called with true before an apply and false after it, so the host can mask its UI.
         /// Assigned through SetMaskActionCallback.
         /// </summary>
-        public Action<bool> tempcallback;
+        public Action<bool> maskCallback;
         /// <summary>
         /// Index 2 maps to "3", the fallback in both timeout lookups.
         /// </summary>
@@ -57,9 +57,9 @@ namespace SystemRestriction
             bool isSettingChanged = false;
             IsApplying = true;
             MatrixService.StartLoadingAnimation();
-            if (tempcallback != null)
-                tempcallback(true);
-            // The restart check is computed before applying, because a successful Setsetting
+            if (maskCallback != null)
+                maskCallback(true);
+            // The restart check is computed before applying, because a successful SetSetting
             // copies the edits into the _final fields and the comparison would then be false. A
             // timeout change alone does not trigger the restart message.
             try
@@ -89,8 +89,8 @@ namespace SystemRestriction
             catch (Exception) { }
             // Always reached, because exceptions above are caught, so the mask and loading
             // animation are released.
-            if (tempcallback != null)
-                tempcallback(false);
+            if (maskCallback != null)
+                maskCallback(false);
             MatrixService.StopLoadingAnimation();
             IsApplying = false;
         }
@@ -101,7 +101,7 @@ namespace SystemRestriction
         private bool ApplyCurrentSystemRestrictionList()
         {
 
-            if (!Setsetting())
+            if (!SetSetting())
             {
                 System.Windows.MessageBox.Show("You set system restricion fail");
                 IsListChanged = true;
@@ -156,10 +156,10 @@ namespace SystemRestriction
         /// one disables Apply again.
         /// </summary>
         public bool IsLockScreen {
-            get { return _islockScreen; }
+            get { return _isLockScreen; }
             set {
-                if (_islockScreen != value) {
-                    _islockScreen = value;
+                if (_isLockScreen != value) {
+                    _isLockScreen = value;
                     OnPropertyChanged("IsLockScreen");
                     UpdateIsListChanged();
                 } 
@@ -167,12 +167,12 @@ namespace SystemRestriction
         }
         public bool IsDirectX3D
         {
-            get { return _IsDirectX3D; }
+            get { return _isDirectX3D; }
             set
             {
-                if (_IsDirectX3D != value)
+                if (_isDirectX3D != value)
                 {
-                    _IsDirectX3D = value;
+                    _isDirectX3D = value;
                     OnPropertyChanged("IsDirectX3D");
                     UpdateIsListChanged();
                 }
@@ -215,11 +215,11 @@ namespace SystemRestriction
             }
         } 
         private RelayCommand<object> _applyClickCommand;
-        private bool _islockScreen;
-        private bool _IsDirectX3D;
+        private bool _isLockScreen;
+        private bool _isDirectX3D;
         private bool _isRegistryEditor;
         private bool _isSystemTime;
-        private object _gadgetInstance;
+        private object _view;
         private int _selectedIndex = 2;
         private string _currMUIUri = "en-US";
         #endregion
@@ -237,7 +237,7 @@ namespace SystemRestriction
 
         public override int Order { get { return (6); } }
 
-        public override object MainPage { get { return (_gadgetInstance); } }
+        public override object MainPage { get { return (_view); } }
 
         /// <summary>
         /// Reads the culture first so ChangeLanguage can merge the matching string dictionary when
@@ -247,8 +247,7 @@ namespace SystemRestriction
         {
             _currMUIUri = MultiLanguage.GetCurrentUICultureName();
             this.MatrixService = matrixService;
-            SystemRestrictionView view = new SystemRestrictionView(this);
-            _gadgetInstance = view;
+            _view = new SystemRestrictionView(this);
             return true;
         }
         
@@ -304,7 +303,7 @@ namespace SystemRestriction
         }
         #region Public Definitions
         /// <summary>
-        /// A timeout change counts only while the lock screen is on, matching what Setsetting
+        /// A timeout change counts only while the lock screen is on, matching what SetSetting
         /// sends.
         /// </summary>
         private void UpdateIsListChanged()
@@ -335,36 +334,36 @@ namespace SystemRestriction
 
                 try
                 {
-                    XElement profileEle;
-                    profileEle = respXml.Element("LockScreen");
+                    XElement settingElement;
+                    settingElement = respXml.Element("LockScreen");
 
-                    if (profileEle != null)
+                    if (settingElement != null)
                     {
                         // The comparison ignores case, so "True" and "true" both count as on.
-                        IsLockScreen = (profileEle.Value.ToUpper() == "TRUE");
+                        IsLockScreen = (settingElement.Value.ToUpper() == "TRUE");
                         _finalLockScreenStatus = IsLockScreen;
                         // The Timeout attribute is required here. If it is missing, the exception
                         // skips the remaining elements and IsListChanged stays as it was.
-                        SetLockscreenIndex(profileEle.Attribute("Timeout").Value);
+                        SetLockscreenIndex(settingElement.Attribute("Timeout").Value);
                         _finalSelectTimeoutIndex = SelectedIndex;
 
                     }
-                    profileEle = respXml.Element("Hook");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("Hook");
+                    if (settingElement != null)
                     {
-                        IsDirectX3D = (profileEle.Value.ToUpper() == "TRUE");
+                        IsDirectX3D = (settingElement.Value.ToUpper() == "TRUE");
                         _finalD3dHookStatus = IsDirectX3D;
                     }
-                    profileEle = respXml.Element("RegistryEditor");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("RegistryEditor");
+                    if (settingElement != null)
                     {
-                        IsRegistryEditor = (profileEle.Value.ToUpper() == "TRUE");
+                        IsRegistryEditor = (settingElement.Value.ToUpper() == "TRUE");
                         _finalRegistryToolStatus = IsRegistryEditor;
                     }
-                    profileEle = respXml.Element("SystemTime");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("SystemTime");
+                    if (settingElement != null)
                     {
-                        IsSystemTime = (profileEle.Value.ToUpper() == "TRUE");
+                        IsSystemTime = (settingElement.Value.ToUpper() == "TRUE");
                         _finalSystemTimeStatus = IsSystemTime;
                     }
                     IsListChanged = false;
@@ -380,7 +379,7 @@ namespace SystemRestriction
         /// confirmed state, and any other value reverts the edit. Returns true only if a reply
         /// arrived, no element failed and no exception was thrown.
         /// </summary>
-        private bool Setsetting()
+        private bool SetSetting()
         {
 
             XElement cmdXml = new XElement("Command");
@@ -392,9 +391,9 @@ namespace SystemRestriction
                 || ((IsLockScreen) && (SelectedIndex != _finalSelectTimeoutIndex)))
             {
                 int lockscreenTime = 0;
-                // The parse cannot fail, because GetlockscreenTimeValue returns digits for any
+                // The parse cannot fail, because GetLockscreenTimeValue returns digits for any
                 // index.
-                lockscreenTime = int.Parse(GetlockscreenTimeValue(SelectedIndex));
+                lockscreenTime = int.Parse(GetLockscreenTimeValue(SelectedIndex));
                 XElement elementLockScreen = new XElement("Lockscreen", IsLockScreen);
                 // For example, SelectedIndex 4 sends Timeout="10".
                 elementLockScreen.SetAttributeValue("Timeout", lockscreenTime);
@@ -404,13 +403,13 @@ namespace SystemRestriction
             if ((IsDirectX3D != _finalD3dHookStatus))
             {
 
-                XElement eledirectX = new XElement("D3dhook", IsDirectX3D);
-                cmdXml.Add(eledirectX);
+                XElement elementD3dHook = new XElement("D3dhook", IsDirectX3D);
+                cmdXml.Add(elementD3dHook);
             }
             if ((IsRegistryEditor != _finalRegistryToolStatus))
             {
-                XElement elementRegristryEditor = new XElement("RegistryEditor", IsRegistryEditor);
-                cmdXml.Add(elementRegristryEditor);
+                XElement elementRegistryEditor = new XElement("RegistryEditor", IsRegistryEditor);
+                cmdXml.Add(elementRegistryEditor);
             }
             if ((IsSystemTime != _finalSystemTimeStatus))
             {
@@ -428,11 +427,11 @@ namespace SystemRestriction
                 respXml = reqResult.ReplyXml;
                 try
                 {
-                    XElement profileEle;
-                    profileEle = respXml.Element("LockScreen");
-                    if (profileEle != null)
+                    XElement settingElement;
+                    settingElement = respXml.Element("LockScreen");
+                    if (settingElement != null)
                     {
-                        if (profileEle.Value == "Success")
+                        if (settingElement.Value == "Success")
                         {
                             _finalLockScreenStatus = IsLockScreen;
                             _finalSelectTimeoutIndex = SelectedIndex;
@@ -447,10 +446,10 @@ namespace SystemRestriction
                         }
                     }
                     
-                    profileEle = respXml.Element("RegistryEditor");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("RegistryEditor");
+                    if (settingElement != null)
                     {
-                        if (profileEle.Value == "Success")
+                        if (settingElement.Value == "Success")
                         {
                             _finalRegistryToolStatus = IsRegistryEditor;
                         }
@@ -460,10 +459,10 @@ namespace SystemRestriction
                             isAllSuccess = false;
                         }
                     }
-                    profileEle = respXml.Element("SystemTime");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("SystemTime");
+                    if (settingElement != null)
                     {
-                        if (profileEle.Value == "Success")
+                        if (settingElement.Value == "Success")
                         {
                             _finalSystemTimeStatus = IsSystemTime;
                         }
@@ -473,10 +472,10 @@ namespace SystemRestriction
                             isAllSuccess = false;
                         }
                     }
-                    profileEle = respXml.Element("Directx");
-                    if (profileEle != null)
+                    settingElement = respXml.Element("Directx");
+                    if (settingElement != null)
                     {
-                        if (profileEle.Value == "Success")
+                        if (settingElement.Value == "Success")
                         {
                             _finalD3dHookStatus = IsDirectX3D;
                         }
@@ -521,45 +520,45 @@ namespace SystemRestriction
         /// </summary>
         /// <param name="lockscreenSelectedIndex">index 0,1,2 ...</param>
         /// <returns>return 123(seconds)</returns>
-        private string GetlockscreenTimeValue(int lockscreenSelectedIndex)
+        private string GetLockscreenTimeValue(int lockscreenSelectedIndex)
         {
             // Inverse of SetLockscreenIndex. Out-of-range indexes map to "3". Both tables must
             // stay in step with the ComboBox items.
-            string lscreenTimeValue = string.Empty;
+            string timeoutValue = string.Empty;
             switch (lockscreenSelectedIndex)
             {
                 case 0:
-                    lscreenTimeValue = "1";
+                    timeoutValue = "1";
                     break;
                 case 1:
-                    lscreenTimeValue = "2";
+                    timeoutValue = "2";
                     break;
                 case 2:
-                    lscreenTimeValue = "3";
+                    timeoutValue = "3";
                     break;
                 case 3:
-                    lscreenTimeValue = "5";
+                    timeoutValue = "5";
                     break;
                 case 4:
-                    lscreenTimeValue = "10";
+                    timeoutValue = "10";
                     break;
                 case 5:
-                    lscreenTimeValue = "15";
+                    timeoutValue = "15";
                     break;
                 case 6:
-                    lscreenTimeValue = "20";
+                    timeoutValue = "20";
                     break;
                 case 7:
-                    lscreenTimeValue = "25";
+                    timeoutValue = "25";
                     break;
                 case 8:
-                    lscreenTimeValue = "30";
+                    timeoutValue = "30";
                     break;
                 default:
-                    lscreenTimeValue = "3";
+                    timeoutValue = "3";
                     break;
             }
-            return lscreenTimeValue;
+            return timeoutValue;
         }
         #endregion
 
@@ -568,7 +567,7 @@ namespace SystemRestriction
         /// </summary>
         public void SetMaskActionCallback(Action<bool> callback)
         {
-            tempcallback = callback;
+            maskCallback = callback;
         }
     }
 }

@@ -35,10 +35,10 @@ namespace SystemRestriction
             if (_vm != null)
             {
                 _vm.ChangeLanguage(this.Resources);
-                _vm.MessageBoxCalled -= new EventHandler(ViewModel_MessageBoxCalled);
-                _vm.MessageBoxCalled += new EventHandler(ViewModel_MessageBoxCalled);
-                _vm.RestartMessageBoxCalled -= new EventHandler(ViewModel_ResetMessageBoxCalled);
-                _vm.RestartMessageBoxCalled += new EventHandler(ViewModel_ResetMessageBoxCalled);
+                _vm.MessageBoxCalled -= ViewModel_MessageBoxCalled;
+                _vm.MessageBoxCalled += ViewModel_MessageBoxCalled;
+                _vm.RestartMessageBoxCalled -= ViewModel_RestartMessageBoxCalled;
+                _vm.RestartMessageBoxCalled += ViewModel_RestartMessageBoxCalled;
             }
         }
 
@@ -46,50 +46,50 @@ namespace SystemRestriction
         {
             // Raised from the worker dispatcher thread, so the dialog is created on this view's
             // dispatcher. Invoke blocks the caller until the dialog closes.
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 string content = this.TryFindResource("Success") as string;
                 // Falls back to fixed text when the resource is missing or empty.
                 if (content == null || content == "")
                     content = "Setting Success";
-                MessageBoxWindow msg = new MessageBoxWindow(content, _vm.MsgBoxArgument.MessageBoxType);
-                msg.Owner = Window.GetWindow(this);
-                SetWindowPosition(msg, msg.Owner);
-                msg.ShowDialog();
-            }));
+                MessageBoxWindow messageBox = new MessageBoxWindow(content, _vm.MsgBoxArgument.MessageBoxType);
+                messageBox.Owner = Window.GetWindow(this);
+                SetWindowPosition(messageBox, messageBox.Owner);
+                messageBox.ShowDialog();
+            });
         }
 
-        private void ViewModel_ResetMessageBoxCalled(object sender, EventArgs e)
+        private void ViewModel_RestartMessageBoxCalled(object sender, EventArgs e)
         {
             // InvokeAsync returns without waiting for the dialog to close.
-            this.Dispatcher.InvokeAsync(new Action(() =>
+            this.Dispatcher.InvokeAsync(() =>
             {
                 string content = this.TryFindResource("Reboot") as string;
                 if (content == null || content == "")
                     content = "Please reboot the compute to apply this setting.";
-                MessageBoxWindow msg = new MessageBoxWindow(content, _vm.MsgBoxArgument.MessageBoxType);
-                msg.Owner = Window.GetWindow(this);
-                SetWindowPosition(msg, msg.Owner);
-                msg.ShowDialog();
-            }));
+                MessageBoxWindow messageBox = new MessageBoxWindow(content, _vm.MsgBoxArgument.MessageBoxType);
+                messageBox.Owner = Window.GetWindow(this);
+                SetWindowPosition(messageBox, messageBox.Owner);
+                messageBox.ShowDialog();
+            });
         }
 
         /// <summary>
-        /// Centres the child in the part of the matrix window to the right of and below the
-        /// offsets, which scale with the matrix size against 1300 by 718. With a matrix at (0,0) of
+        /// Centres the child in the part of the owner window to the right of and below the
+        /// offsets, which scale with the owner size against 1300 by 718. With an owner at (0,0) of
         /// 1300 by 718 and a child of 400 by 200: Left = 360 + 470 - 200 = 630, and Top = 56 + 331
         /// - 100 = 287.
         /// </summary>
-        void SetWindowPosition(Window child, Window matrix)
+        void SetWindowPosition(Window child, Window owner)
         {
-            double scaleFactor = matrix.Width / 1300;
-            double heightFactor = matrix.Height / 718;
+            double widthFactor = owner.Width / 1300;
+            double heightFactor = owner.Height / 718;
 
-            double XoffsetLeft = 360 * scaleFactor;
+            double XoffsetLeft = 360 * widthFactor;
             double YoffsetTop = 56 * heightFactor;
 
-            child.Left = matrix.Left + XoffsetLeft + (matrix.Width - XoffsetLeft) / 2d - (child.Width / 2);
-            child.Top = matrix.Top + YoffsetTop + (matrix.Height - YoffsetTop) / 2d - (child.Height / 2);
+            child.Left = owner.Left + XoffsetLeft + (owner.Width - XoffsetLeft) / 2d - (child.Width / 2);
+            child.Top = owner.Top + YoffsetTop + (owner.Height - YoffsetTop) / 2d - (child.Height / 2);
         }
     }
 }

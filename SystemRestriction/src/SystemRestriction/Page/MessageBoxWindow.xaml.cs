@@ -16,7 +16,7 @@ namespace SystemRestriction.Page
             // ChangeLanguage edits.
             InitializeComponent();            
             _vm = new MessageBoxWindowViewModel(this, msg, type);
-            _vm?.ChangeLanguage(Resources);
+            _vm.ChangeLanguage(Resources);
         }
     }
 }

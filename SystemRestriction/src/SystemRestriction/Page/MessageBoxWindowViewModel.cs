@@ -189,13 +189,13 @@ namespace SystemRestriction.Page
                 {
                     // Assumes a string dictionary named after the culture exists in the
                     // SecurityGuardGadget assembly, for example string/ko-KR.xaml.
-                    Uri bkresource = new Uri(@"pack://application:,,,/SecurityGuardGadget;component/string/" + _currMUIUri + ".xaml");
-                    System.Windows.ResourceDictionary bkdic = new System.Windows.ResourceDictionary();
-                    bkdic.Source = bkresource;
+                    Uri languageUri = new Uri(@"pack://application:,,,/SecurityGuardGadget;component/string/" + _currMUIUri + ".xaml");
+                    System.Windows.ResourceDictionary languageDictionary = new System.Windows.ResourceDictionary();
+                    languageDictionary.Source = languageUri;
                     // The culture dictionary is added before the en-US one is removed, so the
                     // window's string keys can still be resolved from a merged dictionary in
                     // between.
-                    pageResource.MergedDictionaries.Add(bkdic);
+                    pageResource.MergedDictionaries.Add(languageDictionary);
 
                     // Removes only the first merged dictionary whose Source contains "en-US"; the
                     // newly added culture dictionary never matches because the loop only gets here
@@ -204,8 +204,8 @@ namespace SystemRestriction.Page
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            var findUri = pageResource.MergedDictionaries[i].Source.ToString();
-                            if (pageResource.MergedDictionaries[i].Source != null && findUri.Contains("en-US"))
+                            var source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if (pageResource.MergedDictionaries[i].Source != null && source.Contains("en-US"))
                             {
                                 pageResource.MergedDictionaries.RemoveAt(i);
                                 break;
@@ -224,17 +224,17 @@ namespace SystemRestriction.Page
 
         private void Close(bool result)
         {
-            // Owner must be a MessageBoxWindow; any other Control makes wnd null here.
-            MessageBoxWindow wnd = Owner as MessageBoxWindow;
+            // Owner must be a MessageBoxWindow; any other Control makes window null here.
+            MessageBoxWindow window = Owner as MessageBoxWindow;
 
             // Marshals onto the window's thread, because DialogResult and Close must be called on
             // the thread that owns the window.
-            wnd.Dispatcher.Invoke(() =>
+            window.Dispatcher.Invoke(() =>
             {
                 // Setting DialogResult is valid only when the window was opened with ShowDialog,
                 // and it ends ShowDialog with this value.
-                wnd.DialogResult = result;
-                wnd.Close();
+                window.DialogResult = result;
+                window.Close();
             });
         }
     }

@@ -16,27 +16,27 @@ namespace SystemRestriction.Utilities
         /// Only a TextBlock or Control whose current FontFamily is a key in fonts is changed; other
         /// elements are left as they are.
         /// </summary>
-        public static void ChangeFont(object obj, IReadOnlyDictionary<FontFamily, FontFamily> fonts)
+        public static void ChangeFont(object element, IReadOnlyDictionary<FontFamily, FontFamily> fonts)
         {
-            IEnumerable childenObjects = null;
-            if (obj is FrameworkContentElement)
+            IEnumerable childObjects = null;
+            if (element is FrameworkContentElement)
             {
-                childenObjects = LogicalTreeHelper.GetChildren(obj as FrameworkContentElement);
+                childObjects = LogicalTreeHelper.GetChildren(element as FrameworkContentElement);
             }
-            else if (obj is FrameworkElement)
+            else if (element is FrameworkElement)
             {
-                childenObjects = LogicalTreeHelper.GetChildren(obj as FrameworkElement);
+                childObjects = LogicalTreeHelper.GetChildren(element as FrameworkElement);
             }
-            else if (obj is DependencyObject)
+            else if (element is DependencyObject)
             {
-                childenObjects = LogicalTreeHelper.GetChildren(obj as DependencyObject);
+                childObjects = LogicalTreeHelper.GetChildren(element as DependencyObject);
             }
             else
             {
                 return;
             }
 
-            foreach (var childObj in childenObjects)
+            foreach (var childObj in childObjects)
             {
                 if (childObj is TextBlock)
                 {
@@ -56,7 +56,7 @@ namespace SystemRestriction.Utilities
                 }
 
                 // Recurses into every child, including ones whose font was just replaced, so the
-                // whole subtree under obj is visited.
+                // whole subtree under element is visited.
                 ChangeFont(childObj, fonts);
             }
         }
