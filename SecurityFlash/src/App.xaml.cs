@@ -12,11 +12,11 @@ namespace SecurityFlash
         private Mutex _mutex;
         public App()
         {
-            bool exist;
+            bool createdNew;
             // The name is machine-wide; if another process already owns it the new process exits
             // at once, leaving one instance.
-            _mutex = new System.Threading.Mutex(true, "BD02695E-2AA4-45AD-AAF8-3616ED96E52E", out exist);
-            if (!exist)
+            _mutex = new System.Threading.Mutex(true, "BD02695E-2AA4-45AD-AAF8-3616ED96E52E", out createdNew);
+            if (!createdNew)
             {
                 Environment.Exit(0);
             }
@@ -24,8 +24,8 @@ namespace SecurityFlash
             // assembly; null lets normal probing fail.
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler((object sender, ResolveEventArgs args) =>
             {
-                var lastDot = System.Reflection.Assembly.GetExecutingAssembly().FullName.Split(',').GetValue(0);
-                string resourceName = lastDot + "."
+                var assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName.Split(',').GetValue(0);
+                string resourceName = assemblyName + "."
                         + new System.Reflection.AssemblyName(args.Name).Name + ".dll";
 
                 using (var stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))

@@ -40,8 +40,8 @@ namespace SecurityFlash
                         // The reset page is seeded with the first password of whatever page is
                         // showing, so that page must implement IHavePassword or this dereferences
                         // null.
-                        IHavePassword PasswordPage = MainPage.Content as IHavePassword;
-                        MainPage.Content = new ResetPasswordPageView(_vm, Window.GetWindow(this), PasswordPage.Password1);
+                        IHavePassword passwordPage = MainPage.Content as IHavePassword;
+                        MainPage.Content = new ResetPasswordPageView(_vm, Window.GetWindow(this), passwordPage.Password1);
                         break;
                 }
             });
@@ -56,9 +56,9 @@ namespace SecurityFlash
             MessageBoxType type = _vm.MsgBoxArgument.MessageBoxType;
             Dispatcher.InvokeAsync(() => 
             {
-                var MessageBox = new MessageBoxWindow(text, type);
-                MessageBox.Owner = Window.GetWindow(this);
-                MessageBox.ShowDialog();
+                var messageBox = new MessageBoxWindow(text, type);
+                messageBox.Owner = Window.GetWindow(this);
+                messageBox.ShowDialog();
                 this.Close();
             });
         }

@@ -73,7 +73,7 @@ namespace SecurityFlash
 
             // Stays true, forcing an install, unless the service key exists and the installed
             // driver is at least as new as the bundled one.
-            bool bCheckversIon = true;
+            bool installDriver = true;
             RegistryKey keyLocalMachine = Registry.LocalMachine;
             RegistryKey key = keyLocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\services\\BRIVERIASecDrive", false);
             if (key != null)
@@ -84,19 +84,19 @@ namespace SecurityFlash
                 Wow64DisableWow64FsRedirection(ref OldValue);
                 if (File.Exists(Environment.SystemDirectory + @"\drivers\BRIVERIASecDrive.sys"))
                 {
-                    FileVersionInfo vesion = FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\BRIVERIASecDrive.sys");
+                    FileVersionInfo bundledDriverInfo = FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + "BRIVERIA_SecurityFlash\\BRIVERIASecDrive.sys");
                     // System.Version parses FileVersion as "major.minor[.build[.revision]]", so a
                     // version string in another form throws here.
-                    System.Version versionOfApp = new System.Version(vesion.FileVersion);
-                    FileVersionInfo versionInApp = FileVersionInfo.GetVersionInfo(Environment.SystemDirectory + @"\drivers\BRIVERIASecDrive.sys");
-                    System.Version versionInSystem = new System.Version(versionInApp.FileVersion);
+                    System.Version versionOfApp = new System.Version(bundledDriverInfo.FileVersion);
+                    FileVersionInfo systemDriverInfo = FileVersionInfo.GetVersionInfo(Environment.SystemDirectory + @"\drivers\BRIVERIASecDrive.sys");
+                    System.Version versionInSystem = new System.Version(systemDriverInfo.FileVersion);
                     if (versionOfApp.CompareTo(versionInSystem) <= 0)
-                        bCheckversIon = false;
+                        installDriver = false;
                 }
                 Wow64RevertWow64FsRedirection(OldValue);
             }
 
-            if (bCheckversIon)
+            if (installDriver)
             {
                 string PCInstallDriverPath;
                 string PCInstallDriverCommand;
@@ -141,16 +141,16 @@ namespace SecurityFlash
             }
 
 
-            RegistryKey hkml = Registry.LocalMachine;
-            RegistryKey key1 = hkml.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
-            if (key1 != null)
+            RegistryKey hklm = Registry.LocalMachine;
+            RegistryKey explorerPolicies = hklm.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
+            if (explorerPolicies != null)
             {
                 // A missing value counts as 0, so only the removable-drive bit is added and other
                 // bits already set are kept.
-                int nodrivetype = (int)(key1.GetValue("NoDriveTypeAutoRun", 0));
+                int noDriveTypeAutoRun = (int)(explorerPolicies.GetValue("NoDriveTypeAutoRun", 0));
                 // 0x08 is the removable-drive bit of NoDriveTypeAutoRun.
-                nodrivetype |= 0x08;
-                key1.SetValue("NoDriveTypeAutoRun", nodrivetype, RegistryValueKind.DWord);
+                noDriveTypeAutoRun |= 0x08;
+                explorerPolicies.SetValue("NoDriveTypeAutoRun", noDriveTypeAutoRun, RegistryValueKind.DWord);
             }
 			
             // Subscribes to "ChangePage" messages, handled in MessageNotification.
@@ -280,13 +280,13 @@ namespace SecurityFlash
 
         public bool CheckReadOnly()
         {
-            RegistryKey _registryLocalMachine = Registry.LocalMachine;
+            RegistryKey localMachine = Registry.LocalMachine;
             // This GUID is the removable disk device class; the policy applies only when
             // Deny_Write equals exactly 1.
-            RegistryKey _deny_write = _registryLocalMachine.OpenSubKey(@"SOFTWARE\Policies\Microsoft\Windows\RemovableStorageDevices\{53f5630d-b6bf-11d0-94f2-00a0c91efb8b}", false);
-            if (_deny_write == null)
+            RegistryKey removableDiskPolicy = localMachine.OpenSubKey(@"SOFTWARE\Policies\Microsoft\Windows\RemovableStorageDevices\{53f5630d-b6bf-11d0-94f2-00a0c91efb8b}", false);
+            if (removableDiskPolicy == null)
                 return false;
-            int readOnly = (int)(_deny_write.GetValue("Deny_Write", 0));
+            int readOnly = (int)(removableDiskPolicy.GetValue("Deny_Write", 0));
             if (readOnly != 1)
                 return false;
             return true;
@@ -302,12 +302,12 @@ namespace SecurityFlash
             if ((osVersion.Major != 6) || (osVersion.Minor != 1))
                 return false;
 
-            ManagementObjectSearcher Sercher = new ManagementObjectSearcher("SELECT HotFixID FROM Win32_QuickFixEngineering");
-            ManagementObjectCollection Collect = Sercher.Get();
-            foreach (ManagementObject mgo in Collect)
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT HotFixID FROM Win32_QuickFixEngineering");
+            ManagementObjectCollection hotFixes = searcher.Get();
+            foreach (ManagementObject hotFix in hotFixes)
             {
                 // StartsWith accepts any hotfix ID beginning with KB3033929.
-                if (mgo["HotFixID"].ToString().StartsWith("KB3033929"))
+                if (hotFix["HotFixID"].ToString().StartsWith("KB3033929"))
                     return false;
             }
             return true;

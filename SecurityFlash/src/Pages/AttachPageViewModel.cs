@@ -81,8 +81,8 @@ namespace SecurityFlash.Pages
                 {
                     // A named mutex lets only one attach run at a time across processes; WaitOne
                     // blocks until any other holder releases it.
-                    Mutex mu = new Mutex(false, "BRIVERIAAttachDrive");
-                    mu.WaitOne();
+                    Mutex attachMutex = new Mutex(false, "BRIVERIAAttachDrive");
+                    attachMutex.WaitOne();
                     try
                     {
                         GC.Collect();
@@ -104,8 +104,8 @@ namespace SecurityFlash.Pages
                     {
                         // The mutex is released and closed on the success and the failure path,
                         // and when the attach throws.
-                        mu.ReleaseMutex();
-                        mu.Dispose();
+                        attachMutex.ReleaseMutex();
+                        attachMutex.Dispose();
                     }
                 }
                 else
