@@ -87,7 +87,7 @@ namespace SecurityFlash.Pages
                     {
                         GC.Collect();
                         // The password is checked first, then sent again with the attach request;
-                        // true asks for the drive to be attached.
+                        // true is the IsUSB flag, as in CheckExistVHDX(true) at start-up.
                         isSuccessflg = _Mainvm.MWAttachDrive(password, true);
                         if (!isSuccessflg)
                         {

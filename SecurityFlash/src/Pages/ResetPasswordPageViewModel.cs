@@ -99,8 +99,7 @@ namespace SecurityFlash.Pages
                 && havePasswordSender.Password1.Length >= 4 && havePasswordSender.Password2.Length >= 4
                 && _Mainvm.ComparePassword(havePasswordSender.Password1, havePasswordSender.Password2))
             {
-                // The unlock flag passed is false, so setting a new password does not also attach
-                // the drive.
+                // The last argument is the TPM flag, passed as false.
                 bool isSuccessflg = _Mainvm.MWSetPassword(_Mainvm.ConvertToUnsecureString(_oldPassword)
                                                             ,_Mainvm.ConvertToUnsecureString(havePasswordSender.Password1)
                                                             ,false);
