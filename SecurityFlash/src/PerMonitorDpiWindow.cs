@@ -34,12 +34,12 @@ namespace SecurityFlash
             graphics.Dispose();
             // Half the lost width and height is added to Left and Top so the window stays centred
             // where it was placed.
-            var wh = (Width - Width * scaleFactor) / 2;
-            var wv = (Height - Height * scaleFactor) / 2;
+            var halfLostWidth = (Width - Width * scaleFactor) / 2;
+            var halfLostHeight = (Height - Height * scaleFactor) / 2;
             Width *= scaleFactor;
             Height *= scaleFactor;
-            Left += wh;
-            Top += wv;
+            Left += halfLostWidth;
+            Top += halfLostHeight;
             UpdateLayoutTransform(scaleFactor);
         }
 

@@ -71,7 +71,7 @@ namespace SecurityFlash.Customs
             typeof(PasswordBoxMonitor), new UIPropertyMetadata(null));
 
         /// <summary>
-        /// GetText
+        /// Gets the watermark text.
         /// </summary>
         public static string GetWatermarkText(DependencyObject obj)
         {
@@ -79,7 +79,7 @@ namespace SecurityFlash.Customs
         }
 
         /// <summary>
-        /// SetText
+        /// Sets the watermark text.
         /// </summary>
         public static void SetWatermarkText(DependencyObject obj, string value)
         {
