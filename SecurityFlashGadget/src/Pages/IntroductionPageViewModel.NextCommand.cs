@@ -7,8 +7,8 @@ using SecurityFlash.Pages;
 namespace SecurityFlash.Pages
 {
     /// <summary>
-    /// Model for the introduction page; its only action asks the dialog to switch to the creation
-    /// page.
+    /// The introduction page's Next command, which asks the dialog to switch to the creation
+    /// page; the constructor and the Remove command are in IntroductionPageViewModel.cs.
     /// </summary>
     internal partial class IntroductionPageViewModel : ViewModelBase
     {
