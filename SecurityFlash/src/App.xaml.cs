@@ -50,11 +50,11 @@ namespace SecurityFlash
             base.OnStartup(e);
         }
 
-        public void ChangeLanguage(string lgui)
+        public void ChangeLanguage(string culture)
         {
             try
             {
-                Uri uri = new Uri("/string/" + lgui + ".xaml",UriKind.Relative);
+                Uri uri = new Uri("/string/" + culture + ".xaml",UriKind.Relative);
                 ResourceDictionary langDict = new ResourceDictionary();
                 langDict.Source = uri;
                 // The new dictionary is added before the old one is removed, so lookups always
@@ -73,7 +73,7 @@ namespace SecurityFlash
                     }
                     
                 }
-                _currMUIUri = lgui;
+                _currMUIUri = culture;
             }
             catch (Exception)
             {
