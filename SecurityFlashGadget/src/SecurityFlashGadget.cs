@@ -115,18 +115,18 @@ namespace SecurityFlash
             if (securePassword1 == null || securePassword2 == null) return false;
             if (securePassword1.Length != securePassword2.Length) return false;
 
-            IntPtr a1 = IntPtr.Zero;
-            IntPtr a2 = IntPtr.Zero;
+            IntPtr bstr1 = IntPtr.Zero;
+            IntPtr bstr2 = IntPtr.Zero;
             try
             {
-                a1 = Marshal.SecureStringToBSTR(securePassword1);
-                a2 = Marshal.SecureStringToBSTR(securePassword2);
-                return Marshal.PtrToStringBSTR(a1).Equals(Marshal.PtrToStringBSTR(a2));
+                bstr1 = Marshal.SecureStringToBSTR(securePassword1);
+                bstr2 = Marshal.SecureStringToBSTR(securePassword2);
+                return Marshal.PtrToStringBSTR(bstr1).Equals(Marshal.PtrToStringBSTR(bstr2));
             }
             finally
             {
-                if (a1 != IntPtr.Zero) Marshal.ZeroFreeBSTR(a1);
-                if (a2 != IntPtr.Zero) Marshal.ZeroFreeBSTR(a2);
+                if (bstr1 != IntPtr.Zero) Marshal.ZeroFreeBSTR(bstr1);
+                if (bstr2 != IntPtr.Zero) Marshal.ZeroFreeBSTR(bstr2);
             }
         }
 

@@ -123,7 +123,7 @@ namespace SecurityFlash.Pages
                     {
                         if (_vm.FormatUsb())
                         {
-                            _vm.CrateDrive(password);
+                            _vm.CreateDrive(password);
                         }
                     });
                 }

@@ -314,7 +314,7 @@ namespace SecurityFlash.Pages
         /// outcome ends in ShowFailMessage, which also closes the progress window that FormatUsb
         /// opened.
         /// </summary>
-        public void CrateDrive(SecureString password)
+        public void CreateDrive(SecureString password)
         {
             //If SetPassword Success
             System.Xml.Linq.XElement functionRequest = new System.Xml.Linq.XElement("Request",
@@ -413,7 +413,7 @@ namespace SecurityFlash.Pages
 
         /// <summary>
         /// Opens the progress window before formatting and leaves it open on success, for
-        /// CrateDrive to close. Returns true only on a "Success" reply. On failure the fail message
+        /// CreateDrive to close. Returns true only on a "Success" reply. On failure the fail message
         /// has already been shown, so callers only need to skip the next step.
         /// </summary>
         public bool FormatUsb()
@@ -421,7 +421,7 @@ namespace SecurityFlash.Pages
             bool DeviceSuccess = false;
             ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressCreateText")) as string;
             ProgressWindowCalled(this, System.EventArgs.Empty);
-            // Uses the same drive-letter extraction as CrateDrive. The two must stay in step so
+            // Uses the same drive-letter extraction as CreateDrive. The two must stay in step so
             // the drive that is formatted is the one that gets secured. With no drive listed the
             // attempt fails here, which also stops the progress window.
             string letter = this.DriveLetter.ElementAtOrDefault(SelectedDrive);
