@@ -81,13 +81,13 @@ namespace SecurityFlash.Pages
                 {
                     // A named mutex lets only one attach run at a time across processes; WaitOne
                     // blocks until any other holder releases it.
-                    Mutex mu = new Mutex(false, "BRIVERIAAttachDrive");
-                    mu.WaitOne();
+                    Mutex attachMutex = new Mutex(false, "BRIVERIAAttachDrive");
+                    attachMutex.WaitOne();
                     try
                     {
                         GC.Collect();
                         // The password is checked first, then sent again with the attach request;
-                        // true asks for the drive to be attached.
+                        // true is the IsUSB flag, as in CheckExistVHDX(true) at start-up.
                         isSuccessflg = _Mainvm.MWAttachDrive(password, true);
                         if (!isSuccessflg)
                         {
@@ -104,8 +104,8 @@ namespace SecurityFlash.Pages
                     {
                         // The mutex is released and closed on the success and the failure path,
                         // and when the attach throws.
-                        mu.ReleaseMutex();
-                        mu.Dispose();
+                        attachMutex.ReleaseMutex();
+                        attachMutex.Dispose();
                     }
                 }
                 else
