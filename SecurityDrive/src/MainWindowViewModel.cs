@@ -198,22 +198,22 @@ namespace SecurityDrive
                         bool hadVal = false;
                         // Writing under HKLM needs administrator rights; if the key cannot be
                         // opened, the attach still goes ahead without touching autorun.
-                        RegistryKey UserRegKeys = null;
+                        RegistryKey policyKey = null;
                         try
                         {
-                            UserRegKeys = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
+                            policyKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer", true);
                         }
                         catch (SecurityException)
                         {
                         }
 
-                        if (UserRegKeys != null)
+                        if (policyKey != null)
                         {
                             // Reads 0 when the value is missing. Bit 8 is OR-ed in, so bits already
                             // set stay set; for example, 0x91 becomes 0x99.
-                            val = (int)UserRegKeys.GetValue("NoDriveTypeAutoRun", 0);
-                            hadVal = UserRegKeys.GetValue("NoDriveTypeAutoRun") != null;
-                            UserRegKeys.SetValue("NoDriveTypeAutoRun", val | 8, RegistryValueKind.DWord);
+                            val = (int)policyKey.GetValue("NoDriveTypeAutoRun", 0);
+                            hadVal = policyKey.GetValue("NoDriveTypeAutoRun") != null;
+                            policyKey.SetValue("NoDriveTypeAutoRun", val | 8, RegistryValueKind.DWord);
                         }
 
                         bool IsOK;
@@ -229,17 +229,17 @@ namespace SecurityDrive
                             // Writes back the exact value read earlier, also when the attach
                             // throws. A value that was missing before is deleted again, which
                             // leaves the system default.
-                            if (UserRegKeys != null)
+                            if (policyKey != null)
                             {
                                 if (hadVal)
                                 {
-                                    UserRegKeys.SetValue("NoDriveTypeAutoRun", val, RegistryValueKind.DWord);
+                                    policyKey.SetValue("NoDriveTypeAutoRun", val, RegistryValueKind.DWord);
                                 }
                                 else
                                 {
-                                    UserRegKeys.DeleteValue("NoDriveTypeAutoRun", false);
+                                    policyKey.DeleteValue("NoDriveTypeAutoRun", false);
                                 }
-                                UserRegKeys.Dispose();
+                                policyKey.Dispose();
                             }
                         }
 
