@@ -31,7 +31,7 @@ namespace SecurityDrive
             // onto the UI thread before it is built.
             this.Dispatcher.InvokeAsync(() =>
             {
-                var result = new MessageBoxWindowView(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType)
+                new MessageBoxWindowView(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
@@ -44,7 +44,7 @@ namespace SecurityDrive
             {
                 // Both handlers read the shared MsgBoxArgument, so its text and type must be set
                 // before the event is raised.
-                var result = new MessageBoxWindowView(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType)
+                new MessageBoxWindowView(_vm.MsgBoxArgument.MessageBoxText, _vm.MsgBoxArgument.MessageBoxType)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
