@@ -96,11 +96,11 @@ namespace SecurityDrive
             IsError = "";
             PasswordStatusVisibility = Visibility.Collapsed;
 
-            var vm = (this.Owner as IHavePassword);
+            var passwordContainer = this.Owner as IHavePassword;
 
             // The password is turned into a plain string to build the request XML, so it sits
             // unprotected in managed memory as long as that string lives.
-            var xml = new XElement("Request", new XElement("Command", "CheckPassword"), new XElement("Password",_SDGadget.ConvertToUnsecureString(vm.Password1)));
+            var xml = new XElement("Request", new XElement("Command", "CheckPassword"), new XElement("Password",_SDGadget.ConvertToUnsecureString(passwordContainer.Password1)));
             WELTEZARequestResult Result = _SDGadget.SendCommand(xml);
 
 

@@ -150,12 +150,12 @@ namespace SecurityDrive
         {
             ResetPasswordBoxStatus();
 
-            var vm = (this.Owner as IHavePassword);
+            var passwordContainer = this.Owner as IHavePassword;
 
-            if (vm is IHavePassword && 
-                vm.Password1.Length >= 4 && 
-                vm.Password2.Length >= 4 && 
-                _SDGadget.ComparePassword(vm.Password1, vm.Password2)) // 2 passwords match
+            if (passwordContainer != null && 
+                passwordContainer.Password1.Length >= 4 && 
+                passwordContainer.Password2.Length >= 4 && 
+                _SDGadget.ComparePassword(passwordContainer.Password1, passwordContainer.Password2)) // 2 passwords match
             {
                 Close(true);
             }

@@ -289,16 +289,16 @@ namespace SecurityDrive.Pages
                 // Takes the character right after the last '(' in the entry, e.g. "Local Disk
                 // (E:)" gives 'E'; with no '(' LastIndexOf returns -1, giving the first character.
                 // With no drive listed the attempt fails, which also stops the progress window.
-                string lastDriveLetter = DriveLetter.ElementAtOrDefault(SelectedDrive);
-                if (lastDriveLetter == null)
+                string selectedDriveLetter = DriveLetter.ElementAtOrDefault(SelectedDrive);
+                if (selectedDriveLetter == null)
                 {
                     ShowFailMessage();
                     return;
                 }
-                XElement requestxml2 = new XElement("Request",
+                XElement createRequest = new XElement("Request",
                                             new XElement("Command", "Create"),
-                                            new XElement("DriveLetter", lastDriveLetter[lastDriveLetter.LastIndexOf('(') + 1]));
-                result = _SDGadget.SendCommand(requestxml2);
+                                            new XElement("DriveLetter", selectedDriveLetter[selectedDriveLetter.LastIndexOf('(') + 1]));
+                result = _SDGadget.SendCommand(createRequest);
                 // The progress window is stopped before either outcome so the result dialog is not
                 // hidden behind it.
                 ProgressWindowStop(this, EventArgs.Empty);

@@ -64,8 +64,8 @@ namespace SecurityDrive.Pages
                 disableImage.Visibility = Visibility.Visible;
                 if (wrangingWnd.ShowDialog() == true)
                 {
-                    Thread t3 = new Thread(new ThreadStart(_vm.CheckPassword));
-                    t3.Start();
+                    Thread checkPasswordThread = new Thread(new ThreadStart(_vm.CheckPassword));
+                    checkPasswordThread.Start();
                 }
                 disableImage.Visibility = Visibility.Hidden;
             });
