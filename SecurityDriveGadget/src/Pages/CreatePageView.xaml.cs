@@ -52,13 +52,12 @@ namespace SecurityDrive.Pages
                 msgBox.Owner = _rootwnd;
                 this.disableImage.Visibility = System.Windows.Visibility.Visible;
 
-                var rsp = msgBox.ShowDialog();
                 // Only OK starts creation. It runs on a pool thread so the UI thread stays free to
                 // show the progress window; the password box is read here, on the UI thread.
-                if (rsp == true)
+                if (msgBox.ShowDialog() == true)
                 {
                     SecureString password = this.Password1;
-                    var t = Task.Run(() =>
+                    Task.Run(() =>
                     {
                         _vm.CrateDrive(password);
                     });
