@@ -56,7 +56,7 @@ namespace SecurityDrive
             try {
                 // grab the first visual child of the window
 
-                Visual visualChild = (Visual)GetVisualChild(0);
+                Visual visualChild = GetVisualChild(0);
 
                 // With factor 1 any earlier transform is removed. Errors such as a missing visual
                 // child are swallowed, leaving the window unscaled.

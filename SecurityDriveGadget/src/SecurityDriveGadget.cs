@@ -210,7 +210,7 @@ namespace SecurityDrive
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
 
                 }
