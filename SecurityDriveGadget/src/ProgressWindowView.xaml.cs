@@ -81,9 +81,9 @@ namespace SecurityDrive
         {
             // A background thread, so a window never stopped does not keep the process alive
             // once the application shuts down.
-            Thread Thread_DoWork = new Thread(Dowork);
-            Thread_DoWork.IsBackground = true;
-            Thread_DoWork.Start();
+            Thread worker = new Thread(DoWork);
+            worker.IsBackground = true;
+            worker.Start();
         }
 
         public void Stop()
@@ -95,7 +95,7 @@ namespace SecurityDrive
         /// With no Stop call it never finishes, since i is reset to 99 each time. For example,
         /// reaching 99% takes about 50 seconds.
         /// </summary>
-        public void Dowork()
+        public void DoWork()
         {
             for (int i = 0; (!_isFinish && i <= 100); i++)
             {

@@ -129,29 +129,29 @@ namespace SecurityDrive
             if (securePassword1 == null || securePassword2 == null) return false;
             if (securePassword1.Length != securePassword2.Length) return false;
 
-            IntPtr a1 = IntPtr.Zero;
-            IntPtr a2 = IntPtr.Zero;
+            IntPtr bstr1 = IntPtr.Zero;
+            IntPtr bstr2 = IntPtr.Zero;
             // Each BSTR is zeroed and freed in finally, even if the second conversion or the
             // comparison throws. The IntPtr.Zero checks cover a conversion that failed before
             // assigning.
             try
             {
-                a1 = Marshal.SecureStringToBSTR(securePassword1);
-                a2 = Marshal.SecureStringToBSTR(securePassword2);
-                string s1 = Marshal.PtrToStringBSTR(a1);
-                string s2 = Marshal.PtrToStringBSTR(a2);
+                bstr1 = Marshal.SecureStringToBSTR(securePassword1);
+                bstr2 = Marshal.SecureStringToBSTR(securePassword2);
+                string s1 = Marshal.PtrToStringBSTR(bstr1);
+                string s2 = Marshal.PtrToStringBSTR(bstr2);
                 // string.Equals here is ordinal and case-sensitive, so "abc" and "ABC" differ.
                 return s1.Equals(s2);
             }
             finally
             {
-                if (a1 != IntPtr.Zero)
+                if (bstr1 != IntPtr.Zero)
                 {
-                    Marshal.ZeroFreeBSTR(a1);
+                    Marshal.ZeroFreeBSTR(bstr1);
                 }
-                if (a2 != IntPtr.Zero)
+                if (bstr2 != IntPtr.Zero)
                 {
-                    Marshal.ZeroFreeBSTR(a2);
+                    Marshal.ZeroFreeBSTR(bstr2);
                 }
             }
         }

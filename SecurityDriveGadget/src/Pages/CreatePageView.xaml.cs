@@ -59,7 +59,7 @@ namespace SecurityDrive.Pages
                     SecureString password = this.Password1;
                     Task.Run(() =>
                     {
-                        _vm.CrateDrive(password);
+                        _vm.CreateDrive(password);
                     });
                 }
 

@@ -251,7 +251,7 @@ namespace SecurityDrive.Pages
                 passwordContainer.Password1.Length >= 4 && passwordContainer.Password2.Length >= 4 && _SDGadget.ComparePassword(passwordContainer.Password1, passwordContainer.Password2))
             {
                 // The create request is not sent here; the view handles the confirmation event and
-                // is expected to call CrateDrive with the password.
+                // is expected to call CreateDrive with the password.
                 if (MessageBoxCalled != null)
                 {
                     MsgBoxArgument.MessageBoxText = Owner.FindResource("CreateMsgBoxText") as string;
@@ -272,7 +272,7 @@ namespace SecurityDrive.Pages
         /// Runs two requests in order: the password (with the chip flag as 1 or 0) must succeed
         /// before Create is attempted.
         /// </summary>
-        public void CrateDrive(System.Security.SecureString password)
+        public void CreateDrive(System.Security.SecureString password)
         {
             ProgressWindowText = Owner.Dispatcher.Invoke(() => Owner.FindResource("ProgressCreateText")) as string;
             ProgressWindowCalled(this, EventArgs.Empty);
