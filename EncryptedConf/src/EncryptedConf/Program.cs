@@ -26,17 +26,16 @@ namespace EncryptedConf {
             // No schema is loaded, so every element warns that it has none; only errors count.
             if (args.Severity == System.Xml.Schema.XmlSeverityType.Warning)
                 return;
-            var errorMessage = ParseResultMessageInternal(1);
             msgError = ParseResultMessageInternal(1);
             numErrors = 1;
-            Console.Write("{0}", errorMessage);
+            Console.Write("{0}", msgError);
         }
 
-        private static Stream Generatestream(string filepath) {
+        private static Stream GenerateStream(string filepath) {
             return File.OpenRead(filepath);
         }
 
-        private static bool Validataformat(Stream xml, Stream xsd)
+        private static bool ValidateFormat(Stream xml, Stream xsd)
         {
             try
             {
@@ -67,11 +66,11 @@ namespace EncryptedConf {
             WELTEZASecurityAES objAES = new WELTEZASecurityAES(password);
 
             if (File.Exists(Infilepath)) {
-                Stream str = Generatestream(Infilepath);
-                if (Validataformat(str, Generatestream(Infilepath))) {
+                Stream xmlStream = GenerateStream(Infilepath);
+                if (ValidateFormat(xmlStream, GenerateStream(Infilepath))) {
                     string content = File.ReadAllText(Infilepath);
-                    byte[] intputbuffer = Encoding.UTF8.GetBytes(content);
-                    byte[] encryptbuffer = objAES.AESEncrypt(intputbuffer);
+                    byte[] inputbuffer = Encoding.UTF8.GetBytes(content);
+                    byte[] encryptbuffer = objAES.AESEncrypt(inputbuffer);
                     File.WriteAllBytes(Outfilepath, encryptbuffer);
                     return true;
                 } else {
@@ -89,8 +88,8 @@ namespace EncryptedConf {
             WELTEZASecurityAES objAES = new WELTEZASecurityAES(password);
 
             if (File.Exists(Infilepath)) {
-                byte[] intputbuffer = File.ReadAllBytes(Infilepath);
-                byte[] outbuffer = objAES.AESDecrypt(intputbuffer);
+                byte[] inputbuffer = File.ReadAllBytes(Infilepath);
+                byte[] outbuffer = objAES.AESDecrypt(inputbuffer);
                 File.WriteAllBytes(Outfilepath, outbuffer);
             } else {
                 var errorMessage = ParseResultMessageInternal(0);

@@ -76,16 +76,16 @@ namespace ZENRATOR.Security
             _clientRSACsp.ImportCspBlob(blobPublicKey);
         }
 
-        private byte[] Encrypt(byte[] intputbuffer) {
+        private byte[] Encrypt(byte[] inputbuffer) {
             byte[] outputbuffer = new byte[0];
             long blocksize = 245;
-            long nowpostion = 0;
-            long nowoutputbufferpostion = 0;
+            long nowposition = 0;
+            long nowoutputbufferposition = 0;
 
-            while (nowpostion < intputbuffer.Length) {
+            while (nowposition < inputbuffer.Length) {
                 //計算是否是最後一個byte block
-                if (intputbuffer.Length - nowpostion < 245) {
-                    blocksize = intputbuffer.Length - nowpostion;
+                if (inputbuffer.Length - nowposition < 245) {
+                    blocksize = inputbuffer.Length - nowposition;
                 } else {
                     blocksize = 245;
                 }
@@ -93,20 +93,20 @@ namespace ZENRATOR.Security
                 byte[] tempbuffer = new byte[blocksize];
 
                 //把明文切割成小於245bytes的大小再做加密
-                Array.Copy(intputbuffer, nowpostion, tempbuffer, 0, blocksize);
+                Array.Copy(inputbuffer, nowposition, tempbuffer, 0, blocksize);
 
                 //Encrypt the buffer
                 //true參數值代表要用OAEP演算法做加密，OAEP比標準的PKCS#1 V1.5更安全
-                byte[] encyboff = _clientRSACsp.Encrypt(tempbuffer, false);
+                byte[] encryptbuffer = _clientRSACsp.Encrypt(tempbuffer, false);
 
-                Array.Reverse(encyboff);
+                Array.Reverse(encryptbuffer);
 
                 //將Encrypt完的明文塞入輸出陣列中
-                Array.Resize(ref outputbuffer, encyboff.Length + Convert.ToInt32(nowoutputbufferpostion));
-                Array.Copy(encyboff, 0, outputbuffer, nowoutputbufferpostion, encyboff.Length);
+                Array.Resize(ref outputbuffer, encryptbuffer.Length + Convert.ToInt32(nowoutputbufferposition));
+                Array.Copy(encryptbuffer, 0, outputbuffer, nowoutputbufferposition, encryptbuffer.Length);
 
-                nowpostion = nowpostion + blocksize;
-                nowoutputbufferpostion = nowoutputbufferpostion + encyboff.Length;
+                nowposition = nowposition + blocksize;
+                nowoutputbufferposition = nowoutputbufferposition + encryptbuffer.Length;
             }
 
             return outputbuffer;
@@ -124,7 +124,7 @@ namespace ZENRATOR.Security
             return true;
         }
 
-        public byte[] AESEncrypt(byte[] intputbuffer)
+        public byte[] AESEncrypt(byte[] inputbuffer)
         {
             byte[] outputbuffer = new byte[0];
 
@@ -134,7 +134,7 @@ namespace ZENRATOR.Security
             {
                 using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write))
                 {
-                    csEncrypt.Write(intputbuffer, 0, intputbuffer.Length);
+                    csEncrypt.Write(inputbuffer, 0, inputbuffer.Length);
                     csEncrypt.FlushFinalBlock();
                     outputbuffer = msEncrypt.ToArray();
                 }
@@ -143,24 +143,23 @@ namespace ZENRATOR.Security
             return outputbuffer;
         }
 
-        public byte[] AESDecrypt(byte[] intputbuffer)
+        public byte[] AESDecrypt(byte[] inputbuffer)
         {
-            byte[] outputbuffer = (intputbuffer);
-            byte[] buffer = new byte[outputbuffer.Length];
+            byte[] buffer = new byte[inputbuffer.Length];
 
             ICryptoTransform decryptor = _aesAlg.CreateDecryptor(_aesAlg.Key, _aesAlg.IV);
 
-            using (MemoryStream msEncrypt = new MemoryStream(outputbuffer))
+            using (MemoryStream msDecrypt = new MemoryStream(inputbuffer))
             {
-                using (CryptoStream csDecrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Read))
+                using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                 {
-                    int output = 0, read;
-                    while ((read = csDecrypt.Read(buffer, output, outputbuffer.Length - output)) > 0)
-                        output += read;
-                    byte[] buffer2 = new byte[output];
+                    int length = 0, read;
+                    while ((read = csDecrypt.Read(buffer, length, inputbuffer.Length - length)) > 0)
+                        length += read;
+                    byte[] outputbuffer = new byte[length];
 
-                    Array.Copy(buffer, buffer2, output);
-                    return buffer2;
+                    Array.Copy(buffer, outputbuffer, length);
+                    return outputbuffer;
                 }
             }
         }
