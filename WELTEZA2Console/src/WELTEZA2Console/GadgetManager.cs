@@ -59,9 +59,7 @@ namespace WELTEZA2Console
         /// </summary>
         public IGadget GetGadgetInstance(string gadgetName)
         {
-            IGadget found = null;
-
-            found = _gadgetList.Find(gadget => gadget.AppContractName == gadgetName);
+            IGadget found = _gadgetList.Find(gadget => gadget.AppContractName == gadgetName);
 
             if (found == null)
             {
@@ -128,12 +126,12 @@ namespace WELTEZA2Console
 
         void LoadDefaultGadget()
         {
-            IGadget test_gadget = new DummyPage();
+            IGadget testGadget = new DummyPage();
 
             GroupItem defaultGroup = new GroupItem("Test", 0);
             _groupList.Add(defaultGroup);
 
-            GadgetItem defaultGadget = new GadgetItem(test_gadget);
+            GadgetItem defaultGadget = new GadgetItem(testGadget);
             defaultGroup.Children.Add(defaultGadget);
         }
 
@@ -147,33 +145,29 @@ namespace WELTEZA2Console
             {
                 // Validation also sets FilePath on matching service entries; entries still null
                 // there are skipped below.
-                var gadgetDllList = GetValidGadgetAssemblies();
+                GetValidGadgetAssemblies();
                 // If the service lists a SecurityGuard contract, entries in the SecurityGuard
                 // group are not loaded here.
                 int idxGuard = _serviceValidGadgetList.FindIndex(f => f.ContractName == "SecurityGuard");
-                bool isGuard = false;
-                if (idxGuard >= 0)
-                {
-                    isGuard = true;
-                }
+                bool hasGuardContract = idxGuard >= 0;
 
                 // OrderBy is stable, so entries with equal Order keep their service-list order.
-                foreach (var vgadget in _serviceValidGadgetList.OrderBy(f => f.Order).ToList())
+                foreach (var serviceGadget in _serviceValidGadgetList.OrderBy(f => f.Order).ToList())
                 {
 
                     try
                     {
-                        if (vgadget.GroupName == "SecurityGuard" && isGuard)
+                        if (serviceGadget.GroupName == "SecurityGuard" && hasGuardContract)
                         {
                             continue;
                         }
 
-                        if (vgadget.FilePath != null)
+                        if (serviceGadget.FilePath != null)
                         {
 
 
                             //load all possible IGadget type objects
-                            foreach (Type type in Assembly.LoadFrom(vgadget.FilePath).GetTypes())
+                            foreach (Type type in Assembly.LoadFrom(serviceGadget.FilePath).GetTypes())
                             {
                                 // Skips the interface and the base class themselves; any other
                                 // assignable type that cannot be constructed yields null and a
@@ -188,7 +182,7 @@ namespace WELTEZA2Console
                                     {
                                         gadget = Activator.CreateInstance(type) as IGadget;
                                     }
-                                    catch (Exception cex)
+                                    catch (Exception)
                                     {
                                     }
 
@@ -198,7 +192,7 @@ namespace WELTEZA2Console
                                     }
                                     else
                                     {
-                                        Logger.log_warning("Failed to plugin - " + Path.GetFileName(vgadget.FilePath), "GadgetManager", "LoadGadgets");
+                                        Logger.log_warning("Failed to plugin - " + Path.GetFileName(serviceGadget.FilePath), "GadgetManager", "LoadGadgets");
                                     }
                                 }
                             }
@@ -279,7 +273,7 @@ namespace WELTEZA2Console
                             }
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
 
                     }
@@ -319,7 +313,7 @@ namespace WELTEZA2Console
                             return asmName.Name == _sdkName.Name;
                         });
                 }
-                catch (Exception exx)
+                catch (Exception)
                 {
                 }
 
@@ -354,13 +348,13 @@ namespace WELTEZA2Console
                             {
                                 // A contract found in several files ends up with the last file's
                                 // path.
-                                if (it.ContractName == gadget.AppContractName)
+                                if (it.ContractName == contractName)
                                 {
                                     it.FilePath = filename;
                                 }
                             }
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                         }
@@ -382,9 +376,9 @@ namespace WELTEZA2Console
             }
 
 
-            public void SetTargetSDKInfo(AssemblyName an)
+            public void SetTargetSDKInfo(AssemblyName sdkName)
             {
-                _sdkName = an;
+                _sdkName = sdkName;
             }
 
             List<ServiceValidGadget> ValidatorServiceValidGadgetList = new List<ServiceValidGadget>();
@@ -407,29 +401,29 @@ namespace WELTEZA2Console
             List<string> validDlls = new List<string>();
             List<string> validGuardDlls = new List<string>();
 
-            AssemblyName an = null;
+            AssemblyName sdkName = null;
             try
             {
-                // First throws when WELTEZACommon is not loaded; an then stays null.
-                an = AppDomain.CurrentDomain.GetAssemblies().First(asm =>
+                // First throws when WELTEZACommon is not loaded; sdkName then stays null.
+                sdkName = AppDomain.CurrentDomain.GetAssemblies().First(asm =>
                    {
                        return asm.GetName().Name == "WELTEZACommon";
                    }).GetName();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
-            AppDomain ad = AppDomain.CreateDomain("GadgetValidation");
+            AppDomain validationDomain = AppDomain.CreateDomain("GadgetValidation");
             // Loads the entry assembly into the new domain to get a GadgetValidator there; every
             // call on it crosses the domain boundary.
-            GadgetValidator validator = ad.CreateInstanceFromAndUnwrap(
+            GadgetValidator validator = validationDomain.CreateInstanceFromAndUnwrap(
                 Assembly.GetEntryAssembly().Location,
                 typeof(GadgetValidator).FullName
                 ) as GadgetValidator;
 
-            validator.SetTargetSDKInfo(an);
+            validator.SetTargetSDKInfo(sdkName);
             validator.SetServiceValidGadgetList(_serviceValidGadgetList);
             // The domain is unloaded even when the enumeration throws, for example on a subfolder
             // that cannot be read.
@@ -483,7 +477,7 @@ namespace WELTEZA2Console
             finally
             {
                 // Unloading the domain releases the DLLs loaded only for checking.
-                AppDomain.Unload(ad);
+                AppDomain.Unload(validationDomain);
             }
             GC.Collect();
 
