@@ -35,7 +35,7 @@ namespace WELTEZA2Console
             get { return _serviceValidGadgetList; }
             private set
             {
-                if ((object)_serviceValidGadgetList != (object)value)
+                if (_serviceValidGadgetList != value)
                 {
                     _serviceValidGadgetList = value;
                 }
@@ -61,9 +61,8 @@ namespace WELTEZA2Console
         public bool TryConnectService()
         {
             XElement xmlContent = new XElement("Commands");
-            XElement xmlCmd;
             // Request content is <Commands><Cmd>GetUISettings</Cmd></Commands>.
-            xmlCmd = new XElement("Cmd", "GetUISettings");
+            XElement xmlCmd = new XElement("Cmd", "GetUISettings");
             xmlContent.Add(xmlCmd);
 
             ZENRATOR.WELTEZARequestResult result = SendRequestAndWait(xmlContent);
@@ -83,8 +82,7 @@ namespace WELTEZA2Console
                                 // The element name is the contract name. A namespaced element
                                 // yields "{ns}Name", which won't match plain contract names.
                                 string contractName = xmlSubItem.Name.ToString();
-                                int order;
-                                order = Convert.ToInt32(xmlSubItem.Attribute("O").Value);
+                                int order = Convert.ToInt32(xmlSubItem.Attribute("O").Value);
 
                                 ServiceValidGadget serviceValidGadgetData = new ServiceValidGadget();
                                 serviceValidGadgetData.ContractName = contractName;
@@ -101,8 +99,7 @@ namespace WELTEZA2Console
                             foreach (XElement xmlSubItem in xmlSecurity.Elements())
                             {
                                 string contractName = xmlSubItem.Name.ToString();
-                                int order;
-                                order = Convert.ToInt32(xmlSubItem.Attribute("O").Value);
+                                int order = Convert.ToInt32(xmlSubItem.Attribute("O").Value);
 
                                 ServiceValidGadget serviceValidGadgetData = new ServiceValidGadget();
                                 serviceValidGadgetData.ContractName = contractName;
@@ -115,18 +112,17 @@ namespace WELTEZA2Console
                                 // The SecurityGuard entry itself is also kept under Security.
                                 if (contractName == "SecurityGuard" && xmlSubItem.Elements() != null)
                                 {
-                                    foreach (XElement xmlSubItem2 in xmlSubItem.Elements())
+                                    foreach (XElement xmlGuardSubItem in xmlSubItem.Elements())
                                     {
-                                        string contractName2 = xmlSubItem2.Name.ToString();
-                                        int order2;
-                                        order2 = Convert.ToInt32(xmlSubItem2.Attribute("O").Value);
+                                        string guardContractName = xmlGuardSubItem.Name.ToString();
+                                        int guardOrder = Convert.ToInt32(xmlGuardSubItem.Attribute("O").Value);
 
-                                        ServiceValidGadget serviceValidGadgetData2 = new ServiceValidGadget();
-                                        serviceValidGadgetData2.ContractName = contractName2;
-                                        serviceValidGadgetData2.Order = order2;
-                                        serviceValidGadgetData2.GroupName = "SecurityGuard";
+                                        ServiceValidGadget guardGadgetData = new ServiceValidGadget();
+                                        guardGadgetData.ContractName = guardContractName;
+                                        guardGadgetData.Order = guardOrder;
+                                        guardGadgetData.GroupName = "SecurityGuard";
 
-                                        _serviceValidGadgetList.Add(serviceValidGadgetData2);
+                                        _serviceValidGadgetList.Add(guardGadgetData);
                                     }
                                 }
                             }
