@@ -48,7 +48,7 @@ namespace WELTEZA2Console
             InitializeComponent();
             // use SourceInitialized instead of OnLoad event, the window size is more fit.
             this.SourceInitialized += new EventHandler(MainWindow_SourceInitialized);
-            this.StateChanged += OnLoginWindowStateChanged;
+            this.StateChanged += OnWindowStateChanged;
             // Listening for display changed
 	        Microsoft.Win32.SystemEvents.DisplaySettingsChanged += new EventHandler(SystemEvents_DisplaySettingsChanged);
             // Runs after InitializeComponent because it sets backgrounds on named grids. Cultures
@@ -100,7 +100,7 @@ namespace WELTEZA2Console
             }
         }
 
-        private void OnLoginWindowStateChanged(object sender, EventArgs e)
+        private void OnWindowStateChanged(object sender, EventArgs e)
         {
             // The minimize storyboard holds its end values (opacity 0.2 and the shifted margin)
             // after completing. Every return to Normal therefore animates the Viewbox back to full

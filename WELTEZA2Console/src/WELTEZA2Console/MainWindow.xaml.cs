@@ -59,7 +59,7 @@ namespace WELTEZA2Console
             InitializeComponent();
 
             this.SourceInitialized += MainWindow_SourceInitialized;
-            this.StateChanged += OnLoginWindowStateChanged;
+            this.StateChanged += OnWindowStateChanged;
             // The window re-sizes and re-centres whenever the display resolution or scaling
             // changes.
             Microsoft.Win32.SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
@@ -119,7 +119,7 @@ namespace WELTEZA2Console
             }
         }
 
-        void OnLoginWindowStateChanged(object sender, EventArgs e)
+        void OnWindowStateChanged(object sender, EventArgs e)
         {
             // This handler undoes the minimise animation. Without it, a restored window would stay
             // faded and shrunk.
@@ -164,7 +164,7 @@ namespace WELTEZA2Console
                 _minimizeAnimation = new Storyboard();
                 // The real minimise happens only after the fade finishes. The Viewbox then stays
                 // at opacity 0.2 with a margin until the restore storyboard in
-                // OnLoginWindowStateChanged resets them.
+                // OnWindowStateChanged resets them.
                 _minimizeAnimation.Completed += (s, arg) =>
                 {
                     this.WindowState = WindowState.Minimized;
@@ -225,19 +225,19 @@ namespace WELTEZA2Console
         {
             // The culture name is lowercased before comparing. Only zh-tw and zh-cn replace the
             // backgrounds; every other culture keeps the defaults from the XAML.
-            string str = ZENRATOR.MultiLanguage.GetCurrentUICultureName();
-            str = str.ToLower();
+            string cultureName = ZENRATOR.MultiLanguage.GetCurrentUICultureName();
+            cultureName = cultureName.ToLower();
 
-            if (str == "en-us")
+            if (cultureName == "en-us")
             {
                 // N/A
             }
-            else if (str == "zh-tw")
+            else if (cultureName == "zh-tw")
             {
                 this.ConsoleMainGrid.Background = (ImageBrush)this.FindResource("MainWndBG_TC");
                 this.WelcomeGrid.Background = (ImageBrush)this.FindResource("WelcomePageBG_TC");
             }
-            else if (str == "zh-cn")
+            else if (cultureName == "zh-cn")
             {
                 this.ConsoleMainGrid.Background = (ImageBrush)this.FindResource("MainWndBG_SC");
                 this.WelcomeGrid.Background = (ImageBrush)this.FindResource("WelcomePageBG_SC");
@@ -257,7 +257,7 @@ namespace WELTEZA2Console
                 {
                     string sourceName = this.Resources.MergedDictionaries[index].Source.ToString();
                     if (this.Resources.MergedDictionaries[index].Source != null &&
-                        sourceName.Contains("en-US") == true)
+                        sourceName.Contains("en-US"))
                     {
                         this.Resources.MergedDictionaries.RemoveAt(index);
                         return;
