@@ -45,11 +45,11 @@ namespace WELTEZA2Console
                 // The same string gives the same message id in every process, so it must match the
                 // one the running window listens for. 0 means failure, and then nothing is
                 // broadcast.
-                int imsg = RegisterWindowMessage("BRIVERIA Business Manager - Show Window");
-                if (imsg != 0)
+                int showWindowMessage = RegisterWindowMessage("BRIVERIA Business Manager - Show Window");
+                if (showWindowMessage != 0)
                 {
                     // Does not wait for receivers, so a hung window cannot delay the exit.
-                    SendNotifyMessage(HWND_BROADCAST, imsg, 0, 0);
+                    SendNotifyMessage(HWND_BROADCAST, showWindowMessage, 0, 0);
                 }
                 Environment.Exit(-1);
             }
