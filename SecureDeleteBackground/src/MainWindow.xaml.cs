@@ -51,10 +51,6 @@ namespace SecureDeleteBackground
 
         const int SECURE_DELETE_DEFAULT_ID = unchecked((int)0xFF010001);
 
-        /// <summary>
-        /// Same folder and file the constructor appends by hand to build m_DeleteIniPath, so both
-        /// must stay in step.
-        /// </summary>
         const string SETTING_RELATIVE_FOLDER = @"\BRIVERIA\BRIVERIA Business Manager\PC Cleanup\";
         const string SECURE_DELETE_LIST_FILE_NAME = "SecureDeleteList.ini";
 
@@ -134,7 +130,7 @@ namespace SecureDeleteBackground
             this.SourceInitialized += new EventHandler(MainWindow_SourceInitialized);
 
             m_DeleteIniPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            m_DeleteIniPath += @"\BRIVERIA\BRIVERIA Business Manager\PC Cleanup\SecureDeleteList.ini";
+            m_DeleteIniPath += SETTING_RELATIVE_FOLDER + SECURE_DELETE_LIST_FILE_NAME;
 
             this.Topmost = false;
         }
@@ -326,9 +322,7 @@ namespace SecureDeleteBackground
                     return;
                 }
 
-                // Convert.ToDecimal(1) compares numerically with the uint, so this is simply state
-                // == 1.
-                if (Convert.ToDecimal(1) == u32_SECURE_DELETE_STATE)
+                if (u32_SECURE_DELETE_STATE == 1)
                 {
                     this.Dispatcher.Invoke(new Action<double>(StartDelete), DELETE_FILE);
                 }
@@ -389,7 +383,7 @@ namespace SecureDeleteBackground
                     if (gDeleteFileArray.Count() > 0 && gDeleteFileArray[0] != "")
                     {
                         StringBuilder szContent = new StringBuilder(512);
-                        gDeleteFilePathList = new System.Collections.Generic.List<string>();
+                        gDeleteFilePathList = new List<string>();
 
                         foreach (string szSection in gDeleteFileArray)
                         {
@@ -403,7 +397,7 @@ namespace SecureDeleteBackground
                         // Only the first item starts here. Each later item is started from
                         // DeletingUpdateUI when the previous process exits, so at most one erase
                         // process runs at a time.
-                        DeleteFile(gDeleteFilePathList[gDeleteFileCount].ToString());
+                        DeleteFile(gDeleteFilePathList[gDeleteFileCount]);
 
                         m_ProcessTimer.Start();
                     }
@@ -509,7 +503,7 @@ namespace SecureDeleteBackground
         {
             try
             {
-                string DelFileName = gDeleteFilePathList[gDeleteFileCount].ToString();
+                string DelFileName = gDeleteFilePathList[gDeleteFileCount];
 
                 if (File.Exists(DelFileName))
                 {
@@ -527,7 +521,7 @@ namespace SecureDeleteBackground
                 // counts match.
                 if (gDeleteFileCount < gDeleteFileArray.Count())
                 {
-                    DeleteFile(gDeleteFilePathList[gDeleteFileCount].ToString());
+                    DeleteFile(gDeleteFilePathList[gDeleteFileCount]);
                 }
                 else
                 {
@@ -560,7 +554,7 @@ namespace SecureDeleteBackground
 
                 DeletedFailItem itme = new DeletedFailItem()
                 {
-                    Name = DelFile[DelFile.Count() - 1].ToString(),
+                    Name = DelFile[DelFile.Count() - 1],
                     Path = szFile
                 };
 
@@ -715,7 +709,7 @@ namespace SecureDeleteBackground
         public object Convert(object o, Type type, object parameter, System.Globalization.CultureInfo culture)
         {
             var listView = o as ListView;
-            var grid = (listView).View as GridView;
+            var grid = listView.View as GridView;
             double margin = 0;
 
             for (int i = 0; i < grid.Columns.Count - 1; i++)
@@ -723,7 +717,7 @@ namespace SecureDeleteBackground
                 margin = margin + grid.Columns[i].Width;
             }
 
-            var totalWidth = (listView).ActualWidth - margin;
+            var totalWidth = listView.ActualWidth - margin;
 
             return totalWidth;
         }
