@@ -269,7 +269,7 @@ namespace SecureDeleteBackground
                 // SecureDeleteState, including the reset to 0 in FinallDeleteAndReset.
                 m_watcher = new ManagementEventWatcher(query);
 
-                m_watcher.EventArrived += new EventArrivedEventHandler(EventHandler);
+                m_watcher.EventArrived += new EventArrivedEventHandler(Watcher_EventArrived);
 
                 // Start waiting for the next event
                 m_watcher.Start();
@@ -305,7 +305,7 @@ namespace SecureDeleteBackground
         /// means shred the listed items, and any other non-zero value empties the recycle bin. The
         /// value must be a DWORD: any other type fails the int cast, and the change is ignored.
         /// </summary>
-        protected void EventHandler(object sender, EventArrivedEventArgs e)
+        protected void Watcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
             RegistryKey baseKey = null;
 
@@ -436,7 +436,7 @@ namespace SecureDeleteBackground
         /// </summary>
         private void SetDeleteFileNumberAndFileSize()
         {
-            Int64 iNumber = 0;
+            Int64 iFileSize = 0;
             int iFileCount = 0;
             StringBuilder szContent = new StringBuilder(512);
             IniFileName ifName = new IniFileName(m_DeleteIniPath);
@@ -449,7 +449,7 @@ namespace SecureDeleteBackground
                 {
                     iFileCount++;
                     FileInfo fi = new FileInfo(szFileName);
-                    iNumber += fi.Length;
+                    iFileSize += fi.Length;
                 }
                 //檢查szFileName是不是資料夾
                 else if (Directory.Exists(szFileName))
@@ -457,14 +457,14 @@ namespace SecureDeleteBackground
                     iFileCount++;
                     DirectoryInfo di = new DirectoryInfo(szFileName);
                     iFileCount += di.EnumerateFiles("*", SearchOption.AllDirectories).Count();
-                    iNumber += di.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
+                    iFileSize += di.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
                 }
 
             }
             // Whole megabytes, truncated. 2,500 MB gives Interval 2, so a tick every 4 s. 150 MB
             // ticks every 2 s with step 1. At or under 100 MB the step is 100 / count, e.g. 7
             // items give 14. Zero, one or 100+ items give 50.
-            Int64 iMB = iNumber / 1024 / 1024;
+            Int64 iMB = iFileSize / 1024 / 1024;
             if (iMB > 1000)
             {
                 int Interval = Convert.ToInt32(iMB / 1000);
@@ -642,8 +642,9 @@ namespace SecureDeleteBackground
         }
 
         /// <summary>
-        /// Writing 0 fires the watcher again, but EventHandler returns on 0, so no new run starts.
-        /// Removing the list file means the next file-mode run reads only a newly written list.
+        /// Writing 0 fires the watcher again, but Watcher_EventArrived returns on 0, so no new run
+        /// starts. Removing the list file means the next file-mode run reads only a newly written
+        /// list.
         /// </summary>
         private void FinallDeleteAndReset()
         {
