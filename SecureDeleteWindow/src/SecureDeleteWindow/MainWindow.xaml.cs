@@ -113,11 +113,11 @@ namespace SecureDeleteWindow
                 // This must run before InitializeComponent because it parses the command line and
                 // sets m_Warning, which AfterInitializeComponent uses to choose the panel.
                 if (BeforeInitializeComponent() == false)
-                    System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                    System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
                 
                 InitializeComponent();
                 if (AfterInitializeComponent() == false)
-                    System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                    System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
 
                 UIInitial();
                 
@@ -220,11 +220,11 @@ namespace SecureDeleteWindow
                     regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                     if (regKey != null)
                     {
-                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)0);
+                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 0);
                     }
 
                 }
-                uint uiState = (uint)(int)regKey.GetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)3);
+                uint uiState = (uint)(int)regKey.GetValue(SECURE_DELETE_STATE_VALUE_NAME, 3);
                 if (uiState == 3)
                     return false;
 
@@ -241,7 +241,7 @@ namespace SecureDeleteWindow
                 }
                 else if (uiState != 0 && IntPtr.Zero == hwnd)
                 {
-                    regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)0);
+                    regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 0);
                     System.Threading.Thread.Sleep(1000);
                     Process pro = new Process();
 
@@ -335,14 +335,14 @@ namespace SecureDeleteWindow
                 this.Visibility = Visibility.Hidden;
 
                 if (this.DoSecureDeletion() == false)
-                    System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                    System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
                 else
-                    System.Windows.Application.Current.Shutdown((int)EXIT_CODE_OK);
+                    System.Windows.Application.Current.Shutdown(EXIT_CODE_OK);
             }
             catch (Exception ex)
             {
 
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
             }
 
 
@@ -356,12 +356,12 @@ namespace SecureDeleteWindow
             try
             {
                 System.IO.File.Delete(m_DeleteIniPath);
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_CANCEL);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_CANCEL);
 
             }
             catch (Exception ex)
             {
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
             }
         }
         protected void CloseBtn_Click(object sender, RoutedEventArgs e)
@@ -370,11 +370,11 @@ namespace SecureDeleteWindow
             {
                 System.IO.File.Delete(m_DeleteIniPath);
 
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_CANCEL);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_CANCEL);
             }
             catch (Exception ex)
             {
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
             }
         }
         /// <summary>
@@ -392,7 +392,7 @@ namespace SecureDeleteWindow
                 regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                 if (regKey != null)
                 {
-                    regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)0);
+                    regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 0);
                     regKey.Close();
                 }
             }
@@ -412,22 +412,22 @@ namespace SecureDeleteWindow
                     regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                     if (regKey == null)
                     {
-                        System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                        System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
                         return false;
                     }
 
                     // A run is under way: the first Shutdown's exit code (1) is kept and nothing is written.
-                    uint uiState = (uint)(int)regKey.GetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)1);
+                    uint uiState = (uint)(int)regKey.GetValue(SECURE_DELETE_STATE_VALUE_NAME, 1);
                     if (uiState != 0)
                     {
-                        System.Windows.Application.Current.Shutdown((int)EXIT_CODE_CANCEL);
+                        System.Windows.Application.Current.Shutdown(EXIT_CODE_CANCEL);
                         return false;
                     }
 
                     if (m_isRecycleBin == true)
-                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)2);
+                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 2);
                     else if (m_useListFile == true)
-                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, (int)1);
+                        regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 1);
 
                     regKey.Close();
 
@@ -501,11 +501,11 @@ namespace SecureDeleteWindow
         {
             try
             {
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_CANCEL);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_CANCEL);
             }
             catch (Exception ex)
             {
-                System.Windows.Application.Current.Shutdown((int)EXIT_CODE_ERROR);
+                System.Windows.Application.Current.Shutdown(EXIT_CODE_ERROR);
             }
         }
 
