@@ -157,8 +157,8 @@ namespace SecureDeleteWindow
             {
                 if (this.Resources.MergedDictionaries[i].Source != null)
                 {
-                    string CCKword = this.Resources.MergedDictionaries[i].Source.ToString();
-                    if ((this.Resources.MergedDictionaries[i].Source != null) && (CCKword.Contains("en-US")))
+                    string strSource = this.Resources.MergedDictionaries[i].Source.ToString();
+                    if ((this.Resources.MergedDictionaries[i].Source != null) && (strSource.Contains("en-US")))
                     {
                         this.Resources.MergedDictionaries.RemoveAt(i);
                         break;
