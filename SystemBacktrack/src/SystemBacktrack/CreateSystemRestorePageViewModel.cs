@@ -50,7 +50,7 @@ namespace SystemBacktrack
             Owner = owner;
             Owner.DataContext = this;
             ResourceDictionary resource = new ResourceDictionary();
-            resource = Language.ChangeXMAL();
+            resource = Language.ChangeXAML();
             // Throws if the language dictionary lacks "LangCreatePointText".
             CreatePointText = resource["LangCreatePointText"].ToString();
         }
@@ -150,7 +150,7 @@ namespace SystemBacktrack
             Owner.DataContext = this;
             Msg = msg;
             ResourceDictionary resource = new ResourceDictionary();
-            resource = Language.ChangeXMAL();
+            resource = Language.ChangeXAML();
             // A key missing from the dictionary makes this throw.
             Msg = resource[msg].ToString();
             StrYes = resource["LangYesText"].ToString();

@@ -8,7 +8,7 @@ namespace SystemBacktrack
 {
     public static class Language
     {
-        public static ResourceDictionary ChangeXMAL()
+        public static ResourceDictionary ChangeXAML()
         {
             ResourceDictionary resources = new ResourceDictionary();
             // The current UI culture name picks Language/<name>.xaml. If loading it throws, en-US

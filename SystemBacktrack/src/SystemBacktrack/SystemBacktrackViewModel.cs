@@ -149,7 +149,7 @@ namespace SystemBacktrack
                     // two items.
                     ObservableCollection.Clear();
                     ResourceDictionary xl=new ResourceDictionary();
-                    xl = Language.ChangeXMAL();
+                    xl = Language.ChangeXAML();
                     System.Windows.Controls.TextBlock txtLimitsCustomize = new System.Windows.Controls.TextBlock();
                     txtLimitsCustomize.Text = xl["LangSystemBacktrackerTital"].ToString();
                     //textBlock屬性
