@@ -49,8 +49,7 @@ namespace SystemBacktrack
         {
             Owner = owner;
             Owner.DataContext = this;
-            ResourceDictionary resource = new ResourceDictionary();
-            resource = Language.ChangeXAML();
+            ResourceDictionary resource = Language.ChangeXAML();
             // Throws if the language dictionary lacks "LangCreatePointText".
             CreatePointText = resource["LangCreatePointText"].ToString();
         }
@@ -149,8 +148,7 @@ namespace SystemBacktrack
             Owner = owner;
             Owner.DataContext = this;
             Msg = msg;
-            ResourceDictionary resource = new ResourceDictionary();
-            resource = Language.ChangeXAML();
+            ResourceDictionary resource = Language.ChangeXAML();
             // A key missing from the dictionary makes this throw.
             Msg = resource[msg].ToString();
             StrYes = resource["LangYesText"].ToString();

@@ -148,8 +148,7 @@ namespace SystemBacktrack
                     // Clearing first guarantees the title and create button are always the first
                     // two items.
                     ObservableCollection.Clear();
-                    ResourceDictionary xl=new ResourceDictionary();
-                    xl = Language.ChangeXAML();
+                    ResourceDictionary xl = Language.ChangeXAML();
                     System.Windows.Controls.TextBlock txtLimitsCustomize = new System.Windows.Controls.TextBlock();
                     txtLimitsCustomize.Text = xl["LangSystemBacktrackerTital"].ToString();
                     //textBlock屬性
@@ -186,7 +185,6 @@ namespace SystemBacktrack
          {
              // The input must have at least 14 digits, yyyyMMddHHmmss, in UTC. For example,
              // "20161117220415" gives 2016-11-17 22:04:15 UTC.
-             string strtest=str.ToString(System.Globalization.CultureInfo.InvariantCulture);
              //get year 
            
              int year = Convert.ToInt32(str.Substring(0, 4));
@@ -237,8 +235,7 @@ namespace SystemBacktrack
                 {
                     // On any failure, the raw CreationTime is shown in a message box and no item
                     // is added.
-                    DateTime dt = new DateTime();
-                    dt=TranslationToLocalTime(CreationTime);
+                    DateTime dt = TranslationToLocalTime(CreationTime);
                     // Date parts are not zero-padded, e.g. 2016/11/7.
                     string dayToShow=dt.Year.ToString() + "/" + dt.Month.ToString() + "/" + dt.Day.ToString();
                     // TimeOfDay formats as hh:mm:ss, e.g. 22:04:15.
@@ -347,10 +344,9 @@ namespace SystemBacktrack
 
             try
             {
-                string strfile = file;
-                string strpath = AppDomain.CurrentDomain.BaseDirectory.ToString();
+                string strpath = AppDomain.CurrentDomain.BaseDirectory;
                 System.Resources.ResourceManager resourcemanager =
-                System.Resources.ResourceManager.CreateFileBasedResourceManager(strfile, strpath, null);
+                System.Resources.ResourceManager.CreateFileBasedResourceManager(file, strpath, null);
 
                 strconnecteddevname = resourcemanager.GetString(key);
             }
