@@ -47,13 +47,13 @@ namespace SystemBacktrack
                         // order.
                         for (int i = Convert.ToInt32(strRestorePointCount) - 1; i >= 0; i--)
                         {
-                            XElement newCommandf = new XElement("SystemRestoreList", "List" + "-" + i.ToString());
-                            WELTEZARequestResult resultf = _gadget.SendRequestAndWait(newCommandf, new Progress<double>(OnReportProgress));
-                            if (resultf.Result == true)
+                            XElement listCommand = new XElement("SystemRestoreList", "List" + "-" + i.ToString());
+                            WELTEZARequestResult listResult = _gadget.SendRequestAndWait(listCommand, new Progress<double>(OnReportProgress));
+                            if (listResult.Result == true)
                             {
                                 // This must run before ADDObservableCollection, which reads the fields
                                 // set here rather than the reply.
-                                UpdateSystemRestoreList(resultf.ReplyXml);
+                                UpdateSystemRestoreList(listResult.ReplyXml);
                                 ADDObservableCollection();
                             }
                         }
@@ -148,24 +148,24 @@ namespace SystemBacktrack
                     // Clearing first guarantees the title and create button are always the first
                     // two items.
                     ObservableCollection.Clear();
-                    ResourceDictionary xl = Language.ChangeXAML();
-                    System.Windows.Controls.TextBlock txtLimitsCustomize = new System.Windows.Controls.TextBlock();
-                    txtLimitsCustomize.Text = xl["LangSystemBacktrackerTital"].ToString();
+                    ResourceDictionary resource = Language.ChangeXAML();
+                    System.Windows.Controls.TextBlock txtTitle = new System.Windows.Controls.TextBlock();
+                    txtTitle.Text = resource["LangSystemBacktrackerTital"].ToString();
                     //textBlock屬性
-                    txtLimitsCustomize.TextWrapping = TextWrapping.Wrap;
-                    txtLimitsCustomize.Margin = new Thickness(8, -50, 0, 0);
-                    txtLimitsCustomize.Height = 38;
-                    txtLimitsCustomize.Width = 884;
-                    txtLimitsCustomize.HorizontalAlignment = HorizontalAlignment.Left;
-                    txtLimitsCustomize.VerticalAlignment = VerticalAlignment.Top;
+                    txtTitle.TextWrapping = TextWrapping.Wrap;
+                    txtTitle.Margin = new Thickness(8, -50, 0, 0);
+                    txtTitle.Height = 38;
+                    txtTitle.Width = 884;
+                    txtTitle.HorizontalAlignment = HorizontalAlignment.Left;
+                    txtTitle.VerticalAlignment = VerticalAlignment.Top;
                     Color color = Color.FromRgb(0x18, 0x1B, 0x21);
-                    txtLimitsCustomize.Foreground = new SolidColorBrush(color);
-                    txtLimitsCustomize.FontFamily = new FontFamily("Segoe UI");
+                    txtTitle.Foreground = new SolidColorBrush(color);
+                    txtTitle.FontFamily = new FontFamily("Segoe UI");
                     // This is 11 points at 96 DPI: 11 × 96 / 72 ≈ 14.67 device-independent units.
-                    txtLimitsCustomize.FontSize = 14.666666666666666;
-                    txtLimitsCustomize.FontWeight = FontWeights.Regular;
-                    txtLimitsCustomize.FontStyle = FontStyles.Normal;
-                    ObservableCollection.Add(txtLimitsCustomize);
+                    txtTitle.FontSize = 14.666666666666666;
+                    txtTitle.FontWeight = FontWeights.Regular;
+                    txtTitle.FontStyle = FontStyles.Normal;
+                    ObservableCollection.Add(txtTitle);
                     //button
                     CreateSystemRestoreBtn addRestoreBtn = new CreateSystemRestoreBtn();
                     // Each rebuild creates a new button and subscribes to it, and the old one
@@ -276,8 +276,8 @@ namespace SystemBacktrack
                 Task.Run(() => {
                     _matrix.StartLoadingAnimation();
                     XElement command = new XElement("Command", "CreateSystemRestore");
-                    WELTEZARequestResult result1 = _gadget.SendRequestAndWait(command, new Progress<double>(OnReportProgress));
-                    if (result1.Result == true)
+                    WELTEZARequestResult result = _gadget.SendRequestAndWait(command, new Progress<double>(OnReportProgress));
+                    if (result.Result == true)
                     {
                         // The list is reloaded only after a successful reply, and only after a
                         // fixed 5-second pause.
@@ -318,9 +318,9 @@ namespace SystemBacktrack
                         _matrix.StartLoadingAnimation();                       
                         // The target comes from the sender's ToString, so the control raising the
                         // event decides which point is sent.
-                        XElement newCommandr = new XElement("SetSystemRestore", "SequenceNumber" + "-" + sender.ToString());
+                        XElement command = new XElement("SetSystemRestore", "SequenceNumber" + "-" + sender.ToString());
                         //its not responce when restore start up
-                        WELTEZARequestResult result = _gadget.SendRequestAndWait(newCommandr, new Progress<double>(OnReportProgress));
+                        WELTEZARequestResult result = _gadget.SendRequestAndWait(command, new Progress<double>(OnReportProgress));
                         _matrix.StopLoadingAnimation();
                     });
                 }
@@ -340,7 +340,7 @@ namespace SystemBacktrack
         /// </summary>
         public string ReadResourceValue(string file, string key)
         {
-            string strconnecteddevname = string.Empty;
+            string strValue = string.Empty;
 
             try
             {
@@ -348,14 +348,14 @@ namespace SystemBacktrack
                 System.Resources.ResourceManager resourcemanager =
                 System.Resources.ResourceManager.CreateFileBasedResourceManager(file, strpath, null);
 
-                strconnecteddevname = resourcemanager.GetString(key);
+                strValue = resourcemanager.GetString(key);
             }
             catch (Exception)
             {
-                strconnecteddevname = string.Empty;
+                strValue = string.Empty;
             }
 
-            return strconnecteddevname;
+            return strValue;
         }
         //when get delete restore point button's event it will alarm
         //if confirm this will execut delete restore

@@ -7,11 +7,11 @@ namespace SystemBacktrack
     public partial class WindowMessage : PerMonitorDpiWindow
     {
         private WindowMessageViewModel _vm;
-        public WindowMessage(string str)
+        public WindowMessage(string msg)
         {
             InitializeComponent();
             // The view model receives the window and the resource key of the question to show.
-            _vm = new WindowMessageViewModel(this, str);
+            _vm = new WindowMessageViewModel(this, msg);
         }
     }
 }
