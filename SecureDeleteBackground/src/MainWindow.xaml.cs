@@ -51,10 +51,6 @@ namespace SecureDeleteBackground
 
         const int SECURE_DELETE_DEFAULT_ID = unchecked((int)0xFF010001);
 
-        /// <summary>
-        /// Same folder and file the constructor appends by hand to build m_DeleteIniPath, so both
-        /// must stay in step.
-        /// </summary>
         const string SETTING_RELATIVE_FOLDER = @"\BRIVERIA\BRIVERIA Business Manager\PC Cleanup\";
         const string SECURE_DELETE_LIST_FILE_NAME = "SecureDeleteList.ini";
 
@@ -134,7 +130,7 @@ namespace SecureDeleteBackground
             this.SourceInitialized += new EventHandler(MainWindow_SourceInitialized);
 
             m_DeleteIniPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            m_DeleteIniPath += @"\BRIVERIA\BRIVERIA Business Manager\PC Cleanup\SecureDeleteList.ini";
+            m_DeleteIniPath += SETTING_RELATIVE_FOLDER + SECURE_DELETE_LIST_FILE_NAME;
 
             this.Topmost = false;
         }
@@ -273,7 +269,7 @@ namespace SecureDeleteBackground
                 // SecureDeleteState, including the reset to 0 in FinallDeleteAndReset.
                 m_watcher = new ManagementEventWatcher(query);
 
-                m_watcher.EventArrived += new EventArrivedEventHandler(EventHandler);
+                m_watcher.EventArrived += new EventArrivedEventHandler(Watcher_EventArrived);
 
                 // Start waiting for the next event
                 m_watcher.Start();
@@ -309,7 +305,7 @@ namespace SecureDeleteBackground
         /// means shred the listed items, and any other non-zero value empties the recycle bin. The
         /// value must be a DWORD: any other type fails the int cast, and the change is ignored.
         /// </summary>
-        protected void EventHandler(object sender, EventArrivedEventArgs e)
+        protected void Watcher_EventArrived(object sender, EventArrivedEventArgs e)
         {
             RegistryKey baseKey = null;
 
@@ -326,9 +322,7 @@ namespace SecureDeleteBackground
                     return;
                 }
 
-                // Convert.ToDecimal(1) compares numerically with the uint, so this is simply state
-                // == 1.
-                if (Convert.ToDecimal(1) == u32_SECURE_DELETE_STATE)
+                if (u32_SECURE_DELETE_STATE == 1)
                 {
                     this.Dispatcher.Invoke(new Action<double>(StartDelete), DELETE_FILE);
                 }
@@ -389,7 +383,7 @@ namespace SecureDeleteBackground
                     if (gDeleteFileArray.Count() > 0 && gDeleteFileArray[0] != "")
                     {
                         StringBuilder szContent = new StringBuilder(512);
-                        gDeleteFilePathList = new System.Collections.Generic.List<string>();
+                        gDeleteFilePathList = new List<string>();
 
                         foreach (string szSection in gDeleteFileArray)
                         {
@@ -403,7 +397,7 @@ namespace SecureDeleteBackground
                         // Only the first item starts here. Each later item is started from
                         // DeletingUpdateUI when the previous process exits, so at most one erase
                         // process runs at a time.
-                        DeleteFile(gDeleteFilePathList[gDeleteFileCount].ToString());
+                        DeleteFile(gDeleteFilePathList[gDeleteFileCount]);
 
                         m_ProcessTimer.Start();
                     }
@@ -442,7 +436,7 @@ namespace SecureDeleteBackground
         /// </summary>
         private void SetDeleteFileNumberAndFileSize()
         {
-            Int64 iNumber = 0;
+            Int64 iFileSize = 0;
             int iFileCount = 0;
             StringBuilder szContent = new StringBuilder(512);
             IniFileName ifName = new IniFileName(m_DeleteIniPath);
@@ -455,7 +449,7 @@ namespace SecureDeleteBackground
                 {
                     iFileCount++;
                     FileInfo fi = new FileInfo(szFileName);
-                    iNumber += fi.Length;
+                    iFileSize += fi.Length;
                 }
                 //檢查szFileName是不是資料夾
                 else if (Directory.Exists(szFileName))
@@ -463,14 +457,14 @@ namespace SecureDeleteBackground
                     iFileCount++;
                     DirectoryInfo di = new DirectoryInfo(szFileName);
                     iFileCount += di.EnumerateFiles("*", SearchOption.AllDirectories).Count();
-                    iNumber += di.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
+                    iFileSize += di.EnumerateFiles("*", SearchOption.AllDirectories).Sum(fi => fi.Length);
                 }
 
             }
             // Whole megabytes, truncated. 2,500 MB gives Interval 2, so a tick every 4 s. 150 MB
             // ticks every 2 s with step 1. At or under 100 MB the step is 100 / count, e.g. 7
             // items give 14. Zero, one or 100+ items give 50.
-            Int64 iMB = iNumber / 1024 / 1024;
+            Int64 iMB = iFileSize / 1024 / 1024;
             if (iMB > 1000)
             {
                 int Interval = Convert.ToInt32(iMB / 1000);
@@ -509,7 +503,7 @@ namespace SecureDeleteBackground
         {
             try
             {
-                string DelFileName = gDeleteFilePathList[gDeleteFileCount].ToString();
+                string DelFileName = gDeleteFilePathList[gDeleteFileCount];
 
                 if (File.Exists(DelFileName))
                 {
@@ -527,7 +521,7 @@ namespace SecureDeleteBackground
                 // counts match.
                 if (gDeleteFileCount < gDeleteFileArray.Count())
                 {
-                    DeleteFile(gDeleteFilePathList[gDeleteFileCount].ToString());
+                    DeleteFile(gDeleteFilePathList[gDeleteFileCount]);
                 }
                 else
                 {
@@ -560,7 +554,7 @@ namespace SecureDeleteBackground
 
                 DeletedFailItem itme = new DeletedFailItem()
                 {
-                    Name = DelFile[DelFile.Count() - 1].ToString(),
+                    Name = DelFile[DelFile.Count() - 1],
                     Path = szFile
                 };
 
@@ -648,8 +642,9 @@ namespace SecureDeleteBackground
         }
 
         /// <summary>
-        /// Writing 0 fires the watcher again, but EventHandler returns on 0, so no new run starts.
-        /// Removing the list file means the next file-mode run reads only a newly written list.
+        /// Writing 0 fires the watcher again, but Watcher_EventArrived returns on 0, so no new run
+        /// starts. Removing the list file means the next file-mode run reads only a newly written
+        /// list.
         /// </summary>
         private void FinallDeleteAndReset()
         {
@@ -715,7 +710,7 @@ namespace SecureDeleteBackground
         public object Convert(object o, Type type, object parameter, System.Globalization.CultureInfo culture)
         {
             var listView = o as ListView;
-            var grid = (listView).View as GridView;
+            var grid = listView.View as GridView;
             double margin = 0;
 
             for (int i = 0; i < grid.Columns.Count - 1; i++)
@@ -723,7 +718,7 @@ namespace SecureDeleteBackground
                 margin = margin + grid.Columns[i].Width;
             }
 
-            var totalWidth = (listView).ActualWidth - margin;
+            var totalWidth = listView.ActualWidth - margin;
 
             return totalWidth;
         }
