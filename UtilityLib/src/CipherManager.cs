@@ -17,14 +17,14 @@ namespace UtilityLib
 
         public static byte[] Encrypt(byte[] plaintext)
         {
-            using (DESCryptoServiceProvider rijAlg = new DESCryptoServiceProvider())
+            using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
             {
-                rijAlg.Key = Encoding.ASCII.GetBytes(Key);
-                rijAlg.IV = Encoding.ASCII.GetBytes(IV);
+                des.Key = Encoding.ASCII.GetBytes(Key);
+                des.IV = Encoding.ASCII.GetBytes(IV);
 
                 // Create an encryptor to perform the stream transform.
                 using (MemoryStream msEncrypt = new MemoryStream())
-                using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, rijAlg.CreateEncryptor(), CryptoStreamMode.Write))
+                using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, des.CreateEncryptor(), CryptoStreamMode.Write))
                 {
                     try
                     {
@@ -43,14 +43,14 @@ namespace UtilityLib
 
         public static byte[] Decrypt(byte[] cyphertext)
         {
-            using (DESCryptoServiceProvider rijAlg = new DESCryptoServiceProvider())
+            using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
             {
-                rijAlg.Key = Encoding.ASCII.GetBytes(Key);
-                rijAlg.IV = Encoding.ASCII.GetBytes(IV);
+                des.Key = Encoding.ASCII.GetBytes(Key);
+                des.IV = Encoding.ASCII.GetBytes(IV);
 
                 // Create a decrytor to perform the stream transform.
                 using (MemoryStream msDecrypt = new MemoryStream())
-                using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, rijAlg.CreateDecryptor(), CryptoStreamMode.Write))
+                using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, des.CreateDecryptor(), CryptoStreamMode.Write))
                 {
                     try
                     {

@@ -15,13 +15,13 @@ namespace UtilityLib
         private bool _newLine;
         private int _maxLine = 2000;
 
-        private object _flow = new object();
+        private object _messagesLock = new object();
 
         public List<string> Messages
         {
             get
             {
-                lock (_flow)
+                lock (_messagesLock)
                 {
                     return _messages.ToList();
                 }
@@ -33,18 +33,18 @@ namespace UtilityLib
 
         public override void Write(string value)
         {
-            lock (_flow)
+            lock (_messagesLock)
             {
-                string[] vs = (value ?? "").Split('\n');
+                string[] lines = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
                 {
-                    _messages[_messages.Count - 1] += vs[0];
+                    _messages[_messages.Count - 1] += lines[0];
                     index = 1;
                 }
 
-                _messages.AddRange(vs.Skip(index).Take(vs.Count() - index));
+                _messages.AddRange(lines.Skip(index).Take(lines.Count() - index));
                 OnPropertyChanged("Messages");
 
                 _newLine = false;
@@ -58,18 +58,18 @@ namespace UtilityLib
 
         public override void WriteLine(string value)
         {
-            lock (_flow)
+            lock (_messagesLock)
             {
-                string[] vs = (value ?? "").Split('\n');
+                string[] lines = (value ?? "").Split('\n');
                 int index = 0;
 
                 if (!_newLine && _messages.Count > 0)
                 {
-                    _messages[_messages.Count - 1] += vs[0];
+                    _messages[_messages.Count - 1] += lines[0];
                     index = 1;
                 }
 
-                _messages.AddRange(vs.Skip(index).Take(vs.Count() - index));
+                _messages.AddRange(lines.Skip(index).Take(lines.Count() - index));
                 OnPropertyChanged("Messages");
 
                 _newLine = true;
