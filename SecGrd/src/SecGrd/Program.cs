@@ -116,7 +116,7 @@ namespace SecGrd
 
             if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
-                var message = ParseResultMessageInternal(1);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateFail);
                 System.Console.Write("{0}", message);
                 return;
             }
@@ -133,12 +133,12 @@ namespace SecGrd
 
             if (result.ReplyXml.ActionContent.Value != "True")
             {
-                var message = ParseResultMessageInternal(1);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateFail);
                 System.Console.Write("{0}", message);
                 return;
             }
 
-            var ret = ParseResultMessageInternal(0);
+            var ret = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateSucceeded);
             System.Console.Write("{0}", ret);
         }
 
@@ -200,21 +200,21 @@ namespace SecGrd
                 }
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     return;
                 }
@@ -243,7 +243,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -277,7 +277,7 @@ namespace SecGrd
                 }
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -285,14 +285,14 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     return;
                 }
@@ -308,7 +308,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -350,7 +350,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -358,7 +358,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -366,7 +366,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -427,7 +427,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -508,7 +508,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -523,7 +523,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -538,7 +538,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -562,7 +562,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
                 File.Delete(fileName);
             }
@@ -599,7 +599,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
@@ -608,7 +608,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
