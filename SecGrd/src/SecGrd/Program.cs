@@ -218,7 +218,7 @@ namespace SecGrd
                     System.Console.Write("{0}", message);
                     return;
                 }
-                var tmpStr = "";
+                var resultText = "";
 
                 requestDoc.SetAttributeValue("V", "SetD3dAllowListConfig");
                 var path = new XElement("StorePath", filePath);
@@ -230,8 +230,8 @@ namespace SecGrd
                         Console.Write("{0}", "Directx 3d allow list take effect at next reboot.");
                     if (d3dresult != "0")
                     {
-                        tmpStr = "SystemRestriction errorcode is " + d3dresult;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "SystemRestriction errorcode is " + d3dresult;
+                        Console.Write("{0}", resultText);
                         return;
                     }
                 }
@@ -371,8 +371,8 @@ namespace SecGrd
 
                     return;
                 }
-                var tmpStr = "";
-                var tmpStr1 = "";
+                var resultText = "";
+                var rebootNotice = "";
 
                 requestDoc.SetAttributeValue("V", "SetSystemGuardConfig");
                 var path = new XElement("StorePath", filePath);
@@ -386,36 +386,36 @@ namespace SecGrd
                     var deviceLockErrorcode = result.ReplyXml.ActionContent.Element("DeviceLockErrorContent").Value;
                     var webFilterErrorcode = result.ReplyXml.ActionContent.Element("WebFilterErrorContent").Value;
                     var lockscreenResult = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartLockScreenResult").Value;
-                    var systemRestrictionResult1 = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartSystemRestrictionResult").Value;
-                    if (lockscreenResult == "True" && systemRestrictionResult1 == "True")
+                    var restartSystemRestrictionResult = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartSystemRestrictionResult").Value;
+                    if (lockscreenResult == "True" && restartSystemRestrictionResult == "True")
                     {
-                        tmpStr1 = "set lockscrren and systemtime will effect when next reboot";
+                        rebootNotice = "set lockscrren and systemtime will effect when next reboot";
                     }
                     else if (lockscreenResult == "True")
                     {
-                        tmpStr1 = "set lockscrren will effect when next reboot";
+                        rebootNotice = "set lockscrren will effect when next reboot";
                     }
-                    else if (systemRestrictionResult1 == "True")
+                    else if (restartSystemRestrictionResult == "True")
                     {
-                        tmpStr1 = "set systemtime will effect when next reboot";
+                        rebootNotice = "set systemtime will effect when next reboot";
                     }
 
                     if (systemRestrictionResult == "0" && deviceLockResult == "0")
-                        Console.Write("{0}\r\n{1}", "SystemRestriction and DeviceLock import config successful.", tmpStr1);
+                        Console.Write("{0}\r\n{1}", "SystemRestriction and DeviceLock import config successful.", rebootNotice);
                     if (systemRestrictionResult != "0" && deviceLockResult == "0")
                     {
-                        tmpStr = "DeviceLock import config successful. SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "DeviceLock import config successful. SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode;
+                        Console.Write("{0}", resultText);
                     }
                     if (systemRestrictionResult == "0" && deviceLockResult != "0")
                     {
-                        tmpStr = "SystemRestriction import config successful DeviceLock errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
-                        Console.Write("{0}\r\n{1}", tmpStr, tmpStr1);
+                        resultText = "SystemRestriction import config successful DeviceLock errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
+                        Console.Write("{0}\r\n{1}", resultText, rebootNotice);
                     }
                     if (systemRestrictionResult != "0" && deviceLockResult != "0")
                     {
-                        tmpStr = "SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode + " DeviceLock Errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode + " DeviceLock Errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
+                        Console.Write("{0}", resultText);
                         return;
                     }
                 }
@@ -568,7 +568,7 @@ namespace SecGrd
             }
         }
 
-        static void DoSwitchUI(bool isShow, string password)
+        static void DoSwitchUI(bool hideUI, string password)
         {
             var svcProxy = new ZENRATOR.ServiceProxy("SecurityGuard");
             var requestDoc = new XElement("Command");
@@ -585,8 +585,8 @@ namespace SecGrd
             if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "SetUIVisibility");
-                var pathXml = new XElement("HideUI", isShow.ToString());
-                requestDoc.Add(pathXml);
+                var hideUIXml = new XElement("HideUI", hideUI.ToString());
+                requestDoc.Add(hideUIXml);
 
                 var passwordXml = new XElement("Password", password);
                 requestDoc.Add(passwordXml);
