@@ -98,7 +98,7 @@ namespace SecGrd
             var requestDoc = new XElement("Commands");
             requestDoc.Add(new XElement("Cmd", "GetUISettings"));
 
-            var result = svcProxy.SendRequestAndWait(requestDoc);
+            svcProxy.SendRequestAndWait(requestDoc);
         }
 
         static void DoCreatePassword(string password)
@@ -221,7 +221,6 @@ namespace SecGrd
                 var resultText = "";
 
                 requestDoc.SetAttributeValue("V", "SetD3dAllowListConfig");
-                var path = new XElement("StorePath", filePath);
                 result = svcProxy.SendRequestAndWait(requestDoc);
                 if (result.Result == true)
                 {
@@ -375,7 +374,6 @@ namespace SecGrd
                 var rebootNotice = "";
 
                 requestDoc.SetAttributeValue("V", "SetSystemGuardConfig");
-                var path = new XElement("StorePath", filePath);
                 result = svcProxy.SendRequestAndWait(requestDoc);
                 if (result.Result == true)
                 {
