@@ -39,11 +39,7 @@ namespace ZENRATOR
             requestXML.ContractName = _contract;
             requestXML.ActionContent = request;
 
-            Network.NetworkRequestResult networkRequestResult;
-
-            networkRequestResult = SingletonBase<Network.WELTEZANetwork>.Instance.SendRequestAndWait(IPAddress.Loopback, requestXML, buffer, sendProgress, serviceProgress);
-
-            return networkRequestResult;
+            return SingletonBase<Network.WELTEZANetwork>.Instance.SendRequestAndWait(IPAddress.Loopback, requestXML, buffer, sendProgress, serviceProgress);
         }
 
         #endregion
