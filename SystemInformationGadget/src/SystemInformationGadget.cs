@@ -348,15 +348,15 @@ namespace SystemInformationGadget
             }
         }
 
-        private string _bios = "ReleaseDate:";
+        private string _biosReleaseDateTitle = "ReleaseDate:";
         public string BIOSReleaseDateTitle
         {
-            get { return _bios; }
+            get { return _biosReleaseDateTitle; }
             private set
             {
-                if (_bios != value)
+                if (_biosReleaseDateTitle != value)
                 {
-                    _bios = value;
+                    _biosReleaseDateTitle = value;
                     NotifyPropertyChanged("BIOSReleaseDateTitle");
                 }
             }
@@ -612,7 +612,7 @@ namespace SystemInformationGadget
                 }
             }
         }
-        uint Maxsp = new uint();
+        uint _maxClockSpeed;
         public SystemInformationViewModel(SystemInformationGadget gadget, IMatrix matrix)
         {
             _currMUIUri = MultiLanguage.GetCurrentUICultureName();
@@ -622,19 +622,19 @@ namespace SystemInformationGadget
             _gadget.ServiceUpdateReceived += OnGadgetServiceUpdateReceived;
             // MaxClockSpeed is in MHz and is read once, as the base for the frequency display. The
             // cast throws if WMI returns no value for CPU0.
-            using (ManagementObject m = new ManagementObject("Win32_Processor.DeviceID='CPU0'"))
+            using (ManagementObject processor = new ManagementObject("Win32_Processor.DeviceID='CPU0'"))
             {
-                Maxsp = (uint)m["MaxClockSpeed"];
+                _maxClockSpeed = (uint)processor["MaxClockSpeed"];
             }
 
-            // These are foreground threads. Their loops end only when Iskeep turns false, which
-            // Closing, hiding and a failed request do.
-            Thread th = new Thread(() => UpdateCPUSpeed());
-            th.Start();
-            TCPUSpeed = th;
-            Thread th1 = new Thread(() => UpdateCPUUsage());
-            th1.Start();
-            TCPUUsage = th1;
+            // These are foreground threads. Their loops end only when _keepSampling turns false,
+            // which Closing, hiding and a failed request do.
+            Thread speedThread = new Thread(() => UpdateCPUSpeed());
+            speedThread.Start();
+            _cpuSpeedThread = speedThread;
+            Thread usageThread = new Thread(() => UpdateCPUUsage());
+            usageThread.Start();
+            _cpuUsageThread = usageThread;
             _matrix = matrix;
             // Application.Current.MainWindow must already exist when the view model is built.
             Application.Current.MainWindow.Closing += new CancelEventHandler(MainWindow_Closing);
@@ -661,8 +661,8 @@ namespace SystemInformationGadget
                     {
                         if (pageResource.MergedDictionaries[i].Source != null)
                         {
-                            var dtmp = pageResource.MergedDictionaries[i].Source.ToString();
-                            if (pageResource.MergedDictionaries[i].Source != null && (dtmp.Contains("en-US")))
+                            var source = pageResource.MergedDictionaries[i].Source.ToString();
+                            if (pageResource.MergedDictionaries[i].Source != null && (source.Contains("en-US")))
                             {
                                 pageResource.MergedDictionaries.RemoveAt(i);
                                 break;
@@ -678,12 +678,12 @@ namespace SystemInformationGadget
 
 
         }
-        bool Iskeep = true;
+        bool _keepSampling = true;
         void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Lets both counter loops exit after their current pass, so the sampling threads do
             // not keep the process running.
-            Iskeep = false;
+            _keepSampling = false;
         }
 
         void OnGadgetServiceUpdateReceived(object sender, XElement e)
@@ -695,20 +695,18 @@ namespace SystemInformationGadget
         {
             // "_Total" over the Processor Information category covers all logical processors
             // together.
-            PerformanceCounter cpu = new PerformanceCounter("Processor Information", "% Processor Utility", "_Total");
-            while (Iskeep)
+            PerformanceCounter utilityCounter = new PerformanceCounter("Processor Information", "% Processor Utility", "_Total");
+            while (_keepSampling)
             {
                 try
                 {
-                    CounterSample _counterSample;
                     // Two raw samples one second apart. Calculate gives the average over that
                     // interval, and the Sleep also paces the loop.
-                    _counterSample = cpu.NextSample();
+                    CounterSample firstSample = utilityCounter.NextSample();
                     Thread.Sleep(1000);
-                    CounterSample _counterSample1;
-                    _counterSample1 = cpu.NextSample();
+                    CounterSample secondSample = utilityCounter.NextSample();
                     // Set from a worker thread, so PropertyChanged is raised off the UI thread.
-                    CPUUsage = CounterSample.Calculate(_counterSample, _counterSample1).ToString("0.0") + " %";
+                    CPUUsage = CounterSample.Calculate(firstSample, secondSample).ToString("0.0") + " %";
 
                 }
                 catch (Exception ex)
@@ -716,27 +714,25 @@ namespace SystemInformationGadget
                     System.Diagnostics.Debug.WriteLine(ex.Message);
                 }
             }
-            cpu.Dispose();
+            utilityCounter.Dispose();
         }
         void UpdateCPUSpeed()
         {
 
-            PerformanceCounter cpuCounter = new PerformanceCounter("Processor Information", "Processor Frequency", "_Total");
-            PerformanceCounter cpu = new PerformanceCounter("Processor Information", "% Processor Performance", "_Total");
-            while (Iskeep)
+            PerformanceCounter frequencyCounter = new PerformanceCounter("Processor Information", "Processor Frequency", "_Total");
+            PerformanceCounter performanceCounter = new PerformanceCounter("Processor Information", "% Processor Performance", "_Total");
+            while (_keepSampling)
             {
                 try
                 {
 
-                    CounterSample _counterSample;
-                    _counterSample = cpu.NextSample();
+                    CounterSample firstSample = performanceCounter.NextSample();
                     Thread.Sleep(1000);
-                    CounterSample _counterSample1;
-                    _counterSample1 = cpu.NextSample();
+                    CounterSample secondSample = performanceCounter.NextSample();
                     // % Processor Performance is a percentage of base speed and can exceed 100
-                    // while boosting, so the result can exceed Maxsp. For example, 85.0 % of 2400
-                    // gives "2040.0 Mhz".
-                    CPUFrequency = ((CounterSample.Calculate(_counterSample, _counterSample1) / 100F) * Maxsp).ToString("0.0") + " Mhz";
+                    // while boosting, so the result can exceed _maxClockSpeed. For example, 85.0 % of
+                    // 2400 gives "2040.0 Mhz".
+                    CPUFrequency = ((CounterSample.Calculate(firstSample, secondSample) / 100F) * _maxClockSpeed).ToString("0.0") + " Mhz";
 
                 }
                 catch (Exception ex)
@@ -744,23 +740,23 @@ namespace SystemInformationGadget
                     System.Diagnostics.Debug.WriteLine(ex.Message);
                 }
             }
-            cpuCounter.Dispose();
-            cpu.Dispose();
+            frequencyCounter.Dispose();
+            performanceCounter.Dispose();
         }
 
         void OnGadgetIsShowing(object sender, EventArgs e)
         {
-            // This always leaves Iskeep true, so restarted loops do not exit at once.
-            Iskeep = Iskeep ? Iskeep : true;
+            // Restarted loops must not exit at once.
+            _keepSampling = true;
             // Only the speed thread's state is tested, and both threads are replaced together.
-            if (!TCPUSpeed.IsAlive)
+            if (!_cpuSpeedThread.IsAlive)
             {
-                Thread th = new Thread(() => UpdateCPUSpeed());
-                th.Start();
-                TCPUSpeed = th;
-                Thread th1 = new Thread(() => UpdateCPUUsage());
-                th1.Start();
-                TCPUUsage = th1;
+                Thread speedThread = new Thread(() => UpdateCPUSpeed());
+                speedThread.Start();
+                _cpuSpeedThread = speedThread;
+                Thread usageThread = new Thread(() => UpdateCPUUsage());
+                usageThread.Start();
+                _cpuUsageThread = usageThread;
             }
             // The request runs on a pool thread, so SendRequestAndWait blocks that thread rather
             // than the UI thread.
@@ -776,14 +772,14 @@ namespace SystemInformationGadget
                     {
                         UpdateSystemInformation(result.ReplyXml);
                         _IsFirstInitial = false;
-                        Iskeep = true;
+                        _keepSampling = true;
                     }
                     else
                     {
                         UpdateSystemInformation(null);
                         // A failed request also stops both counter loops until the next show sets
-                        // Iskeep again.
-                        Iskeep = false;
+                        // _keepSampling again.
+                        _keepSampling = false;
                     }
                 }
 
@@ -792,8 +788,8 @@ namespace SystemInformationGadget
 
         void OnGadgetIsHiding(object sender, EventArgs e)
         {
-            // The loops stop at their next Iskeep check, up to about one second later.
-            Iskeep = false;
+            // The loops stop at their next _keepSampling check, up to about one second later.
+            _keepSampling = false;
         }
 
         void OnReportProgress(double progress)
@@ -810,8 +806,7 @@ namespace SystemInformationGadget
             {
                 try
                 {
-                    string processorName = "";
-                    processorName = update.Element("ProcessorName").Value;
+                    string processorName = update.Element("ProcessorName").Value;
                     // Inserts a space before the last three characters. A 10-character name gets
                     // the space at index 7. A name shorter than three characters throws, and the
                     // catch below ends the update.
@@ -849,8 +844,8 @@ namespace SystemInformationGadget
 
         IMatrix _matrix;
         SystemInformationGadget _gadget;
-        private Thread TCPUSpeed;
-        private Thread TCPUUsage;
+        private Thread _cpuSpeedThread;
+        private Thread _cpuUsageThread;
     }
 
     public static class SMBiosReader
