@@ -98,7 +98,7 @@ namespace SecGrd
             var requestDoc = new XElement("Commands");
             requestDoc.Add(new XElement("Cmd", "GetUISettings"));
 
-            var result = svcProxy.SendRequestAndWait(requestDoc);
+            svcProxy.SendRequestAndWait(requestDoc);
         }
 
         static void DoCreatePassword(string password)
@@ -116,7 +116,7 @@ namespace SecGrd
 
             if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
-                var message = ParseResultMessageInternal(1);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateFail);
                 System.Console.Write("{0}", message);
                 return;
             }
@@ -133,12 +133,12 @@ namespace SecGrd
 
             if (result.ReplyXml.ActionContent.Value != "True")
             {
-                var message = ParseResultMessageInternal(1);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateFail);
                 System.Console.Write("{0}", message);
                 return;
             }
 
-            var ret = ParseResultMessageInternal(0);
+            var ret = ParseResultMessageInternal((int)SecurityGuardResultCode.CreateSucceeded);
             System.Console.Write("{0}", ret);
         }
 
@@ -200,28 +200,27 @@ namespace SecGrd
                 }
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     return;
                 }
-                var tmpStr = "";
+                var resultText = "";
 
                 requestDoc.SetAttributeValue("V", "SetD3dAllowListConfig");
-                var path = new XElement("StorePath", filePath);
                 result = svcProxy.SendRequestAndWait(requestDoc);
                 if (result.Result == true)
                 {
@@ -230,8 +229,8 @@ namespace SecGrd
                         Console.Write("{0}", "Directx 3d allow list take effect at next reboot.");
                     if (d3dresult != "0")
                     {
-                        tmpStr = "SystemRestriction errorcode is " + d3dresult;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "SystemRestriction errorcode is " + d3dresult;
+                        Console.Write("{0}", resultText);
                         return;
                     }
                 }
@@ -243,7 +242,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -277,7 +276,7 @@ namespace SecGrd
                 }
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -285,14 +284,14 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     return;
                 }
@@ -308,7 +307,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -350,7 +349,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -358,7 +357,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
 
                     return;
@@ -366,16 +365,15 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
 
                     return;
                 }
-                var tmpStr = "";
-                var tmpStr1 = "";
+                var resultText = "";
+                var rebootNotice = "";
 
                 requestDoc.SetAttributeValue("V", "SetSystemGuardConfig");
-                var path = new XElement("StorePath", filePath);
                 result = svcProxy.SendRequestAndWait(requestDoc);
                 if (result.Result == true)
                 {
@@ -386,36 +384,36 @@ namespace SecGrd
                     var deviceLockErrorcode = result.ReplyXml.ActionContent.Element("DeviceLockErrorContent").Value;
                     var webFilterErrorcode = result.ReplyXml.ActionContent.Element("WebFilterErrorContent").Value;
                     var lockscreenResult = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartLockScreenResult").Value;
-                    var systemRestrictionResult1 = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartSystemRestrictionResult").Value;
-                    if (lockscreenResult == "True" && systemRestrictionResult1 == "True")
+                    var restartSystemRestrictionResult = result.ReplyXml.ActionContent.Element("SystemRestrictionRestartSystemRestrictionResult").Value;
+                    if (lockscreenResult == "True" && restartSystemRestrictionResult == "True")
                     {
-                        tmpStr1 = "set lockscrren and systemtime will effect when next reboot";
+                        rebootNotice = "set lockscrren and systemtime will effect when next reboot";
                     }
                     else if (lockscreenResult == "True")
                     {
-                        tmpStr1 = "set lockscrren will effect when next reboot";
+                        rebootNotice = "set lockscrren will effect when next reboot";
                     }
-                    else if (systemRestrictionResult1 == "True")
+                    else if (restartSystemRestrictionResult == "True")
                     {
-                        tmpStr1 = "set systemtime will effect when next reboot";
+                        rebootNotice = "set systemtime will effect when next reboot";
                     }
 
                     if (systemRestrictionResult == "0" && deviceLockResult == "0")
-                        Console.Write("{0}\r\n{1}", "SystemRestriction and DeviceLock import config successful.", tmpStr1);
+                        Console.Write("{0}\r\n{1}", "SystemRestriction and DeviceLock import config successful.", rebootNotice);
                     if (systemRestrictionResult != "0" && deviceLockResult == "0")
                     {
-                        tmpStr = "DeviceLock import config successful. SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "DeviceLock import config successful. SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode;
+                        Console.Write("{0}", resultText);
                     }
                     if (systemRestrictionResult == "0" && deviceLockResult != "0")
                     {
-                        tmpStr = "SystemRestriction import config successful DeviceLock errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
-                        Console.Write("{0}\r\n{1}", tmpStr, tmpStr1);
+                        resultText = "SystemRestriction import config successful DeviceLock errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
+                        Console.Write("{0}\r\n{1}", resultText, rebootNotice);
                     }
                     if (systemRestrictionResult != "0" && deviceLockResult != "0")
                     {
-                        tmpStr = "SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode + " DeviceLock Errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
-                        Console.Write("{0}", tmpStr);
+                        resultText = "SystemRestriction errorcode is " + systemRestrictionResult + ":" + systemRestrictionErrorcode + " DeviceLock Errorcode is " + deviceLockResult + ":" + deviceLockErrorcode;
+                        Console.Write("{0}", resultText);
                         return;
                     }
                 }
@@ -427,7 +425,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
@@ -508,7 +506,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False" && result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(4);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.BothMismatch);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -523,7 +521,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -538,7 +536,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("StorePath").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(3);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.FilePathNotExist);
                     System.Console.Write("{0}", message);
                     try
                     {
@@ -562,13 +560,13 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
                 File.Delete(fileName);
             }
         }
 
-        static void DoSwitchUI(bool isShow, string password)
+        static void DoSwitchUI(bool hideUI, string password)
         {
             var svcProxy = new ZENRATOR.ServiceProxy("SecurityGuard");
             var requestDoc = new XElement("Command");
@@ -585,8 +583,8 @@ namespace SecGrd
             if (result.ReplyXml.ActionContent.Element("HasPwd").Value == "True")
             {
                 requestDoc.SetAttributeValue("V", "SetUIVisibility");
-                var pathXml = new XElement("HideUI", isShow.ToString());
-                requestDoc.Add(pathXml);
+                var hideUIXml = new XElement("HideUI", hideUI.ToString());
+                requestDoc.Add(hideUIXml);
 
                 var passwordXml = new XElement("Password", password);
                 requestDoc.Add(passwordXml);
@@ -599,7 +597,7 @@ namespace SecGrd
 
                 if (result.ReplyXml.ActionContent.Element("Password").Value == "False")
                 {
-                    var message = ParseResultMessageInternal(2);
+                    var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                     System.Console.Write("{0}", message);
                     return;
                 }
@@ -608,7 +606,7 @@ namespace SecGrd
             }
             else
             {
-                var message = ParseResultMessageInternal(2);
+                var message = ParseResultMessageInternal((int)SecurityGuardResultCode.PasswordMismatch);
                 System.Console.Write("{0}", message);
             }
         }
