@@ -51,11 +51,11 @@ namespace Mvvm
             ManualResetEvent invokeEvent = new ManualResetEvent(false);
             // Polls while the worker is partway through shutting down, so work is not posted to a
             // dispatcher that is stopping.
-            while (_dispatchers[uidispatcher].HasShutdownStarted && !_dispatchers[uidispatcher].HasShutdownFinished)
+            while (worker.HasShutdownStarted && !worker.HasShutdownFinished)
             {
                 System.Threading.Thread.Sleep(100);
             }
-            _dispatchers[uidispatcher].BeginInvoke((Action)(() =>
+            worker.BeginInvoke((Action)(() =>
             {
                 // Commands from one UI thread run one at a time. The shutdown handler takes the
                 // same lock. The worker is read before posting, so this thread never reads the map.
