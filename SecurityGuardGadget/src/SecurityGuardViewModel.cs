@@ -362,15 +362,7 @@ namespace SecurityGuard
         /// </summary>
         private void Mask(bool isLoadingMask)
         {
-            if (isLoadingMask)
-            {
-                this.Mediator.NotifyColleagues("SetLoadingMask", true);
-
-            }else
-            {
-                this.Mediator.NotifyColleagues("SetLoadingMask", false);
-
-            }
+            this.Mediator.NotifyColleagues("SetLoadingMask", isLoadingMask);
         }
 
         /// <summary>

@@ -47,14 +47,10 @@ namespace Mvvm
         {
             if (d is Button button)
             {
+                button.Click -= Button_Click;
                 if (e.NewValue != null)
                 {
-                    button.Click -= Button_Click;
                     button.Click += Button_Click;
-                }
-                else
-                {
-                    button.Click -= Button_Click;
                 }
             }
         }
