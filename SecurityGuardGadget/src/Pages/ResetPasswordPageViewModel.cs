@@ -215,24 +215,15 @@ namespace SecurityGuard.Pages
         {
             get
             {
-                return new RelayCommand(this.CancelExecute, this.CanCancelExecute);
+                return new RelayCommand(this.CancelExecute);
             }
         }
 
         /// <summary>
         /// Cancel is always enabled, so the user can leave the page without typing a password.
         /// </summary>
-        public bool CanCancelExecute()
-        {
-            return true;
-        }
-
         public void CancelExecute()
         {
-            if (!this.CanCancelExecute())
-            {
-                return;
-            }
             this.Mediator.NotifyColleagues(MSG_PASSWORD_RESET_CANCEL);
         }
 
@@ -245,7 +236,7 @@ namespace SecurityGuard.Pages
         }
 
         /// <summary>
-        /// Same rule as cancel: at least 4 characters. The confirmation field is not checked here.
+        /// At least 4 characters. The confirmation field is not checked here.
         /// </summary>
         public bool CanConfirmExecute()
         {
@@ -287,11 +278,7 @@ namespace SecurityGuard.Pages
                 IsError = "correct";
 
                 // Cultures not listed here get the English text.
-                if (_currMUIUri == "en-US")
-                {
-                    MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
-                }
-                else if (_currMUIUri == "zh-TW")
+                if (_currMUIUri == "zh-TW")
                 {
                     MsgBoxArgument.MessageBoxText = "管理者密碼設定完成";
                 }

@@ -210,24 +210,15 @@ namespace SecurityGuard.Pages
         {
             get
             {
-                return new RelayCommand(this.CancelExecute, this.CanCancelExecute);
+                return new RelayCommand(this.CancelExecute);
             }
         }
 
         /// <summary>
         /// Cancel is always enabled, so the user can leave the page without typing a password.
         /// </summary>
-        public bool CanCancelExecute()
-        {
-            return true;
-        }
-
         public void CancelExecute()
         {
-            if (!this.CanCancelExecute())
-            {
-                return;
-            }
             this.Mediator.NotifyColleagues(MSG_PASSWORD_SET_CANCEL);
         }
 
@@ -283,11 +274,7 @@ namespace SecurityGuard.Pages
                 // A mismatch hint from an earlier try no longer applies.
                 Show = "Hidden";
                 IsError = "correct";
-                if (_currMUIUri == "en-US")
-                {
-                    MsgBoxArgument.MessageBoxText = "Admin password has been set up.";
-                }
-                else if (_currMUIUri == "zh-TW")
+                if (_currMUIUri == "zh-TW")
                 {
                     MsgBoxArgument.MessageBoxText = "管理者密碼設定完成";
                 }
