@@ -229,16 +229,14 @@ namespace SecureDeleteBackground
                 // watched and reads as idle.
                 if (baseKey == null)
                 {
-                    Registry.CurrentUser.CreateSubKey(m_strBaseKey)?.Close();
-
-                    baseKey = Registry.CurrentUser.OpenSubKey(m_strBaseKey, true);
+                    // CreateSubKey opens the new key for writing.
+                    baseKey = Registry.CurrentUser.CreateSubKey(m_strBaseKey);
                     if (baseKey != null)
                     {
                         baseKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 0);
-                        baseKey.Close();
                     }
                 }
-                else
+                if (baseKey != null)
                     baseKey.Close();
 
                 m_secureDeleteProcess = new Process();

@@ -216,8 +216,8 @@ namespace SecureDeleteWindow
                 regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
                 if (regKey == null)
                 {
-                    Registry.CurrentUser.CreateSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup");
-                    regKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup", true);
+                    // CreateSubKey opens the new key for writing.
+                    regKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\BRIVERIA\\BRIVERIA Manager\\PC Cleanup");
                     if (regKey != null)
                     {
                         regKey.SetValue(SECURE_DELETE_STATE_VALUE_NAME, 0);
@@ -258,7 +258,6 @@ namespace SecureDeleteWindow
                 {
                     m_Warning = true;
                 }
-                regKey.Close();
                 return true;
 
             }
