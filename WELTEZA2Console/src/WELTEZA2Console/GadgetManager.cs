@@ -148,8 +148,7 @@ namespace WELTEZA2Console
                 GetValidGadgetAssemblies();
                 // If the service lists a SecurityGuard contract, entries in the SecurityGuard
                 // group are not loaded here.
-                int idxGuard = _serviceValidGadgetList.FindIndex(f => f.ContractName == "SecurityGuard");
-                bool hasGuardContract = idxGuard >= 0;
+                bool hasGuardContract = _serviceValidGadgetList.Exists(f => f.ContractName == "SecurityGuard");
 
                 // OrderBy is stable, so entries with equal Order keep their service-list order.
                 foreach (var serviceGadget in _serviceValidGadgetList.OrderBy(f => f.Order).ToList())
