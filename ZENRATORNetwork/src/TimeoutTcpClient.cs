@@ -12,16 +12,6 @@ namespace ZENRATOR.Network
     {
         #region Static Fields
 
-        /// <summary>
-        /// These are shared by every TryConnect call, so the calls take turns through ConnectLock
-        /// and each resets them before connecting. CurrentClient is the attempt now waited for; a
-        /// late callback of an earlier, timed-out attempt leaves them alone.
-        /// </summary>
-        static bool IsConnectionSuccessful = false;
-        static Exception socketexception;
-        static ManualResetEvent TimeoutObject = new ManualResetEvent(false);
-        static readonly object ConnectLock = new object();
-        static TcpClient CurrentClient;
         static int _defaultTimeoutMS = 5000;
         public static int DefaultTimeoutMilliSecond
         {
@@ -39,82 +29,19 @@ namespace ZENRATOR.Network
 
         #region Static Methods
 
+        /// <summary>
+        /// Connects through TryConnectV2, whose calls each keep their own state, so calls may
+        /// overlap and a late callback of a timed-out attempt affects no other call.
+        /// </summary>
         public static TcpClient TryConnect(IPEndPoint remoteEndPoint, int timeoutMiliSecond)
         {
-            lock (ConnectLock)
-            {
-                string serverip = Convert.ToString(remoteEndPoint.Address);
-                int serverport = remoteEndPoint.Port;
-                TcpClient tcpclient = new TcpClient();
-                // Reset happens before BeginConnect so that a Set left over from an earlier attempt
-                // cannot end this wait early.
-                lock (TimeoutObject)
-                {
-                    TimeoutObject.Reset();
-                    socketexception = null;
-                    CurrentClient = tcpclient;
-                }
-                tcpclient.BeginConnect(serverip, serverport, new AsyncCallback(CallBackMethod), tcpclient);
-
-                // False means the time ran out before the callback signalled.
-                if (TimeoutObject.WaitOne(timeoutMiliSecond, false))
-                {
-                    // The callback has finished. False means the connect raised an error, which is
-                    // kept in socketexception.
-                    if (IsConnectionSuccessful)
-                    {
-                        return tcpclient;
-                    }
-                    tcpclient.Close();
-                    return null;
-                }
-
-                // Closing the client on timeout abandons the pending connect, so no half-open client
-                // is handed back.
-                tcpclient.Close();
-                return null;
-            }
-        }
-
-        private static void CallBackMethod(IAsyncResult asyncresult)
-        {
-            TcpClient tcpclient = asyncresult.AsyncState as TcpClient;
-            lock (TimeoutObject)
-            {
-                if (tcpclient != CurrentClient)
-                {
-                    return;
-                }
-                try
-                {
-                    IsConnectionSuccessful = false;
-
-                    // Client is null once the caller has closed the client after a timeout. EndConnect
-                    // is then skipped and the attempt counts as failed.
-                    if (tcpclient.Client != null)
-                    {
-                        tcpclient.EndConnect(asyncresult);
-                        IsConnectionSuccessful = true;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    IsConnectionSuccessful = false;
-                    socketexception = ex;
-                }
-                finally
-                {
-                    // Signalled in finally so the waiting caller is released on success and on failure
-                    // alike.
-                    TimeoutObject.Set();
-                }
-            }
+            return TryConnectV2(remoteEndPoint, timeoutMiliSecond);
         }
         #endregion
 
         /// <summary>
-        /// Same contract as TryConnect, but the event and flags are locals captured by the
-        /// callback, so each call has its own state.
+        /// The event and flags are locals captured by the callback, so each call has its own
+        /// state.
         /// </summary>
         public static TcpClient TryConnectV2(IPEndPoint remoteEndPoint, int timeoutMiliSecond)
         {
@@ -158,10 +85,10 @@ namespace ZENRATOR.Network
                 {
                     return tcpclient;
                 }
-                tcpclient.Close();
-                return null;
             }
 
+            // A refused connect or a timeout: the client is closed, so no half-open client is
+            // handed back.
             tcpclient.Close();
             return null;
         }
