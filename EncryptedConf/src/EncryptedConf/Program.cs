@@ -23,9 +23,6 @@ namespace EncryptedConf {
         static string msgError = "";
 
         private static void ErrorHandler(object sender, System.Xml.Schema.ValidationEventArgs args) {
-            // No schema is loaded, so every element warns that it has none; only errors count.
-            if (args.Severity == System.Xml.Schema.XmlSeverityType.Warning)
-                return;
             msgError = ParseResultMessageInternal(1);
             numErrors = 1;
             Console.Write("{0}", msgError);
@@ -35,16 +32,14 @@ namespace EncryptedConf {
             return File.OpenRead(filepath);
         }
 
-        private static bool ValidateFormat(Stream xml, Stream xsd)
+        private static bool ValidateFormat(Stream xml)
         {
             try
             {
-                XmlTextReader xsdreader = new XmlTextReader(xsd);
                 System.Xml.Schema.XmlSchemaSet schema = new System.Xml.Schema.XmlSchemaSet();
                 XmlReaderSettings setting = new XmlReaderSettings();
                 setting.ValidationType = System.Xml.ValidationType.Schema;
                 setting.Schemas.Add(schema);
-                setting.ValidationFlags = setting.ValidationFlags | System.Xml.Schema.XmlSchemaValidationFlags.ReportValidationWarnings;
                 setting.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(ErrorHandler);
                 XmlReader objXmlReader = XmlReader.Create(xml, setting);
                 while (objXmlReader.Read()) { }
@@ -52,7 +47,6 @@ namespace EncryptedConf {
                 {
                     throw new Exception(msgError);
                 }
-                xsdreader.Close();
                 xml.Close();
                 return true;
             }
@@ -67,7 +61,7 @@ namespace EncryptedConf {
 
             if (File.Exists(Infilepath)) {
                 Stream xmlStream = GenerateStream(Infilepath);
-                if (ValidateFormat(xmlStream, GenerateStream(Infilepath))) {
+                if (ValidateFormat(xmlStream)) {
                     string content = File.ReadAllText(Infilepath);
                     byte[] inputbuffer = Encoding.UTF8.GetBytes(content);
                     byte[] encryptbuffer = objAES.AESEncrypt(inputbuffer);
