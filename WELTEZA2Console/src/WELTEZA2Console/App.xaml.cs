@@ -27,8 +27,12 @@ namespace WELTEZA2Console
         public static readonly string BRIVERIA_MANUFACTURER = "ASUSTEK COMPUTER INC.";
 
         private const int HWND_BROADCAST = 0xffff;
+        /// <summary>
+        /// The message a second copy broadcasts and the running console listens for.
+        /// </summary>
+        internal const string ShowWindowMessageName = "BRIVERIA Business Manager - Show Window";
         [DllImport("user32.dll")]
-        private static extern int RegisterWindowMessage(string lpMsgString);
+        internal static extern int RegisterWindowMessage(string lpMsgString);
         [DllImport("user32.dll", EntryPoint = "SendNotifyMessage", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern bool SendNotifyMessage(int hWnd, int Msg, int wParam, int lParam);
         
@@ -45,7 +49,7 @@ namespace WELTEZA2Console
                 // The same string gives the same message id in every process, so it must match the
                 // one the running window listens for. 0 means failure, and then nothing is
                 // broadcast.
-                int showWindowMessage = RegisterWindowMessage("BRIVERIA Business Manager - Show Window");
+                int showWindowMessage = RegisterWindowMessage(ShowWindowMessageName);
                 if (showWindowMessage != 0)
                 {
                     // Does not wait for receivers, so a hung window cannot delay the exit.

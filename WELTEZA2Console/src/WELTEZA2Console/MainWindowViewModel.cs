@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Net;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Xml.Linq;
@@ -17,9 +16,6 @@ namespace WELTEZA2Console
     /// </summary>
     class MainWindowViewModel : ViewModelBase, IMatrix
     {
-        [DllImport("user32.dll")]
-        private static extern int RegisterWindowMessage(string lpMsgString);
-
         GadgetManager _gadgetManager = new GadgetManager();
         GadgetItem _currentGadget;
         int _showWindowMessage;
@@ -64,7 +60,7 @@ namespace WELTEZA2Console
         public void Init(IntPtr hwnd)
         {
             // The same message a second copy broadcasts from App's static constructor.
-            _showWindowMessage = RegisterWindowMessage("BRIVERIA Business Manager - Show Window");
+            _showWindowMessage = App.RegisterWindowMessage(App.ShowWindowMessageName);
             HwndSource.FromHwnd(hwnd).AddHook(WndProc);
 
             WELTEZANetwork.Instance.Init(new NetworkConfig { EnableUpdateChannel = true, Role = IdentifyRole.LocalMachine });
